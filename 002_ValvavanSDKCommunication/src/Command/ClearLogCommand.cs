@@ -1,0 +1,14 @@
+using Valvavan.SDK.Communication.Device;
+using Valvavan.SDK.Communication.Utils;
+
+namespace Valvavan.SDK.Communication.Command
+{
+    sealed class ClearLogCommand : CommandBase
+    {
+        public ClearLogCommand()
+        {
+            Data = CreateData(4);
+            PutValue((ushort)0xA0FC, true);
+        }
+    }
+}

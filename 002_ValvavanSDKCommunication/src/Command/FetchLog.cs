@@ -1,0 +1,21 @@
+namespace Valvavan.SDK.Communication.Command
+{
+    public sealed class FetchLogReply : ReplyBase
+    {
+        public FetchLogReply(byte[] data) : base(data)
+        {
+            if (data[0] != 0xA0 || data[1] != 0xFD)
+                throw new ValvavanException(ValvavanErrorCode.WrongReplyData);
+        }
+    }
+
+    sealed class FetchLogCommand : CommandBase
+    {
+
+        public FetchLogCommand()
+        {
+            Data = CreateData(4);
+            PutValue((ushort)0xA0FB, true);
+        }
+    }
+}

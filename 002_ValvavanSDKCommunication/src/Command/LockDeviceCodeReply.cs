@@ -1,0 +1,13 @@
+using Valvavan.SDK.Communication;
+
+namespace Valvavan.SDK.Communication.Command
+{
+    public sealed class LockDeviceCodeReply : ReplyBase
+    {
+        public LockDeviceCodeReply(byte[] data) : base(data)
+        {
+            if (data[0] != 0xA0 || data[1] != 0x02)
+                throw new ValvavanException(ValvavanErrorCode.WrongReplyData);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Valvavan.SDK.Communication.Command
+{
+    sealed class RemoteCommand : CommandBase
+    {
+        public RemoteCommand(byte[] data)
+        {
+            Data = data;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyneZa.Core;
+
+/// <summary>
+/// Which login screen is shown first.
+/// </summary>
+public enum TypeOfFirstPage
+{
+    PinLogin,
+    BiometricLogin
+}

@@ -1,0 +1,19 @@
+using CyneZa.Modules.SSO.Models;
+
+namespace CyneZa.Communication.Authorization;
+
+public interface IAuthTokenProvider
+{
+    void Initialize(string serverAddress, string authCredentialsId);
+    Task<string> GetToken();
+    void Revoke();
+    Task<string> GetRoleFromToken();
+    bool IsConsoleAdmin();
+}
+
+public interface IHesAuthTokenProvider
+{
+    void Initialize(string serverAddress, ValvavanSSOAccountModel ssoAccountModel);
+    Task<string> GetToken();
+    void Revoke();
+}

@@ -1,0 +1,8 @@
+namespace CyneZa.Communication.ServerMessaging;
+
+internal interface IServerMessenger
+{
+    event EventHandler<object>? MessageReceived;
+
+    Task SendMessage(string recipientId, object msg, Type type);
+}

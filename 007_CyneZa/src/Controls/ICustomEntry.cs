@@ -1,0 +1,6 @@
+namespace CyneZa.Controls;
+
+public interface ICustomEntry : IEntry
+{
+    Thickness Padding { get; }
+}

@@ -1,0 +1,13 @@
+namespace CyneZa.Exceptions
+{
+    class AccountAlreadyExistsException : Exception
+    {
+        public AccountAlreadyExistsException()
+        {
+        }
+
+        public AccountAlreadyExistsException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyneZa.Exceptions
+{
+    class BleInitializeException : Exception
+    {
+        public BleInitializeException()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace CyneZa.Exceptions
+{
+    class CryptographicNativeException : Exception
+    {
+        public CryptographicNativeException()
+        {
+        }
+
+        public CryptographicNativeException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyneZa.Exceptions
+{
+    class DeviceConnectionException : Exception
+    {
+        public DeviceConnectionException()
+        {
+        }
+    }
+}

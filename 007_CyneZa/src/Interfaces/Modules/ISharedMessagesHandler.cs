@@ -1,0 +1,6 @@
+namespace CyneZa.Interfaces.Modules;
+
+public interface ISharedMessagesHandler
+{
+    void Initialize();
+}

@@ -1,0 +1,8 @@
+namespace CyneZa.Localization
+{
+    public class LanguageChangedArgs
+    {
+        public LanguageModel OldLanguage { get; set; }
+        public LanguageModel NewLanguage { get; set; }
+    }
+}

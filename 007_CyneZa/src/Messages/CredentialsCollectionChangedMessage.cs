@@ -1,0 +1,6 @@
+namespace CyneZa.Messages
+{
+    class CredentialsCollectionChangedMessage
+    {
+    }
+}

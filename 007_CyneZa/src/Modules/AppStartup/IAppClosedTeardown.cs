@@ -1,0 +1,6 @@
+namespace CyneZa.Modules.AppStartup;
+
+public interface IAppClosedTeardown
+{
+    void Run();
+}

@@ -1,0 +1,10 @@
+namespace CyneZa.Modules.AppStartup;
+
+public interface IAppStartupBackgroundTaskExecutor
+{
+    Task ExecuteAsync();
+    /// <summary>
+    /// This returns void, so callers cannot await it or observe its failures.
+    /// </summary>
+    void StartBackgroundServerInitialization();
+}

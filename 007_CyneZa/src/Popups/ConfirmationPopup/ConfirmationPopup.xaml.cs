@@ -1,0 +1,27 @@
+using Microsoft.Maui.Devices;
+using Mopups.Pages;
+using System;
+using UIKit;
+
+namespace CyneZa.Popups.ConfirmationPopup;
+
+public partial class ConfirmationPopup : PopupPage
+{
+	public ConfirmationPopup(ConfirmationPopupViewModel viewModel)
+	{
+		InitializeComponent();
+        BindingContext = viewModel;
+        this.Loaded += ConfirmationPopup_Loaded;
+        if (DeviceInfo.Manufacturer == "Xiaomi")
+        {
+            IsAnimationEnabled = false;
+        }
+    }
+
+    private void ConfirmationPopup_Loaded(object sender, EventArgs e)
+    {
+        double nfloatResize = 0;
+        nfloatResize += UIApplication.SharedApplication.KeyWindow?.SafeAreaInsets.Bottom ?? 0;
+        stackLayout.Margin = new Microsoft.Maui.Thickness(0, 0, 0, nfloatResize);
+    }
+}

@@ -1,0 +1,31 @@
+using CyneZa.Interfaces.Services;
+using Microsoft.Extensions.Logging;
+using System;
+using System.Collections.Generic;
+
+namespace CyneZa.Services;
+
+/// <summary>
+/// Passes events and errors to the App Center service, which attaches logs to error reports.
+/// </summary>
+class DiagnosticService : IDiagnosticService
+{
+    readonly ILogger<DiagnosticService> _logger;
+    readonly IAppCenterService _appCenterService;
+
+    public DiagnosticService(IAppCenterService appCenterService, ILogger<DiagnosticService> logger)
+    {
+        _appCenterService = appCenterService;
+        _logger = logger;
+    }
+
+    public void TrackEvent(string eventName, IDictionary<string, string> properties = null)
+    {
+        _appCenterService.TrackEvent(eventName, properties);
+    }
+
+    public void TrackError(Exception exception, IDictionary<string, string> properties = null)
+    {
+        _appCenterService.TrackError(exception, properties);
+    }
+}

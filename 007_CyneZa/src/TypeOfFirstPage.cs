@@ -1,0 +1,8 @@
+namespace CyneZa
+{
+    enum TypeOfFirstPage
+    {
+        PinLogin = 0,
+        BiometricLogin = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyneZa;
+
+enum UserAuthenticationType
+{
+    PinLogin = 0,
+    BiometricLogin = 1,
+}

@@ -1,0 +1,7 @@
+namespace CyneZa;
+
+static class UserRoles
+{
+    internal const string User = "user";
+    internal const string Admin = "admin";
+}
