@@ -223,6 +223,14 @@ namespace Valvavan.SDK.Communication
         FingerprintConfirmationTimeout = 0x040A,
         FingerprintOperationTimeout = 0x040B,
         HesAuthorizationApiUnavailable = 0x040C,
+        CryptographyInvalidPassword = 0x040D, // Key or password does not open the encrypted data
+        AuthFailed = 0x040E, // Authentication tag of AEAD-sealed data does not match
+        ConnectionFailed = 0x040F,
+        RegistrationFailed = 0x0410,
+        ProcessingError = 0x0411,
+        InvalidCredentialsProvided = 0x0412,
+        LicenseNotSet = 0x0413,
+        HesPcUnlockDisconnected = 0x0414,
         #endregion
     }
 }

@@ -43,7 +43,7 @@ namespace Valvavan.SDK.Communication.NamedPipes
             pipeSecurity.AddAccessRule(new PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null), PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
             pipeSecurity.AddAccessRule(new PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.LocalSystemSid, null), PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
 
-            _pipeServer = NamedPipeServerStreamConstructors.New(
+            _pipeServer = NamedPipeServerStreamAcl.Create(
                 pipeName,
                 PipeDirection.InOut,
                 maxNumberOfServerInstances,

@@ -9,7 +9,7 @@ public static class ExceptionExtension
     /// Joins the message chain, outermost first and one per line. An AggregateException contributes
     /// only its own message, not its inner ones.
     /// </summary>
-    public static string GetExceptionMessage(Exception ex)
+    public static string GetExceptionMessage(this Exception ex)
     {
         var messageList = new List<string> { ex.Message };
 

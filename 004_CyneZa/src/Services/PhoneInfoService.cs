@@ -1,6 +1,8 @@
 using CyneZa.Core.Interfaces.Services;
 using CyneZa.Core.Models;
+#if IOS
 using CyneZa.Core.Platforms.iOS.Utils;
+#endif
 using CyneZa.Core.Utils;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;

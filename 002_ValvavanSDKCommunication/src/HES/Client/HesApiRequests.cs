@@ -1,5 +1,4 @@
 using Valvavan.SDK.Communication.HES.DTO;
-using Valvavan.SDK.Communication.Log;
 using Valvavan.SDK.Communication.Utils;
 using System;
 using System.Net;

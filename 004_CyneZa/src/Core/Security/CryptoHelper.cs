@@ -103,7 +103,7 @@ namespace CyneZa.Core.Security
 
             var newPinBytes = Encoding.UTF8.GetBytes(newPin);
             var salt = CryptoUtils.CreateRandomSalt(SALT_LENGTH);
-            var passwordHash = CryptoUtils.GetPbkdf2Bytes(newPinBytes, salt, iterations: 10000, hashBytes: 32);
+            var passwordHash = CryptoUtils.GetPbkdf2Bytes(newPinBytes, salt, iterations: 10000, outputBytes: 32);
             var encryptedMasterPassword = SdkCryptoHelper.Encrypt(ConvertSecureStringToBytes(_masterPassword), passwordHash, CryptoKeyType.Client);
 
             var encryptedMasterPasswordBase64 = Convert.ToBase64String(salt.Concat(encryptedMasterPassword).ToArray());
@@ -124,7 +124,7 @@ namespace CyneZa.Core.Security
 
             // Generate encrypted password (salt + key)
             var salt = CryptoUtils.CreateRandomSalt(SALT_LENGTH);
-            var passwordHash = CryptoUtils.GetPbkdf2Bytes(pin, salt, iterations: 10000, hashBytes: 32);
+            var passwordHash = CryptoUtils.GetPbkdf2Bytes(pin, salt, iterations: 10000, outputBytes: 32);
             var encryptedMasterPassword = SdkCryptoHelper.Encrypt(password, passwordHash, CryptoKeyType.Client);
 
             var encryptedMasterPasswordBase64 = Convert.ToBase64String(salt.Concat(encryptedMasterPassword).ToArray());
@@ -156,7 +156,7 @@ namespace CyneZa.Core.Security
                 var encryptedPasswordArr = new byte[encryptedMasterPasswordArr.Length - saltArr.Length];
                 Array.Copy(encryptedMasterPasswordArr, saltArr.Length, encryptedPasswordArr, 0, encryptedPasswordArr.Length);
 
-                var passwordHash = CryptoUtils.GetPbkdf2Bytes(pin, saltArr, iterations: 10000, hashBytes: 32);
+                var passwordHash = CryptoUtils.GetPbkdf2Bytes(pin, saltArr, iterations: 10000, outputBytes: 32);
 
                 masterPassword = SdkCryptoHelper.Decrypt(encryptedPasswordArr, passwordHash, CryptoKeyType.Client);
             }
