@@ -53,6 +53,11 @@ public sealed class BleWorkstationConnection : IDisposable
 
     public bool IsCanLogonKnown { get; private set; }
 
+    /// <summary>
+    /// Raised with each desktop status the workstation reports on the link.
+    /// </summary>
+    public event EventHandler<CanLogonChangedEventArgs> CanLogonChanged;
+
     private BleWorkstationConnection(IDevice device, IAdapter adapter, IBleCentralAdapter centralAdapter,
         Guid workstationId, ILogger logger, IKeepaliveHost keepaliveHost)
     {
@@ -249,6 +254,7 @@ public sealed class BleWorkstationConnection : IDisposable
                     IsCanLogonKnown = true;
                     _statusTcs.TrySetResult(true);
                     _logger.LogInformation("Workstation {WorkstationId} reports CanLogon={CanLogon}", _workstationId, CanLogon);
+                    CanLogonChanged?.Invoke(this, new CanLogonChangedEventArgs(_workstationId, CanLogon));
                     break;
 
                 case BleCoreCommands.DisconnectRequest:

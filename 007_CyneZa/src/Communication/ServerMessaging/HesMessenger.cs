@@ -1,5 +1,4 @@
 using CyneZa.Communication.ServerMessaging;
-using CyneZa.Utilities;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
