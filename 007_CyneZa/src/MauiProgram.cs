@@ -20,7 +20,9 @@ using CyneZa.Modules.Ble.Services;
 using CyneZa.Modules.SSO.Services;
 using CyneZa.Modules.UserProfiles;
 using CyneZa.MasterKey;
+#if IOS
 using CyneZa.Platforms.iOS.Security;
+#endif
 using CyneZa.Popups.LanguageSettings;
 using CyneZa.Popups.OfflinePasswordPopup;
 using CyneZa.Popups.SharedAccountSelectionPopup;
@@ -33,9 +35,11 @@ using CyneZa.Pages;
 using CyneZa.Pages.PinPages;
 using CyneZa.Pages.ScannerPages;
 using CyneZa.Popups;
+#if IOS
 using CyneZa.Platforms.iOS.Handlers;
 using CyneZa.Platforms.iOS.Renderers;
 using CyneZa.Platforms.iOS.Services;
+#endif
 using CyneZa.Controls;
 using CyneZa.Settings;
 using CyneZa.ViewModels;
@@ -79,7 +83,9 @@ namespace CyneZa
             // unlocked after boot, even while it is locked, and they never move to another device.
             // It must run before any value is stored, because items keep the accessibility they
             // were written with.
+#if IOS
             SecureStorage.DefaultAccessible = global::Security.SecAccessible.AfterFirstUnlockThisDeviceOnly;
+#endif
 
             var builder = MauiApp.CreateBuilder();
             // Runs first so the static AppSettings.Store is set before any code can read settings.
@@ -99,9 +105,11 @@ namespace CyneZa
                 {
                     // These replace the default handlers for every Shell, CustomEntry and Picker
                     // in the app, not just selected instances.
+#if IOS
                     handlers.AddHandler(typeof(Shell), typeof(BadgeAwareShellCustomRenderer));
                     handlers.AddHandler(typeof(CustomEntry), typeof(CustomEntryHandler));
                     handlers.AddHandler(typeof(Picker), typeof(CustomPickerHandler));
+#endif
                 })
                 .UseSkiaSharp()
                 .ConfigureMopups();
@@ -169,14 +177,26 @@ namespace CyneZa
             builder.Services.AddSingleton<IPlatformService, MauiPlatformService>(); // One instance (singleton)
             builder.Services.AddSingleton<IBleDeviceInfo, CyneZa.Modules.Ble.MauiDeviceInfo>(); // One instance (singleton)
             builder.Services.AddSingleton<IBleCentralAdapter, BleCentralAdapter>(); // One instance (singleton)
+#if IOS
             builder.Services.AddSingleton<IKeepaliveHost, CyneZa.Platforms.iOS.Services.IosKeepaliveHost>(); // One instance (singleton)
             builder.Services.AddSingleton<IBluetoothRadioMonitor, CyneZa.Platforms.iOS.Services.BluetoothRadioMonitor>(); // One instance (singleton)
-            builder.Services.AddSingleton<BluetoothService>(); // One instance (singleton)
+#else
+            // Device stand-ins (stubs/Devices): keepalive host and radio monitor.
+            builder.Services.AddSingleton<IKeepaliveHost, CyneZa.StandIns.KeepaliveHostStandIn>(); // One instance (singleton)
+            builder.Services.AddSingleton<IBluetoothRadioMonitor, CyneZa.StandIns.BluetoothRadioMonitorStandIn>(); // One instance (singleton)
+#endif
+            builder.Services.AddSingleton<Valvavan.BLE.Mobile.BluetoothService>(); // One instance (singleton)
             // Registered only as its concrete type, so consumers must ask for the class itself.
             builder.Services.AddSingleton<BleWorkstationUnlockMarkerCoordinator>();
             builder.Services.AddSingleton<ILinkNotificationCoordinator, LinkNotificationCoordinator>();  // One instance (singleton)
+#if IOS
             builder.Services.AddSingleton<INativeNfcService, CyneZa.Platforms.iOS.Services.NfcService>();
             builder.Services.AddSingleton<IBrowserForegroundService, CyneZa.Platforms.iOS.Services.BrowserForegroundService>();
+#else
+            // Device stand-ins (stubs/Devices): NFC tag and browser foreground service.
+            builder.Services.AddSingleton<INativeNfcService, CyneZa.StandIns.FileNfcService>();
+            builder.Services.AddSingleton<IBrowserForegroundService, CyneZa.StandIns.BrowserForegroundServiceStandIn>();
+#endif
             builder.Services.AddSingleton<IWorkstationOperationStateService, WorkstationOperationStateService>();
             builder.Services.AddTransient<IWorkstationBleOperationsService, WorkstationBleOperationsService>();
             // Fully qualified because Microsoft.Maui.Storage also declares IFileSystem and
@@ -208,8 +228,10 @@ namespace CyneZa
                 // radius. Masking is turned on only when there is a radius, because masking also
                 // clips the layer's shadow. With a radius of 0 masking is off and the shadow still
                 // shows.
+#if IOS
                 var layer = ((UIKit.UIView)handler.PlatformView).Layer;
                 layer.MasksToBounds = layer.CornerRadius > 0;
+#endif
             }
 
             // Tokens go to SecureStorage, so they take the accessibility set at the top of
@@ -226,8 +248,14 @@ namespace CyneZa
             // The master key hardware, wrap entry store, attempt counter and legacy store are
             // singletons. MasterKeyService and MasterKeyMigration therefore share one instance of
             // each.
+#if IOS
             builder.Services.AddSingleton<IMasterKeyHardware, IosMasterKeyHardware>();
             builder.Services.AddSingleton<IWrapEntryStore, IosWrapEntryStore>();
+#else
+            // Device stand-ins (stubs/Devices): master key hardware and wrap entry store.
+            builder.Services.AddSingleton<IMasterKeyHardware, CyneZa.StandIns.MasterKeyHardwareStandIn>();
+            builder.Services.AddSingleton<IWrapEntryStore, CyneZa.StandIns.SecureStorageWrapEntryStore>();
+#endif
             builder.Services.AddSingleton<IAttemptCounter, SecureStorageAttemptCounter>();
             builder.Services.AddSingleton<ILegacyMasterKeyStore, LegacyMasterKeyStore>();
             builder.Services.AddSingleton<MasterKeyService>();
@@ -350,10 +378,18 @@ namespace CyneZa
             // Settings live in settings.json in the iOS data directory. Values from user defaults
             // are given as the legacy source, and the file is excluded from backup through the
             // given callback.
+#if IOS
             var iosStore = new FileAppSettings(
-                outFilePath: Path.Combine(CyneZa.Platforms.iOS.Storage.IosDataDirectory.Path, "settings.json"),
-                legacySource: new CyneZa.Platforms.iOS.Storage.UserDefaultsLegacySettings(),
-                markBackupExcluded: CyneZa.Platforms.iOS.Storage.IosDataDirectory.ExcludeFromBackup);
+                path: Path.Combine(CyneZa.Platforms.iOS.Storage.IosDataDirectory.Path, "settings.json"),
+                legacy: new CyneZa.Platforms.iOS.Storage.UserDefaultsLegacySettings(),
+                prepareDirectory: CyneZa.Platforms.iOS.Storage.IosDataDirectory.ExcludeFromBackup);
+#else
+            // Off the phone the settings file lies in the app data directory; no older build kept
+            // settings here, so there is nothing to import.
+            var iosStore = new FileAppSettings(
+                path: Path.Combine(FileSystem.AppDataDirectory, "settings.json"),
+                legacy: new NoLegacySettings());
+#endif
 
             // Set the static store so AppSettings instances created without DI see this same store.
             AppSettings.Store = iosStore;
@@ -379,8 +415,13 @@ namespace CyneZa
         /// </summary>
         private static void ConfigureDatabase(IServiceCollection services)
         {
+#if IOS
             var dbPath = CyneZa.Platforms.iOS.Storage.IosDataDirectory.PrepareDatabase(
                 "valvavan.db", out var moveError);
+#else
+            var dbPath = Path.Combine(FileSystem.AppDataDirectory, "valvavan.db");
+            Exception moveError = null;
+#endif
             DatabaseMoveError = moveError;
             DatabasePath = dbPath;
 
@@ -392,5 +433,17 @@ namespace CyneZa
             services.AddDbContextFactory<ApplicationContext>(options =>
                 options.UseSqlite($"Data Source={dbPath}"));
         }
+#if !IOS
+
+        /// <summary>
+        /// The legacy settings source off the phone: no earlier build kept settings here.
+        /// </summary>
+        private sealed class NoLegacySettings : ILegacySettingsSource
+        {
+            public IReadOnlyDictionary<string, string> ReadAppSettings() => new Dictionary<string, string>();
+
+            public void RemoveAppSettings() { }
+        }
+#endif
     }
 }

@@ -3,7 +3,6 @@ using CyneZa.Communication.DTO;
 using CyneZa.Exceptions;
 using CyneZa.Utils;
 using Valvavan.SDK.Communication;
-using Valvavan.SDK.Communication.Fido;
 using Valvavan.SDK.Communication.HES.Client;
 using Valvavan.SDK.Communication.HES.DTO;
 using Valvavan.SDK.Communication.HES.DTO.MobileClient;
@@ -259,7 +258,7 @@ namespace CyneZa.Communication
             throw new HesException(ValvavanErrorCode.ProcessingError, $"{response.StatusCode}: {responseBody}");
         }
 
-        public async Task<bool> Fido2SignInRequest(string serverUrl, string token, CyneZaSignInRequest request)
+        public async Task<bool> Fido2SignInRequest(string serverUrl, string token, CyneZaSignInRequest request, CancellationToken cancellationToken = default)
         {
             _logger.LogInformation($"Calling {nameof(Fido2SignInRequest)} api on server {serverUrl}");
             StringUtils.EnsureTrailingChar(ref serverUrl, "/");
@@ -270,7 +269,7 @@ namespace CyneZa.Communication
             var httpContent = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
 
             HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent);
+            HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent, cancellationToken);
 
             var responseBody = await response.Content.ReadAsStringAsync();
 

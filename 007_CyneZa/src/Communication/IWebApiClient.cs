@@ -18,11 +18,11 @@ public interface IWebApiClient
     Task<Fido2NetLib.CredentialCreateOptions> GetSignUpOptionsRequest(string serverUrl, string requestId);
     Task<bool> Fido2SignUpRequest(string serverUrl, string requestId, CyneZaSignUpRequest request);
     Task<Fido2NetLib.AssertionOptions> GetSignInOptionsRequest(string serverUrl, string requestId);
-    Task<bool> Fido2SignInRequest(string serverUrl, string requestId, CyneZaSignInRequest request);
+    Task<bool> Fido2SignInRequest(string serverUrl, string requestId, CyneZaSignInRequest request, CancellationToken cancellationToken = default);
 
     //JWT
-    Task<CyneZaJwtOptions> GetJwtOptionsRequest(string serverUrl);
-    Task<string> GetJwtRequest(string serverUrl, string token, CyneZaSignInRequest request);
+    Task<CyneZaJwtOptions> GetJwtOptionsRequest(string serverUrl, CancellationToken cancellationToken = default);
+    Task<string> GetJwtRequest(string serverUrl, string token, CyneZaSignInRequest request, CancellationToken cancellationToken = default);
 
     //ServerTasks
     Task<List<ServerTask>> GetServerTasksRequestAsync(string serverUrl, string jwt);

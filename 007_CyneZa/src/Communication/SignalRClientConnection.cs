@@ -3,7 +3,6 @@ using CyneZa.Communication.DTO;
 using CyneZa.Communication.DTO.Responses;
 using CyneZa.Communication.ServerMessaging;
 using CyneZa.Exceptions;
-using CyneZa.Infrastructure.Repositories;
 using CyneZa.Interfaces.Services;
 using Valvavan.SDK.Communication;
 using Valvavan.SDK.Communication.HES.Client;

@@ -1,7 +1,7 @@
 using BarcodeScanning;
 using CyneZa.Converters;
 using CyneZa.Popups.ToastsViews;
-using CyneZa.ViewModels;
+using CyneZa.ViewModels.ScannerViewModels;
 using Mopups.Pages;
 using Mopups.Services;
 
@@ -24,7 +24,12 @@ public abstract class BaseScannerPage : ContentPage
         MainThread.BeginInvokeOnMainThread(async () =>
         {
             _scannerRequested = true;
+#if IOS
             var cameraStatus = await Permissions.CheckStatusAsync<Permissions.Camera>();
+#else
+            // The stand-in camera needs no permission.
+            var cameraStatus = PermissionStatus.Granted;
+#endif
             if (cameraStatus != PermissionStatus.Granted || !_scannerRequested)
                 return;
 
@@ -41,11 +46,11 @@ public abstract class BaseScannerPage : ContentPage
                 };
                 newScanner.SetBinding(
                     CameraView.PauseScanningProperty,
-                    new Binding(nameof(QrCodeVM.IsAnalyzing), converter: new InvertBooleanConverter())
+                    new Binding(nameof(ScannerViewModelBase.IsAnalyzing), converter: new InvertBooleanConverter())
                 );
                 newScanner.SetBinding(
                     CameraView.OnDetectionFinishedCommandProperty,
-                    new Binding(nameof(QrCodeVM.ScanResultCommand))
+                    new Binding(nameof(ScannerViewModelBase.ScanResultCommand))
                 );
 
                 _scanner = null;

@@ -1,10 +1,13 @@
+#if IOS
 using CyneZa.Platforms.iOS.Utils;
 using Microsoft.Maui.Platform;
+#endif
 
 namespace CyneZa.Controls
 {
     public class FixedScrollView : ScrollView
     {
+#if IOS
         public FixedScrollView()
         {
             UIKit.UIKeyboard.Notifications.ObserveDidShow(OnKeyboardHasBeenShown);
@@ -42,5 +45,6 @@ namespace CyneZa.Controls
                 _ = ScrollToAsync(X, diff, true);
             }
         }
+#endif
     }
 }

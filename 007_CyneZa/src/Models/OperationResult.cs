@@ -8,6 +8,8 @@ namespace CyneZa.Models
         public int ResultDisplayTimeout { get; }
         public Exception Exception { get; }
         public object ResultData { get; }
+        public bool IsReInstallRequired { get; set; }
+        public bool IsRegisterRequired { get; set; }
 
         public OperationResult(bool success,
             string resultTitle,

@@ -1,4 +1,5 @@
 using System;
+using AccountType = CyneZa.Models.Workstations.AccountType;
 
 namespace CyneZa.Models
 {

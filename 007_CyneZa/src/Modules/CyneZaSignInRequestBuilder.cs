@@ -3,7 +3,7 @@ using CyneZa.Communication.DTO;
 using CyneZa.Infrastructure.Entities;
 using CyneZa.Interfaces.Modules;
 using CyneZa.Interfaces.Services;
-using CyneZa.Modules.SsoAccounts.Services;
+using CyneZa.Modules.SSO.Services;
 using CyneZa.Utils;
 using Microsoft.Maui.ApplicationModel;
 

@@ -288,7 +288,7 @@ namespace CyneZa.Modules
             // The same IS_REGISTERED flag gates every PC flow through IsSwVaultRegistered. Before
             // the first registration, the database is initialized here and nothing else touches
             // it.
-            var isVeryFirstRegistrationOperation = !AppSettings.Get<bool>(Defines.IS_REGISTERED);
+            var isVeryFirstRegistrationOperation = !AppSettings.Get(Defines.IS_REGISTERED, false);
             if (isVeryFirstRegistrationOperation)
             {
                 // This ensures that the database file is created.
@@ -374,7 +374,7 @@ namespace CyneZa.Modules
             OperationResult res = await ErrorsHandler.HandleCloudServerOperationErrors(async () =>
             {
                 assertionOptions = await _webApiRequests.GetSignInOptionsRequest(url, requestId);
-                return new OperationResult(true, "");
+                return new OperationResult(true, "", 0);
             },
             ex =>
             {
@@ -1160,7 +1160,7 @@ namespace CyneZa.Modules
 
         bool IsSwVaultRegistered()
         {
-            return AppSettings.Get<bool>(Defines.IS_REGISTERED);
+            return AppSettings.Get(Defines.IS_REGISTERED, false);
         }
 
         /// <summary>

@@ -322,7 +322,7 @@ public class ServerTasksExecutor : IServerTasksExecutor
 
         var accountType = ServerDomainTypesConverter.ConvertDomainTypeToAccountType(task.DomainType);
 
-        if (accountType == AccountType.Undefined)
+        if (accountType == AccountType.None)
         {
             throw new NotSupportedException($"Unsupported domain type '{task.DomainType}' for user '{task.UserPrincipalName}'.");
         }
@@ -403,7 +403,7 @@ public class ServerTasksExecutor : IServerTasksExecutor
 
         var accountType = ServerDomainTypesConverter.ConvertLoginTypeToAccountType(task.LoginType);
 
-        if (accountType == AccountType.Undefined)
+        if (accountType == AccountType.None)
         {
             throw new NotSupportedException($"Unsupported login type '{task.LoginType}' for login '{task.Login}'.");
         }

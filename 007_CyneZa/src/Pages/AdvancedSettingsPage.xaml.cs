@@ -1,6 +1,4 @@
-using Valvavan.BLE.Common.Bond;
 using Valvavan.BLE.Mobile;
-using CyneZa.Core.Services;
 using CyneZa.Resources;
 using CyneZa.ViewModels;
 using Microsoft.Maui.Storage;

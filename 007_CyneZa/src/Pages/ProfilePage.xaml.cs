@@ -3,9 +3,9 @@ using CyneZa.ViewModels;
 
 namespace CyneZa.Pages
 {
-    public partial class ProfilePage : ContentPage
+    public partial class SettingsPage : ContentPage
     {
-        public ProfilePage(ProfileViewModel viewModel)
+        public SettingsPage(SettingsViewModel viewModel)
         {
             BindingContext = viewModel;
             InitializeComponent();

@@ -1,4 +1,6 @@
+#if IOS
 using CoreGraphics;
+#endif
 using CyneZa.ViewModels;
 using Microsoft.Maui;
 
@@ -26,6 +28,7 @@ public partial class WorkstationUnlockAccountSelectionPage : ContentPage
         if (_isToolbarCustomized)
             return;
 
+#if IOS
         // Customize the toolbar item title appearance
         if (ToolbarItems.Count > 0)
         {
@@ -60,5 +63,6 @@ public partial class WorkstationUnlockAccountSelectionPage : ContentPage
                 _isToolbarCustomized = true;
             }
         }
+#endif
     }
 }

@@ -9,6 +9,7 @@ using CyneZa.Models;
 using CyneZa.Utils;
 using System;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Threading.Tasks;
 using CmdMsg = Valvavan.SharedMessages.VscProvisioning.EntraId;
 using CyneZa.Communication;

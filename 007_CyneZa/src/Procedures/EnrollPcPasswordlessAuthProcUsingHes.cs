@@ -8,6 +8,7 @@ using CyneZa.Models;
 using CyneZa.Utils;
 using System;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Threading.Tasks;
 
 namespace CyneZa.Procedures

@@ -79,7 +79,7 @@ namespace CyneZa.Procedures
                 var message = ErrorMessageHelper.GetMessageFromHesException(ex);
                 _toastsManager.ShowErrorToast(message, "", false, 3000);
             }
-            catch (ValvavanException ex) when (ex.ErrorCode == Valvavan.SDK.Communication.Enums.Error.HES_SERVER_NOT_CONNECTED)
+            catch (ValvavanException ex) when (ex.ErrorCode == ValvavanErrorCode.HesNotConnected)
             {
                 OnError(ex);
                 _toastsManager.ShowErrorToast(LocalizedResources.Instance["ValvavanException.ServerNotConnected"], "", false, 3000);

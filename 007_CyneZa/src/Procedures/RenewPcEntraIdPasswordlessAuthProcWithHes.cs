@@ -6,6 +6,7 @@ using CyneZa.Models;
 using System.Threading.Tasks;
 using System;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Valvavan.SharedMessages;
 using Valvavan.SharedMessages.VscProvisioning;
 using Valvavan.SharedMessages.VscProvisioning.EntraId;

@@ -8,21 +8,22 @@ using Valvavan.SharedMessages.VscProvisioning;
 using System;
 using System.Threading.Tasks;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace CyneZa.Procedures
 {
-    internal sealed class RenewPcPasswordlessAuthProc
+    internal sealed class RenewPcPasswordlessAuthProcWithHes
     {
-        private readonly IVscAuthCredentialsService _vscAuthCredentialsService;
-        private readonly IServerMessenger _serverMessenger;
+        private readonly IVscWsCredentialsService _vscAuthCredentialsService;
+        private readonly IHesMessenger _serverMessenger;
         private readonly PCPasswordlessAuthEnrollParams _enrollParams;
         private readonly string _renewRequestId;
         private bool _didWorkstationReply = false;
         private readonly TaskCompletionSource<bool> _tcs = new TaskCompletionSource<bool>();
         private readonly Timer _timer = new Timer(20000);
 
-        public RenewPcPasswordlessAuthProc(PCPasswordlessAuthEnrollParams pcPasswordlessAuthEnrollParams,
-            IVscAuthCredentialsService vscAuthCredentialsService, IServerMessenger serverMessenger)
+        public RenewPcPasswordlessAuthProcWithHes(PCPasswordlessAuthEnrollParams pcPasswordlessAuthEnrollParams,
+            IVscWsCredentialsService vscAuthCredentialsService, IHesMessenger serverMessenger)
         {
             _enrollParams = pcPasswordlessAuthEnrollParams;
             _vscAuthCredentialsService = vscAuthCredentialsService;

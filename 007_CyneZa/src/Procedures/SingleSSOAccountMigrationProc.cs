@@ -1,5 +1,8 @@
 using CyneZa.Models;
+using CyneZa.Models.Workstations;
 using CyneZa.Interfaces.Services;
+using CyneZa.Modules.SSO.Models;
+using CyneZa.Modules.SSO.Services;
 
 namespace CyneZa.Procedures
 {

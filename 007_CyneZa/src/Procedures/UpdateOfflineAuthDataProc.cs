@@ -1,7 +1,7 @@
 using Communication.Security;
 using CyneZa.Communication.ServerMessaging;
 using CyneZa.Interfaces.Services;
-using CyneZa.Models;
+using CyneZa.Models.Workstations;
 using Valvavan.SDK.Communication.Utils;
 using Valvavan.SharedMessages;
 using Valvavan.SharedMessages.VscProvisioning;
@@ -10,16 +10,16 @@ using System.Threading.Tasks;
 
 namespace CyneZa.Procedures
 {
-    internal class UpdateOfflineAuthDataProc
+    internal class UpdateOfflineAuthDataUsingHesProc
     {
         private readonly string _updateRequestId;
         private readonly string _workstationId;
-        private readonly IVscAuthCredentialsService _vscAuthCredentialsService;
-        private readonly IServerMessenger _serverMessenger;
+        private readonly IVscWsCredentialsService _vscAuthCredentialsService;
+        private readonly IHesMessenger _serverMessenger;
         private readonly TaskCompletionSource<bool> _tcs = new TaskCompletionSource<bool>();
 
-        public UpdateOfflineAuthDataProc(string workstationId,
-            IVscAuthCredentialsService vscAuthCredentialsService, IServerMessenger serverMessenger)
+        public UpdateOfflineAuthDataUsingHesProc(string workstationId,
+            IVscWsCredentialsService vscAuthCredentialsService, IHesMessenger serverMessenger)
         {
             _workstationId = workstationId;
             _vscAuthCredentialsService = vscAuthCredentialsService;
@@ -31,14 +31,14 @@ namespace CyneZa.Procedures
             _updateRequestId = Guid.NewGuid().ToString();
         }
 
-        public async Task<bool> Run(VscAuthCredentialsModel vscAuthCredentialsModel, string swVaultId, string mobileDeviceId)
+        public async Task<bool> Run(VscWsCredentialsModel vscAuthCredentialsModel, string swVaultId, string mobileDeviceId)
         {
-            var vscAuthPin = await _vscAuthCredentialsService.GetPinAsync(vscAuthCredentialsModel);
+            var vscAuthPin = await _vscAuthCredentialsService.GetPinAsync(vscAuthCredentialsModel.Id);
 
             return await Run(vscAuthCredentialsModel, vscAuthPin, swVaultId, mobileDeviceId);
         }
 
-        public async Task<bool> Run(VscAuthCredentialsModel vscAuthCredentialsModel, string vscAuthPin, string swVaultId, string mobileDeviceId)
+        public async Task<bool> Run(VscWsCredentialsModel vscAuthCredentialsModel, string vscAuthPin, string swVaultId, string mobileDeviceId)
         {
             try
             {

@@ -46,7 +46,7 @@ namespace CyneZa.Security
             {
                 // Only an authentication failure, meaning a wrong PIN, yields null; other SDK
                 // errors propagate.
-                return CryptoHelper.Decrypt(sealed_, kek, CryptoKeyType.AEAD);
+                return Valvavan.SDK.Communication.Security.CryptoHelper.Decrypt(sealed_, kek, CryptoKeyType.AEAD);
             }
             catch (ValvavanException ex) when (ex.ErrorCode == ValvavanErrorCode.AuthFailed) // wrong pin
             {

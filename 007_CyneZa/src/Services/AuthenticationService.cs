@@ -7,7 +7,7 @@ using static CyneZa.Defines;
 
 namespace CyneZa.Services;
 
-public class AuthenticationService : IAuthenticationService
+public partial class AuthenticationService : IAuthenticationService
 {
     /// <summary>
     /// Pause after a wrong PIN, in seconds: 180 s is 3 minutes.
@@ -31,9 +31,10 @@ public class AuthenticationService : IAuthenticationService
         return await CrossFingerprint.Current.IsAvailableAsync();
     }
 
-    public void EnableBiometric()
+    public Task EnableBiometric()
     {
         AppSettings.Set(USER_AUTHENTICATION_TYPE_KEY, UserAuthenticationType.BiometricLogin.ToString());
+        return Task.CompletedTask;
     }
 
     public void DisableBiometric()

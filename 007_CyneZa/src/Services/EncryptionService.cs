@@ -39,6 +39,10 @@ public class EncryptionService : IEncryptionService
         _log.LogInformation("Encryption deinitialized, master key dropped from memory");
     }
 
+    // The PIN check of the master-key flow: true once the PIN unlocks the key into memory.
+    public async Task<bool> TryInitializeEncryption(byte[] pin) =>
+        await UnlockWithPinAsync(Encoding.UTF8.GetString(pin)) == UnlockOutcome.Unlocked;
+
     /// <summary>
     /// An entry that cannot be read or parsed counts as absent, so this reports false for it too.
     /// </summary>
@@ -54,11 +58,11 @@ public class EncryptionService : IEncryptionService
             // Stores that cannot be read are reported as such; a store still in the earlier
             // format is migrated with this PIN.
             MigrationState state = _migration.GetState();
-            if (state == MigrationState.StorageUnavailable)
-                return Accept(new UnlockResult(UnlockOutcome.StorageUnavailable, null), "PIN");
-            // Every readable state other than Absent goes through the migration path, not only
-            // MigrationNeeded.
-            if (state != MigrationState.Absent)
+            if (state == MigrationState.Unreadable)
+                return Accept(new UnlockResult(UnlockOutcome.Transient, null), "PIN");
+            // Every readable state other than NotNeeded goes through the migration path, not only
+            // AtStart.
+            if (state != MigrationState.NotNeeded)
             {
                 (UnlockResult unlocked, MigrationOutcome migrated) =
                     _migration.MigrateAtPinEntry(pinBytes, _authenticationService.IsBiometricEnabled());
@@ -91,14 +95,14 @@ public class EncryptionService : IEncryptionService
         Task.Run(() =>
         {
             MigrationState state = _migration.GetState();
-            if (state == MigrationState.StorageUnavailable)
+            if (state == MigrationState.Unreadable)
             {
                 _log.LogWarning("Migration at the first start skipped: the stores could not be read");
-                return MigrationOutcome.StorageUnavailable;
+                return MigrationOutcome.Failed;
             }
-            // Only MigrationNeeded migrates; any other readable state reports NotNeeded and leaves
+            // Only AtStart (a stored PIN to migrate with) migrates; any other readable state reports NotNeeded and leaves
             // memory unchanged.
-            if (state != MigrationState.MigrationNeeded)
+            if (state != MigrationState.AtStart)
                 return MigrationOutcome.NotNeeded;
 
             MigrationResult result = _migration.MigrateAtStart(temporaryPinMode, _authenticationService.IsBiometricEnabled());
@@ -130,7 +134,7 @@ public class EncryptionService : IEncryptionService
         }
 
         // Wraps exist but their key is not in memory: a fresh key would strand them for good.
-        if (entry != null || _migration.GetState() != MigrationState.Absent)
+        if (entry != null || _migration.GetState() != MigrationState.NotNeeded)
         {
             _log.LogError("Registration found master-key wraps it cannot use without their key in memory");
             return false;
@@ -146,7 +150,7 @@ public class EncryptionService : IEncryptionService
             HardwareOutcome held = _masterKeys.HoldForRegistration(key);
             // On failure nothing goes into memory and temporary PIN mode is not set, so the memory
             // never holds a key that has no wrap.
-            if (held != HardwareOutcome.Written)
+            if (held != HardwareOutcome.Success)
             {
                 _log.LogError("Holding the registration's master key failed: {Outcome}", held);
                 return false;
@@ -189,7 +193,7 @@ public class EncryptionService : IEncryptionService
             if (unwrapped.MasterKey == null)
             {
                 _log.LogError("Unwrapping the registration hold for the first PIN failed: {Outcome}", unwrapped.Outcome);
-                return HardwareOutcome.Failed;
+                return HardwareOutcome.Transient;
             }
             masterKey = unwrapped.MasterKey;
         }
@@ -199,23 +203,23 @@ public class EncryptionService : IEncryptionService
             // rather than re-keyed.
             switch (_migration.GetState())
             {
-                case MigrationState.Absent:
+                case MigrationState.NotNeeded:
                     masterKey = RandomNumberGenerator.GetBytes(32);
                     break;
-                case MigrationState.MigrationNeeded:
+                case MigrationState.AtStart:
                     // Temporary PIN mode on and biometrics off: the first PIN is being set, so no
                     // biometric wrap is carried over.
                     MigrationResult migrated = _migration.MigrateAtStart(true, false);
                     OnMigrated(migrated.Outcome, "first PIN");
                     if (migrated.MasterKey == null)
-                        return HardwareOutcome.Failed;
+                        return HardwareOutcome.Transient;
                     masterKey = migrated.MasterKey;
                     // The hold is released with the PIN only when the migration reports Migrated.
                     carryHold = migrated.Outcome == MigrationOutcome.Migrated;
                     break;
                 default:
                     _log.LogError("The first PIN found no key in memory or held, and the earlier format may hold one");
-                    return HardwareOutcome.Failed;
+                    return HardwareOutcome.Transient;
             }
         }
 
@@ -262,7 +266,7 @@ public class EncryptionService : IEncryptionService
         try
         {
             HardwareOutcome outcome = _masterKeys.SetPin(masterKey, pinBytes, releaseHold);
-            if (outcome == HardwareOutcome.Written)
+            if (outcome == HardwareOutcome.Success)
             {
                 // Initialize runs before the finally block zeroes masterKey.
                 CryptoHelper.Initialize(masterKey);
@@ -307,7 +311,7 @@ public class EncryptionService : IEncryptionService
     private void OnMigrated(MigrationOutcome outcome, string when)
     {
         _log.LogInformation("Migration from the stored-PIN format at {When}: {Outcome}", when, outcome);
-        if (outcome == MigrationOutcome.BiometricReRegistrationNeeded)
+        if (outcome == MigrationOutcome.MigratedWithoutBiometric)
         {
             _authenticationService.DisableBiometric();
             AppSettings.Set(Defines.BIOMETRIC_TURNED_OFF_AT_MIGRATION, true);

@@ -1,7 +1,6 @@
 using Valvavan.BLE.Mobile.Interface;
 using CyneZa.Interfaces.Services;
 using CyneZa.Pages;
-using CyneZa.ResourceDictionaries;
 using Microsoft.Maui.ApplicationModel;
 
 namespace CyneZa.Services

@@ -95,6 +95,38 @@ namespace CyneZa.Services
             }
         }
 
+        // Pops every page above the first of the navigation stack, as NavigateBack pops one.
+        public async Task NavigateToRootPage()
+        {
+            await _navigationSemaphore.WaitAsync();
+
+            try
+            {
+                _log.LogInformation("Navigating to root page");
+                CancelPreviousNavigation();
+                await WaitActiveApplication(_pendingNavigationCts.Token);
+                if (!HasWindow()) return;
+
+                for (int i = Navigation.NavigationStack.Count - 1; i > 0; i--)
+                    await CallOnClosing(Navigation.NavigationStack[i]);
+
+                await MainThread.InvokeOnMainThreadAsync(() => Navigation.PopToRootAsync(false));
+
+                // The AppShell root stands in the stack as a null entry, as in NavigateBack.
+                var rootPage = Navigation.NavigationStack.FirstOrDefault() ?? Utils.AppWindow.Current.Page as AppShell;
+                if (rootPage != null)
+                    await CallReturnedTo(rootPage);
+            }
+            catch (OperationCanceledException)
+            {
+                _log.LogInformation("Navigation was cancelled");
+            }
+            finally
+            {
+                _navigationSemaphore.Release();
+            }
+        }
+
         public async Task NavigateToPage<T>(object parameter = null, bool animated = true, bool isModal = false) where T : Page
         {
             await _navigationSemaphore.WaitAsync();

@@ -3,6 +3,7 @@ using CyneZa.Infrastructure.Data;
 using CyneZa.Infrastructure.Entities;
 using CyneZa.Interfaces.Services;
 using CyneZa.Models;
+using AccountType = CyneZa.Models.Workstations.AccountType;
 using CyneZa.Security;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;

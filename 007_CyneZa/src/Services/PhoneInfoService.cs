@@ -4,7 +4,11 @@ using CyneZa.Utils;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Newtonsoft.Json;
+#if IOS
 using CyneZa.Platforms.iOS.Utils;
+#else
+using DeviceModelProvider = CyneZa.Core.Utils.DeviceModelProvider;
+#endif
 
 namespace CyneZa.Services
 {

@@ -7,7 +7,6 @@ using CyneZa.Communication.Authorization;
 using System;
 using CyneZa.Exceptions;
 using Valvavan.SDK.Communication.HES.Client;
-using CyneZa.Communication.Models;
 using CyneZa.Interfaces.Services;
 using CyneZa.Modules.SSO.Services;
 using Newtonsoft.Json.Linq;

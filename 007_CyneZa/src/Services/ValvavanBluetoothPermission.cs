@@ -13,6 +13,7 @@ namespace CyneZa.Services
     /// </summary>
     public sealed class ValvavanBluetoothPermission : BasePlatformPermission
     {
+#if ANDROID
         /// <summary>
         /// Evaluated on every read, so the set always follows the running OS version.
         /// </summary>
@@ -36,5 +37,6 @@ namespace CyneZa.Services
                 (global::Android.Manifest.Permission.AccessFineLocation, true)
             };
         }
+#endif
     }
 }

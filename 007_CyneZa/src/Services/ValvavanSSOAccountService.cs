@@ -3,7 +3,8 @@ using CyneZa.DAL.Interfaces;
 using CyneZa.Infrastructure.Data;
 using CyneZa.Interfaces.Modules;
 using CyneZa.Interfaces.Services;
-using CyneZa.Models;
+using CyneZa.Modules.SSO.Models;
+using CyneZa.Modules.SSO.Services;
 using CyneZa.Utils;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -55,18 +56,18 @@ namespace CyneZa.Services
         public async Task<IEnumerable<ValvavanSSOAccountModel>> GetAll()
         {
             await using var dbContext = await _dbContextFactory.CreateDbContextAsync();
-            var dbAccounts = await dbContext.ValvavanSSOAccounts.ToListAsync();
+            // Accounts migrated to v4 are left out; GetAllIncludingMigrated returns them too.
+            var dbAccounts = await dbContext.ValvavanSSOAccounts.Where(a => !a.IsMigratedToV4).ToListAsync();
             
-            return dbAccounts.Select(dbAccount => new ValvavanSSOAccountModel(new CyneZa.DAL.Entities.ValvavanSSOAccount()
-            {
-                Id = dbAccount.Id,
-                UserId = dbAccount.UserId,
-                UserName = dbAccount.UserName,
-                ServerUrl = dbAccount.ServerUrl,
-                SwVaultId = dbAccount.SwVaultId,
-                CreatedDateTime = dbAccount.CreatedDateTime,
-                LastLogonDateTime = dbAccount.LastLogonDateTime
-            }));
+            return dbAccounts.Select(dbAccount => new ValvavanSSOAccountModel(dbAccount));
+        }
+
+        public async Task<IEnumerable<ValvavanSSOAccountModel>> GetAllIncludingMigrated()
+        {
+            await using var dbContext = await _dbContextFactory.CreateDbContextAsync();
+            var dbAccounts = await dbContext.ValvavanSSOAccounts.ToListAsync();
+
+            return dbAccounts.Select(dbAccount => new ValvavanSSOAccountModel(dbAccount));
         }
 
         public async Task<ValvavanSSOAccountModel> GetById(string id)
@@ -79,16 +80,15 @@ namespace CyneZa.Services
                 throw new Exception($"ValvavanSSOAccount with id '{id}' not found");
             }
 
-            return new ValvavanSSOAccountModel(new CyneZa.DAL.Entities.ValvavanSSOAccount()
-            {
-                Id = dbAccount.Id,
-                UserId = dbAccount.UserId,
-                UserName = dbAccount.UserName,
-                ServerUrl = dbAccount.ServerUrl,
-                SwVaultId = dbAccount.SwVaultId,
-                CreatedDateTime = dbAccount.CreatedDateTime,
-                LastLogonDateTime = dbAccount.LastLogonDateTime
-            });
+            return new ValvavanSSOAccountModel(dbAccount);
+        }
+
+        public async Task<ValvavanSSOAccountModel> GetByIdOrNull(string id)
+        {
+            await using var dbContext = await _dbContextFactory.CreateDbContextAsync();
+            var dbAccount = await dbContext.ValvavanSSOAccounts.FindAsync(id);
+
+            return dbAccount is null ? null : new ValvavanSSOAccountModel(dbAccount);
         }
 
         public async Task UpdateLastLogonDateTime(string id, DateTime lastLogonDateTime)
@@ -105,6 +105,33 @@ namespace CyneZa.Services
             await dbContext.SaveChangesAsync();
             
             _logger.LogInformation($"Updated LastLogonDateTime for ValvavanSSOAccount ID: {id}");
+        }
+
+        public async Task MarkAsMigratedToV4Async(string id)
+        {
+            await SetV4MigrationAsync(id, true, DateTime.UtcNow);
+        }
+
+        public async Task ResetV4MigrationAsync(string id)
+        {
+            await SetV4MigrationAsync(id, false, null);
+        }
+
+        async Task SetV4MigrationAsync(string id, bool isMigrated, DateTime? migrationDate)
+        {
+            await using var dbContext = await _dbContextFactory.CreateDbContextAsync();
+            var dbAccount = await dbContext.ValvavanSSOAccounts.FindAsync(id);
+
+            if (dbAccount is null)
+            {
+                throw new Exception($"ValvavanSSOAccount with id '{id}' not found");
+            }
+
+            dbAccount.IsMigratedToV4 = isMigrated;
+            dbAccount.V4MigrationDate = migrationDate;
+            await dbContext.SaveChangesAsync();
+
+            _logger.LogInformation($"Set IsMigratedToV4 = {isMigrated} for ValvavanSSOAccount ID: {id}");
         }
 
         public async Task<bool> Delete(string id)

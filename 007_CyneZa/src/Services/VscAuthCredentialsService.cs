@@ -51,8 +51,9 @@ public class VscAuthCredentialsService : IVscAuthCredentialsService
             Pin = CryptoHelper.Encrypt(vscPin),
             OfflineId = offlineId,
             IsCloudServer = isCloudServer,
-            ServerAccountId = string.IsNullOrWhiteSpace(sSOAccountId) ? null : sSOAccountId,
-            ServerAccountType = DetermineServerAccountType(sSOAccountId),
+            // The entity keeps the SSO account id by its type: ValvavanSSO (v3) or Fido2 (v4).
+            V3SSOAccountId = DetermineServerAccountType(sSOAccountId) == "ValvavanSSO" ? sSOAccountId : null,
+            V4SSOAccountId = DetermineServerAccountType(sSOAccountId) == "Fido2" ? sSOAccountId : null,
             OtpCodeLength = 0,
             HotpMaxCounts = 0,
             Counter = 0,
@@ -122,7 +123,7 @@ public class VscAuthCredentialsService : IVscAuthCredentialsService
     /// <returns>"ValvavanSSO", "Fido2" or null</returns>
     private string DetermineServerAccountType(string ssoAccountId)
     {
-        // Empty or whitespace ids get no type. This matches ServerAccountId being stored as null
+        // Empty or whitespace ids get no type, so neither SSO account id is stored
         // for them.
         if (string.IsNullOrWhiteSpace(ssoAccountId))
             return null;
@@ -227,7 +228,7 @@ public class VscAuthCredentialsService : IVscAuthCredentialsService
             HasOfflinePassword = cred.HasOfflinePassword,
             ServerUrl = cred.ServerUrl,
             IsCloudServer = cred.IsCloudServer,
-            SSOAccountId = cred.ServerAccountId ?? string.Empty,
+            SSOAccountId = cred.V4SSOAccountId ?? cred.V3SSOAccountId ?? string.Empty,
             IsRoamingAccount = false
         }).ToList();
     }
@@ -435,7 +436,7 @@ public class VscAuthCredentialsService : IVscAuthCredentialsService
                     HasOfflinePassword = credentials.HasOfflinePassword,
                     ServerUrl = credentials.ServerUrl,
                     IsCloudServer = credentials.IsCloudServer,
-                    SSOAccountId = credentials.ServerAccountId ?? string.Empty,
+                    SSOAccountId = credentials.V4SSOAccountId ?? credentials.V3SSOAccountId ?? string.Empty,
                     IsRoamingAccount = false
                 };
             }

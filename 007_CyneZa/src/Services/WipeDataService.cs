@@ -4,6 +4,8 @@ using CyneZa.Interfaces.Services;
 using CyneZa.Infrastructure.Data;
 using CyneZa.Infrastructure.Utils;
 using CyneZa.Infrastructure.Entities;
+using OtpEntry = CyneZa.DAL.Entities.OtpEntry;
+using ValvavanSSOAccount = CyneZa.DAL.Entities.ValvavanSSOAccount;
 using CyneZa.MasterKey;
 using CyneZa.Modules.SSO.Services;
 using CyneZa.Sessions;

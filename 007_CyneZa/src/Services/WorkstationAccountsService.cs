@@ -3,7 +3,6 @@ using CyneZa.DAL.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using CyneZa.Infrastructure.Data;
 using CyneZa.Interfaces.Services;
-using CyneZa.Infrastructure.Extensions;
 using CyneZa.Models.Workstations;
 using Microsoft.Extensions.Logging;
 

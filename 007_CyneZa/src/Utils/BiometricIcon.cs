@@ -1,3 +1,4 @@
+#if IOS
 using System;
 using LocalAuthentication;
 using Foundation;
@@ -96,3 +97,20 @@ public static class BiometricIcon
                 UIImageSymbolConfiguration.Create(pointSize))
             ?.ApplyTintColor(color, UIImageRenderingMode.AlwaysOriginal);
 }
+#else
+namespace CyneZa.Utils;
+
+/// <summary>
+/// Face ID exists only on iOS: elsewhere the element keeps its own image.
+/// </summary>
+public static class BiometricIcon
+{
+    public static void Apply(Button button, double pointSize)
+    {
+    }
+
+    public static void Apply(Image image, double pointSize)
+    {
+    }
+}
+#endif

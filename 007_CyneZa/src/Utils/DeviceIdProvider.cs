@@ -1,4 +1,6 @@
+#if IOS
 using UIKit;
+#endif
 
 namespace CyneZa.Utils
 {
@@ -9,7 +11,11 @@ namespace CyneZa.Utils
     {
         public static string GetDeviceId()
         {
+#if IOS
             return UIDevice.CurrentDevice.IdentifierForVendor.ToString();
+#else
+            return CyneZa.Core.Utils.DeviceIdProvider.GetDeviceId();
+#endif
         }
     }
 }

@@ -1,4 +1,6 @@
+#if IOS
 using Foundation;
+#endif
 using Valvavan.BLE.Common.Exceptions;
 using Valvavan.SDK.Communication;
 using CyneZa.Exceptions;
@@ -142,6 +144,7 @@ internal static class ErrorsHandler
             var result = await operation();
             return result;
         }
+#if IOS
         catch (NSErrorException ex)
         {
             onError?.Invoke(ex);
@@ -165,6 +168,7 @@ internal static class ErrorsHandler
             }
             return new OperationResult(false, message, 5000, messageDescription, ex, null);
         }
+#endif
         catch (NotSupportedException ex)
         {
             onError?.Invoke(ex);
@@ -198,6 +202,7 @@ internal static class ErrorsHandler
             var result = await operation();
             return result;
         }
+#if IOS
         catch (NSErrorException ex)
         {
             onError?.Invoke(ex);
@@ -221,6 +226,7 @@ internal static class ErrorsHandler
             }
             return new OperationResult(false, message, 5000, messageDescription, ex, null);
         }
+#endif
         catch (NotSupportedException ex)
         {
             onError?.Invoke(ex);
@@ -267,6 +273,7 @@ internal static class ErrorsHandler
                     return true;
             }
 
+#if IOS
             // iOS NSURLError / -1005..-1003 etc.
             if (inner is NSErrorException ne &&
                 ne.Error.Domain == (string)NSError.NSUrlErrorDomain)
@@ -282,6 +289,7 @@ internal static class ErrorsHandler
                         return true;
                 }
             }
+#endif
         }
 
         return false;

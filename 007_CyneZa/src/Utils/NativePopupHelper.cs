@@ -1,13 +1,16 @@
+#if IOS
 using Foundation;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Platform;
 using System;
 using UIKit;
+#endif
 
 namespace CyneZa.Utils;
 
 public class NativePopupHelper
 {
+#if IOS
     /// <summary>
     /// Walks down from the window root to the controller currently on screen, because an alert
     /// presented from a controller that is covered or already presenting does not appear.
@@ -63,4 +66,24 @@ public class NativePopupHelper
         var rootViewController = TopViewControllerWithRootViewController(UIApplication.SharedApplication.Delegate.GetWindow().RootViewController);
         rootViewController.PresentViewController(alerController, true, null);
     }
+#else
+    // Off iOS the alert is MAUI's own, shown on the window's page; its buttons keep the default colors.
+    public static void ShowPopup(string title, string message, string confirmButtonText, string confirmButtonColorHexString, string cancelButtonText, string cancelButtonColorHexString, Action onConfirmedAction)
+    {
+        if (AppWindow.RootPage is not Page page)
+            return;
+        page.Dispatcher.Dispatch(async () =>
+        {
+            if (await page.DisplayAlertAsync(title, message, confirmButtonText, cancelButtonText))
+                onConfirmedAction?.Invoke();
+        });
+    }
+
+    public static void ShowPopup(string title, string message, string confirmButtonText, string confirmButtonColorHexString)
+    {
+        if (AppWindow.RootPage is not Page page)
+            return;
+        page.Dispatcher.Dispatch(async () => await page.DisplayAlertAsync(title, message, confirmButtonText));
+    }
+#endif
 }

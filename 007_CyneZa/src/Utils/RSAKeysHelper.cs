@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+#if IOS
 using Foundation;
 using Security;
+#else
+using System.Security.Cryptography;
+using Microsoft.Maui.Storage;
+#endif
 using Microsoft.Extensions.Logging;
 using CyneZa.Exceptions;
 using CyneZa.Interfaces.Services;
@@ -20,6 +25,7 @@ namespace CyneZa.Utils
 
         #region Private methods
 
+#if IOS
         /// <summary>
         /// An existing key with the same tag is removed first, so a lookup by tag finds the new
         /// key. Returns false and logs the reason when creation fails.
@@ -110,6 +116,30 @@ namespace CyneZa.Utils
             }
             return privateKey as SecKey;
         }
+#else
+        // Off iOS the private key is kept as PKCS#8 in SecureStorage under keyId.
+        bool CreatePrivateKey(string keyId)
+        {
+            DeleteKeys(keyId);
+
+            _logger.LogInformation("Creating of RSA private key");
+
+            using var rsa = RSA.Create(2048);
+            SecureStorage.SetAsync(keyId, Convert.ToBase64String(rsa.ExportPkcs8PrivateKey())).GetAwaiter().GetResult();
+            return true;
+        }
+
+        RSA GetPrivateKey(string keyId)
+        {
+            var storedKey = SecureStorage.GetAsync(keyId).GetAwaiter().GetResult()
+                ?? SecureStorage.GetAsync("ValvavanAuthKey").GetAwaiter().GetResult()
+                ?? throw new CryptographicNativeException($"Failed to get private key {keyId}");
+
+            var rsa = RSA.Create();
+            rsa.ImportPkcs8PrivateKey(Convert.FromBase64String(storedKey), out _);
+            return rsa;
+        }
+#endif
 
         #endregion
 
@@ -127,9 +157,14 @@ namespace CyneZa.Utils
         /// </summary>
         public byte[] SignData(string keyId, byte[] data) // Example data: NSData.FromString(stringData), then data.ToArray() to byte[].
         {
+#if IOS
             var privateKey = GetPrivateKey(keyId);
             var signature = privateKey.CreateSignature(SecKeyAlgorithm.RsaSignatureMessagePkcs1v15Sha256, NSData.FromArray(data), out NSError error);
             return signature.ToArray();
+#else
+            using var privateKey = GetPrivateKey(keyId);
+            return privateKey.SignData(data, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+#endif
         }
 
         /// <summary>
@@ -138,9 +173,14 @@ namespace CyneZa.Utils
         /// </summary>
         public byte[] GetPublicKey(string keyId)
         {
+#if IOS
             var privateKey = GetPrivateKey(keyId);
             var publicKey = privateKey.GetPublicKey();
             return publicKey.GetExternalRepresentation().ToArray();
+#else
+            using var privateKey = GetPrivateKey(keyId);
+            return privateKey.ExportRSAPublicKey();
+#endif
         }
 
         public string GetBase64PublicKey(string keyId)
@@ -162,6 +202,7 @@ namespace CyneZa.Utils
         {
             _logger.LogInformation("Deleting of RSA keys");
 
+#if IOS
             SecRecord record = new SecRecord(SecKind.Key)
             {
                 ApplicationTag = NSData.FromString(keyId, NSStringEncoding.UTF8),
@@ -182,6 +223,9 @@ namespace CyneZa.Utils
             }
 
             return result == SecStatusCode.Success;
+#else
+            return SecureStorage.Remove(keyId);
+#endif
         }
 
         /// <summary>
@@ -213,6 +257,7 @@ namespace CyneZa.Utils
         /// </summary>
         public byte[] DecryptData(string keyId, byte[] encryptedData)
         {
+#if IOS
             var privateKey = GetPrivateKey(keyId);
             var decryptedData = privateKey.CreateDecryptedData(SecKeyAlgorithm.RsaEncryptionPkcs1,
                 NSData.FromArray(encryptedData), out NSError error);
@@ -224,6 +269,18 @@ namespace CyneZa.Utils
             }
 
             return decryptedData.ToArray();
+#else
+            using var privateKey = GetPrivateKey(keyId);
+            try
+            {
+                return privateKey.Decrypt(encryptedData, RSAEncryptionPadding.Pkcs1);
+            }
+            catch (CryptographicException ex)
+            {
+                _logger.LogError($"Error during Decrypting Data: {ex.Message}");
+                throw new CryptographicNativeException($"Failed to decrypt data: {ex.Message}");
+            }
+#endif
         }
 
         #endregion

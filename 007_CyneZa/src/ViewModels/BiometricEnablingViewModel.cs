@@ -75,7 +75,7 @@ namespace CyneZa.ViewModels
                                 .UnlockWithBiometricAsync(_biometricCts?.Token ?? CancellationToken.None)
                                 .ConfigureAwait(false);
 
-                            if (unlockOutcome == UnlockOutcome.Success)
+                            if (unlockOutcome == UnlockOutcome.Unlocked)
                             {
                                 _authenticationService.EnableBiometric();
                                 _log.LogDebug("Setting biometric auth as primary");

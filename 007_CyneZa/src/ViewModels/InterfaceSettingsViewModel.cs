@@ -1,6 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using CyneZa.Interfaces.Data;
-using CyneZa.Interfaces.Messaging;
 using CyneZa.Interfaces.Modules;
 using CyneZa.Localization;
 using CyneZa.Popups.LanguageSettings;
@@ -33,7 +31,7 @@ public class InterfaceSettingsViewModel : ViewModelBase
         {
             if (SetProperty(ref _isOpenScannerOnStartEnabled, value) && !_isLoading)
             {
-                TabPages newTab = value ? TabPages.Scanner : TabPages.Passwords;
+                TabPages newTab = value ? TabPages.Scanner : HomeTabPreference.Default;
                 HomeTabPreference.Set(newTab);
                 _log.LogInformation("Home tab set to {HomeTab}", newTab);
             }

@@ -16,7 +16,10 @@ using Microsoft.Maui.Storage;
 
 namespace CyneZa.ViewModels
 {
-    public class ProfileViewModel : ViewModelBase
+    /// <summary>
+    /// The settings tab (formerly the profile page): each row opens a settings page, a popup or a link.
+    /// </summary>
+    public class SettingsViewModel : ViewModelBase
     {
         readonly INavigationService _navigationService;
         readonly IAuthenticationService _authenticationService;
@@ -25,7 +28,7 @@ namespace CyneZa.ViewModels
         readonly IDiagnosticService _diagnosticService;
         readonly IWipeDataService _wipeDataService;
         readonly IPopUpsManager _popUpsManager;
-        readonly ILogger<ProfileViewModel> _log;
+        readonly ILogger<SettingsViewModel> _log;
 
         private string _userName;
         private bool _hasUserName;
@@ -91,15 +94,18 @@ namespace CyneZa.ViewModels
         public Command SendReportCommand { get; }
         public Command AdvancedSettingsCommand { get; }
         public Command SSOAccountsPressedCommand { get; }
+        public Command InterfaceSettingsCommand { get; }
+        public Command SecuritySettingsCommand { get; }
+        public Command NotificationsCommand { get; }
 
-        public ProfileViewModel(INavigationService navigationService,
+        public SettingsViewModel(INavigationService navigationService,
             IWipeDataService wipeDataService,
             IPopUpsManager popUpsManager,
             IAuthenticationService authenticationService,
             IServiceProvider serviceProvider,
             IToastsManager toastsManager,
             IDiagnosticService diagnosticService,
-            ILogger<ProfileViewModel> log)
+            ILogger<SettingsViewModel> log)
         {
             _navigationService = navigationService;
             _wipeDataService = wipeDataService;
@@ -122,6 +128,9 @@ namespace CyneZa.ViewModels
             SendReportCommand = new Command(() => Task.Run(OnSendReport));
             AdvancedSettingsCommand = new Command(() => Task.Run(OnAdvancedSettings));
             SSOAccountsPressedCommand = new Command(() => Task.Run(OnSSOAccountsPressed));
+            InterfaceSettingsCommand = new Command(() => Task.Run(() => _navigationService.NavigateToPage<InterfaceSettingsPage>()));
+            SecuritySettingsCommand = new Command(() => Task.Run(() => _navigationService.NavigateToPage<SecuritySettingsPage>()));
+            NotificationsCommand = new Command(() => Task.Run(() => _navigationService.NavigateToPage<NotificationsPage>()));
         }
 
         async Task OnChangePinPressed()
@@ -133,7 +142,7 @@ namespace CyneZa.ViewModels
                 // ms error toast, and the counter is left unchanged here.
                 if (pinCounter >= 3)
                 {
-                    await _toastsManager.ShowErrorToastAsync(LocalizedResources.Instance["Toast.Error.ChangePin.LockedFeature"], 5000);
+                    await _toastsManager.ShowErrorToastAsync(LocalizedResources.Instance["Toast.Error.ChangePin.LockedFeature"], displayDuration: 5000);
                 }
                 else
                 {
@@ -199,7 +208,7 @@ namespace CyneZa.ViewModels
                     {
                         if (IsBiometricEnabled)
                         {
-                            await _authenticationService.EnableBiometric();
+                            _authenticationService.EnableBiometric();
                         }
                         else
                         {
@@ -306,7 +315,7 @@ namespace CyneZa.ViewModels
                 // toast is shown.
                 if (compressedLogs is null)
                 {
-                    await _toastsManager.ShowErrorToastAsync("Failed to generate logs", 3000);
+                    await _toastsManager.ShowErrorToastAsync("Failed to generate logs", displayDuration: 3000);
                     return;
                 }
 
@@ -343,7 +352,7 @@ namespace CyneZa.ViewModels
             catch (Exception ex)
             {
                 _log.LogError(ex, "ERROR while sharing compressed logs");
-                await _toastsManager.ShowErrorToastAsync("Failed to share logs", 3000);
+                await _toastsManager.ShowErrorToastAsync("Failed to share logs", displayDuration: 3000);
             }
         }
 

@@ -162,15 +162,15 @@ public class SSOAccountInfoViewModel : ViewModelBase
                 // Any NFC status other than these three does nothing.
                 if (_nfcService.NfcStatus == NfcStatus.Disabled)
                 {
-                    await _popUpsManager.ShowConfirmationPopup(title: LocalizedResources.Instance["ConfirmationPopup.NfcEnable.Title"],
-                        message: LocalizedResources.Instance["ConfirmationPopup.NfcEnable.Description"],
-                        primaryText: LocalizedResources.Instance["Button.Settings"],
-                        primaryTask: OnOpenSettings);
+                    await _popUpsManager.ShowConfirmationPopup(LocalizedResources.Instance["ConfirmationPopup.NfcEnable.Title"],
+                        LocalizedResources.Instance["ConfirmationPopup.NfcEnable.Description"],
+                        LocalizedResources.Instance["Button.Settings"],
+                        OnOpenSettings);
                     return;
                 }
                 else if(_nfcService.NfcStatus == NfcStatus.Unavailable)
                 {
-                    _toastsManager.ShowErrorToast(LocalizedResources.Instance["NfcProgrammingPage.Error.NfcUnavailable"], "", autoHide: false, 3000);
+                    _toastsManager.ShowErrorToast(LocalizedResources.Instance["NfcProgrammingPage.Error.NfcUnavailable"], "", false, 3000);
                     return;
                 }
                 else if(_nfcService.NfcStatus == NfcStatus.Enabled)
@@ -194,7 +194,7 @@ public class SSOAccountInfoViewModel : ViewModelBase
                     // Only failures are toasted here; the success result is not shown.
                     if (!nfcResult.Success)
                     {
-                        _toastsManager.ShowErrorToast(nfcResult.ResultTitle, "", autoHide: false, 3000);
+                        _toastsManager.ShowErrorToast(nfcResult.ResultTitle, "", false, 3000);
                     }
                 }
             }
@@ -223,11 +223,11 @@ public class SSOAccountInfoViewModel : ViewModelBase
             {
                 var operationModel = _operationsFactory.CreateDeletingSSOAccountModel(_accountModel);
                 await _popUpsManager.ShowConfirmationPopup(
-                    title: operationModel.Title,
-                    message: operationModel.Info,
-                    primaryText: LocalizedResources.Instance["Button.Delete"],
-                    primaryTask: () => OnDeleteConfirmed(operationModel),
-                    isDestructive: true);
+                    operationModel.Title,
+                    operationModel.Info,
+                    LocalizedResources.Instance["Button.Delete"],
+                    () => OnDeleteConfirmed(operationModel),
+                    isCritical: true);
             }
             else
             {
@@ -501,7 +501,7 @@ public class SSOAccountInfoViewModel : ViewModelBase
             _toastsManager.ShowErrorToast(msg);
 
             // This page is closed first, then the stack is popped back.
-            await _navigationService.Close<SSOAccountInfoPage>(isImmediately: true);
+            await _navigationService.Close<SSOAccountInfoPage>(true);
             await _navigationService.NavigateBack();
         }
     }

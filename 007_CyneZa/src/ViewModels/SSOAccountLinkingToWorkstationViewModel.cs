@@ -101,7 +101,7 @@ namespace CyneZa.ViewModels
                             async () =>
                             {
                                 await _ssoAccountSynchronizationService.VerifyAccountAccessAsync(account.Id, account.ServerName);
-                                return new OperationResult(true);
+                                return new OperationResult(true, string.Empty, 0);
                             },
                             OnError,
                             (ex) => OnServerActionExceptionAsync(ex, account.Id)

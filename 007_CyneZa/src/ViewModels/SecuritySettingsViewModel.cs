@@ -73,13 +73,12 @@ namespace CyneZa.ViewModels
                 // toast shows for 5000 ms instead.
                 if (countIncorrectPin < 3)
                 {
-                    await _navigationService.NavigateToPage<ChangePinPage>(parameter: null,
-                        showNavigationBar: true, addToNavigationStack: false);
+                    await _navigationService.NavigateToPage<ChangePinPage>();
                 }
                 else
                 {
                     await _toastsManager.ShowErrorToastAsync(LocalizedResources.Instance["Toast.Error.ChangePin.LockedFeature"],
-                                                             waitUntilDismiss: false, miliseconds: 5000);
+                                                             displayDuration: 5000);
                 }
             }
             catch (Exception ex)
@@ -131,16 +130,16 @@ namespace CyneZa.ViewModels
         {
             var outcome = await _encryptionService.EnableBiometricAsync();
             // Any outcome other than Ok counts as failure, and nothing is enabled.
-            if (outcome != MasterKey.HardwareOutcome.Ok)
+            if (outcome != MasterKey.HardwareOutcome.Success)
             {
-                _toastsManager.ShowErrorToast(LocalizedResources.Instance["MasterKey.Error.Transient"], waitUntilDismiss: false, miliseconds: 3000);
+                _toastsManager.ShowErrorToast(LocalizedResources.Instance["MasterKey.Error.Transient"], displayDuration: 3000);
                 return false;
             }
 
             // After leaving the page the source is null, and the prompt gets a token that cannot
             // be cancelled.
             var unlock = await _encryptionService.UnlockWithBiometricAsync(_biometricCts?.Token ?? default);
-            if (unlock == MasterKey.UnlockOutcome.Ok)
+            if (unlock == MasterKey.UnlockOutcome.Unlocked)
             {
                 // The flag is set only after an unlock with the new wrap has succeeded.
                 _authenticationService.EnableBiometric();

@@ -276,7 +276,7 @@ namespace CyneZa.ViewModels
                     else
                     {
                         _log.LogWarning("Unlock failed: {ResultTitle}", result.ResultTitle);
-                        _toastsManager.ShowErrorToast(result.ResultTitle, "", showUI: false, delayMs: 3000);
+                        _toastsManager.ShowErrorToast(result.ResultTitle, "", false, 3000);
                     }
                 });
             }
@@ -524,7 +524,7 @@ namespace CyneZa.ViewModels
                 if (_bluetoothService.IsConnectedToDevice(workstationId))
                 {
                     _log.LogError(ex, "Failed to disconnect workstation {WorkstationId}", workstationId);
-                    _toastsManager.ShowErrorToast(LocalizedResources.Instance["Toast.Error.ConnectFailed"], "", showUI: false, delayMs: 3000);
+                    _toastsManager.ShowErrorToast(LocalizedResources.Instance["Toast.Error.ConnectFailed"], "", false, 3000);
                     return;
                 }
                 else

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using CyneZa.Enums;
 using CyneZa.Interfaces.Modules;
 using CyneZa.Interfaces.Services;
 using CyneZa.Models;

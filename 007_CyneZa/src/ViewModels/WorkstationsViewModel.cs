@@ -12,8 +12,6 @@ using CyneZa.Localization;
 using CyneZa.Messages;
 using CyneZa.Models.Workstations;
 using CyneZa.Pages;
-using CyneZa.Pages.MenuPages;
-using CyneZa.Pages.Settings;
 using CyneZa.ViewModels.Controls;
 using Microsoft.Extensions.Logging;
 using System.Collections.ObjectModel;

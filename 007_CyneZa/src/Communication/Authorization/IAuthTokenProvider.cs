@@ -6,7 +6,7 @@ public interface IAuthTokenProvider
 {
     void Initialize(string serverAddress, string authCredentialsId);
     Task<string> GetToken();
-    void Revoke();
+    void Revoke(string? rejectedToken = null);
     Task<string> GetRoleFromToken();
     bool IsConsoleAdmin();
 }

@@ -4,5 +4,5 @@ internal interface IServerMessenger
 {
     event EventHandler<object>? MessageReceived;
 
-    Task SendMessage(string recipientId, object msg, Type type);
+    Task SendMessage(string recipientId, object message, Type messageType);
 }

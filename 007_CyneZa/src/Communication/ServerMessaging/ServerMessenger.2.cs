@@ -27,10 +27,10 @@ namespace CyneZa.Communication.ServerMessaging
             }
         }
 
-        public async Task SendMessage(string recipientId, object msg, Type type)
+        public async Task SendMessage(string recipientId, object message, Type messageType)
         {
-            var messageStr = System.Text.Json.JsonSerializer.Serialize(msg, type);
-            var typeName = type.FullName;
+            var messageStr = System.Text.Json.JsonSerializer.Serialize(message, messageType);
+            var typeName = messageType.FullName;
 
             await _connection.SendMessage(recipientId, new TransferDataObject(_connection.GetConnectionId(), messageStr!, typeName!));
         }

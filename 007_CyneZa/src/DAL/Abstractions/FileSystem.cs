@@ -1,4 +1,5 @@
 using CyneZa.DAL.Interfaces.FileSystem;
+using IFileSystem = CyneZa.DAL.Interfaces.FileSystem.IFileSystem;
 
 namespace CyneZa.DAL.Abstractions
 {

@@ -1,4 +1,3 @@
-using Fido2.Models;
 
 namespace CyneZa.DAL.Entities
 {

@@ -1,5 +1,6 @@
 using CyneZa.DAL.Interfaces;
 using CyneZa.DAL.Interfaces.FileSystem;
+using IFileSystem = CyneZa.DAL.Interfaces.FileSystem.IFileSystem;
 using CyneZa.DAL.Abstractions;
 using System;
 using System.Collections.Generic;

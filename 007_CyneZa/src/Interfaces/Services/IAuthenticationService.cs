@@ -18,7 +18,7 @@ public interface IAuthenticationService
     /// <summary>
     /// Enables biometric. Requires manual pin to be provided if no PIN cached.
     /// </summary>
-    void EnableBiometric();
+    Task EnableBiometric();
 
     /// <summary>
     /// Disables biometric

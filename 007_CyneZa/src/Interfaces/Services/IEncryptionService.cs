@@ -1,3 +1,5 @@
+using CyneZa.MasterKey;
+
 namespace CyneZa.Interfaces.Services;
 
 public interface IEncryptionService
@@ -22,4 +24,16 @@ public interface IEncryptionService
     /// If currently initialized, this method does nothing.
     /// </summary>
     void Deinitialize();
+
+    bool HasBiometricWrap();
+    Task<UnlockOutcome> UnlockWithPinAsync(string pin);
+    Task<UnlockOutcome> UnlockWithBiometricAsync(CancellationToken cancellationToken);
+    Task<MigrationOutcome> MigrateAtStartAsync(bool temporaryPinMode, bool keepKeyInMemory);
+    Task<bool> PrepareForRegistrationAsync();
+    Task<UnlockOutcome> UnwrapRegistrationHoldAsync();
+    Task<HardwareOutcome> SetFirstPinAsync(string pin);
+    Task<HardwareOutcome> ChangePinAsync(string newPin);
+    Task<HardwareOutcome> EnableBiometricAsync();
+    Task<HardwareOutcome> DisableBiometricAsync();
+    void DestroyKeys();
 }

@@ -49,14 +49,14 @@ public class AppSessionLifetimeTracker : IAppSessionLifetimeTracker
             if (string.IsNullOrEmpty(timestampString))
             {
                 _logger.LogInformation("No background timestamp found, requiring authentication for security");
-                MarkAuthenticationPending("no background timestamp");
+                DemandAuthentication("no background timestamp");
                 return true;
             }
 
             if (!DateTime.TryParse(timestampString, out var backgroundTimestamp))
             {
                 _logger.LogWarning("Invalid background timestamp format, requiring authentication for security");
-                MarkAuthenticationPending("malformed background timestamp");
+                DemandAuthentication("malformed background timestamp");
                 ClearSession();
                 return true;
             }
@@ -72,7 +72,7 @@ public class AppSessionLifetimeTracker : IAppSessionLifetimeTracker
             if (elapsedSeconds > lifetimeSeconds)
             {
                 _logger.LogInformation("Session lifetime exceeded, authentication required");
-                MarkAuthenticationPending("session lifetime exceeded");
+                DemandAuthentication("session lifetime exceeded");
                 ClearSession();
                 return true;
             }
@@ -86,7 +86,7 @@ public class AppSessionLifetimeTracker : IAppSessionLifetimeTracker
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error checking authentication requirement, requiring authentication for security");
-            MarkAuthenticationPending("failed to read session state");
+            DemandAuthentication("failed to read session state");
             return true;
         }
     }
@@ -135,7 +135,7 @@ public class AppSessionLifetimeTracker : IAppSessionLifetimeTracker
         }
     }
 
-    private void MarkAuthenticationPending(string reason)
+    public void DemandAuthentication(string reason)
     {
         try
         {

@@ -227,6 +227,7 @@ namespace CyneZa.Modules.AppStartup
                 _logger.LogWarning(removalError, "The settings of earlier versions were not removed from NSUserDefaults, retried at the next start");
             }
 
+#if IOS
             // Each cleanup step has its own try, so one failing step neither skips the others nor
             // stops the start. PrepareStorage returns true once the store opens.
             try
@@ -248,6 +249,7 @@ namespace CyneZa.Modules.AppStartup
             {
                 _logger.LogWarning(ex, "The Keychain conversion failed, retried at the next start");
             }
+#endif
 
             return true;
         }
@@ -395,11 +397,11 @@ namespace CyneZa.Modules.AppStartup
                     IsResume = isResume
                 };
 
-                // A resume pushes the login page as root with animation. A cold start replaces the
+                // A resume pushes the login page modally with animation. A cold start replaces the
                 // root directly.
                 if (isResume)
                 {
-                    await _navigationService.NavigateToPage<LoginPage>(pageParams, animated: true, isRootPage: true);
+                    await _navigationService.NavigateToPage<LoginPage>(pageParams, animated: true, isModal: true);
                 }
                 else
                 {

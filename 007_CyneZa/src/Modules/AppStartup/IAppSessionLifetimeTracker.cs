@@ -8,5 +8,8 @@ public interface IAppSessionLifetimeTracker
 
     void OnAuthenticationSuccessful();
 
+    /// <summary>Records that the next entry must ask for authentication.</summary>
+    void DemandAuthentication(string reason);
+
     void ClearSession();
 }

@@ -382,7 +382,7 @@ sealed class ServerInitializationCoordinator : IServerInitializationCoordinator
 
         try
         {
-            await _serverTasksExecutor.ExecuteServerTasksForServerAsync(external: true, serverUrl: serverUrl);
+            await _serverTasksExecutor.ExecuteServerTasksForServerAsync(showInfoNotification: true, serverUrl: serverUrl);
         }
         catch (Exception ex)
         {

@@ -1,4 +1,6 @@
+#if IOS
 using CoreBluetooth;
+#endif
 using Valvavan.BLE.Mobile.Interface;
 using Microsoft.Maui.Devices;
 using Plugin.BLE.Abstractions.Contracts;
@@ -9,6 +11,7 @@ namespace CyneZa.Modules.Ble
     {
         public string GetDeviceAddress(IDevice device)
         {
+#if IOS
             if (device.NativeDevice != null)
             {
                 // On iOS, we get CBPeripheral instead of regular address.
@@ -17,6 +20,7 @@ namespace CyneZa.Modules.Ble
                 // address. A native device that is not a CBPeripheral also gives "Unknown".
                 return peripheral?.Identifier.ToString() ?? "Unknown";
             }
+#endif
             return "Unknown";
         }
 

@@ -62,9 +62,8 @@ namespace CyneZa.Modules.OperationsProcessors
 
         async Task OnSuccess()
         {
-            // The credentials page is closed and the root page refreshed before stepping back from
-            // the confirmation page.
-            await _navigationService.Close<VscCredentialsInfoPage>(refreshOnRootPage: true);
+            // The credentials page is closed before stepping back from the confirmation page.
+            await _navigationService.Close<VscCredentialsInfoPage>(true);
             await _navigationService.NavigateBack();
         }
 
@@ -88,7 +87,7 @@ namespace CyneZa.Modules.OperationsProcessors
                         // disconnect ble device if it is connected
                         await DisconnectBleDeviceIfNeeded(workstationId);
 
-                        return new OperationResult(true, LocalizedResources.Instance["Label.DeleteConfirmationPage.Result.Success"], vibrationTimeMs: 3000);
+                        return new OperationResult(true, LocalizedResources.Instance["Label.DeleteConfirmationPage.Result.Success"], resultDisplayTimeout: 3000);
                     }
 
                     // remove from server
@@ -132,7 +131,7 @@ namespace CyneZa.Modules.OperationsProcessors
                     // procedure above uses its messenger.
                     await _hesConnectionsManager.RemoveConnection(credentialsModel.ServerUrl, credentialsModel.V3SSOAccountId);
 
-                    return new OperationResult(true, successMessage, vibrationTimeMs: vibrateTimeMs);
+                    return new OperationResult(true, successMessage, resultDisplayTimeout: vibrateTimeMs);
                 },
             onError: OnError);
         }

@@ -21,7 +21,6 @@ using CyneZa.Utils;
 
 using CyneZa.Modules.AppStartup;
 using Microsoft.Extensions.Logging;
-using CyneZa.Modules.Logger;
 
 namespace CyneZa.Modules.OperationsProcessors
 {
@@ -88,7 +87,7 @@ namespace CyneZa.Modules.OperationsProcessors
                 enrollParams.DesktopName,
                 enrollParams.IsRenew ? LocalizedResources.Instance["Label.PCPasswordlessEnroll.Updating.Content"] : LocalizedResources.Instance["Label.PCPasswordlessEnroll.Enabling.Content"],
                 () => enrollParams.IsNewServerConnectionFlow ? StartUsingCloudServer(enrollParams) : StartUsingHes(enrollParams),
-                onSuccess: OnSuccess);
+                onSuccessTask: OnSuccess);
 
             return testOperation;
         }

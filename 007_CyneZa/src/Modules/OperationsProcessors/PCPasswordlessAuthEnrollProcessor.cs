@@ -211,7 +211,7 @@ namespace CyneZa.Modules.OperationsProcessors
                 }
 
                 var wsData = await _workstationAccountsService.GetAllCredentials();
-                _diagnosticService.TrackEvent("SuccessfullyAddedPLAccount", new()
+                _diagnosticService.TrackEvent("SuccessfullyAddedPLAccount", new Dictionary<string, string>()
                 {
                     { "CountOfWorkstationAccounts", wsData.Count.ToString() }
                 });

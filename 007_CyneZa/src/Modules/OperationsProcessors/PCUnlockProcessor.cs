@@ -122,8 +122,8 @@ namespace CyneZa.Modules.OperationsProcessors
                 (
                 unlockParams.UnlockingDesktopName,
                 string.Format(LocalizedResources.Instance["Label.UnlockConfirmationPage.Content"], unlockParams.WsCredentials.DisplayLogin),
-                unlockingProcBody: () => RunUnlock(unlockParams),
-                onSuccessAction: async () => await OnSuccess(unlockParams)
+                operationTask: () => RunUnlock(unlockParams),
+                onSuccessTask: async () => await OnSuccess(unlockParams)
                 );
         }
 
@@ -138,7 +138,7 @@ namespace CyneZa.Modules.OperationsProcessors
                 return new OperationResult(
                     success: false,
                     resultTitle: LocalizedResources.Instance["Exception.Operation.Canceled"],
-                    autoHideDuration: 5000,
+                    resultDisplayTimeout: 5000,
                     resultDescription: "");
             }
             if (unlockParams.IsNewServerConnectionFlow)
@@ -272,7 +272,7 @@ namespace CyneZa.Modules.OperationsProcessors
                     return new OperationResult(
                         success: isAuthSuccess,
                         resultTitle: resultStr,
-                        autoHideDuration: isUpdateDataSuccess & isAuthSuccess ? 3000 : 5000);
+                        resultDisplayTimeout: isUpdateDataSuccess & isAuthSuccess ? 3000 : 5000);
                 },
                 OnError);
         }
@@ -339,7 +339,7 @@ namespace CyneZa.Modules.OperationsProcessors
                 return new OperationResult(
                     success: unlockResult.OperationResult.Success,
                     resultTitle: resultStr,
-                    autoHideDuration: (isUpdateDataSuccess && unlockResult.OperationResult.Success) ? 3000 : 5000,
+                    resultDisplayTimeout: (isUpdateDataSuccess && unlockResult.OperationResult.Success) ? 3000 : 5000,
                     resultDescription: resultDescription);
             }
             finally
@@ -494,7 +494,7 @@ namespace CyneZa.Modules.OperationsProcessors
                             return new OperationResult(
                                 success: isSuccess,
                                 resultTitle: isSuccess ? LocalizedResources.Instance["Label.ProgressIndicatorPage.Success"] : LocalizedResources.Instance["Label.ProgressIndicatorPage.Failed"],
-                                autoHideDuration: isSuccess ? 3000 : 5000);
+                                resultDisplayTimeout: isSuccess ? 3000 : 5000);
                         },
                         exception => OnError(exception),
                         exception => OnServerActionException(exception, cloudAccountId));
@@ -613,7 +613,8 @@ namespace CyneZa.Modules.OperationsProcessors
                     }
                     return new OperationResult(
                         success: isUpdateDataSuccess,
-                        resultTitle: LocalizedResources.Instance["Exception.Generic"]);
+                        resultTitle: LocalizedResources.Instance["Exception.Generic"],
+                        resultDisplayTimeout: 5000);
                 },
                 exception => OnError(exception),
                 exception => OnServerActionException(exception, accountId));
@@ -646,7 +647,8 @@ namespace CyneZa.Modules.OperationsProcessors
 
                     return new OperationResult(
                         success: true,
-                        resultTitle: string.Empty);
+                        resultTitle: string.Empty,
+                        resultDisplayTimeout: 0);
                 },
                 exception => OnError(exception));
         }
@@ -714,7 +716,8 @@ namespace CyneZa.Modules.OperationsProcessors
         {
             return new OperationResult(
                 success: false,
-                resultTitle: LocalizedResources.Instance["Label.ProgressIndicatorPage.ServerInitializationFailed"]);
+                resultTitle: LocalizedResources.Instance["Label.ProgressIndicatorPage.ServerInitializationFailed"],
+                resultDisplayTimeout: 5000);
         }
     }
 }

@@ -58,14 +58,14 @@ namespace CyneZa.Modules.OperationsProcessors
                 OnError(e);
                 string message = string.Empty;
 
-                if (e.ErrorCode == ValvavanExceptionCode.HesNoConnectionWithWorkstation)
+                if (e.ErrorCode == ValvavanErrorCode.HesPcUnlockDisconnected)
                     message = LocalizedResources.Instance["HesException.NoConnectionWithWorkstation"];
                 else
                     message = e.Message;
 
                 return new OperationResult(false, message, 5000);
             }
-            catch (ValvavanException ex) when(ex.ErrorCode == ValvavanExceptionCode.HesNotConnected)
+            catch (ValvavanException ex) when(ex.ErrorCode == ValvavanErrorCode.HesNotConnected)
             {
                 OnError(ex);
                 return new OperationResult(false, LocalizedResources.Instance["ValvavanException.HesNotConnected"], 5000);

@@ -4,8 +4,6 @@ using CyneZa.Interfaces.Modules;
 using CyneZa.Interfaces.Services;
 using CyneZa.Localization;
 using CyneZa.Models;
-using CyneZa.Models.AppCredentials;
-using CyneZa.Models.PG;
 using CyneZa.Models.Workstations;
 using CyneZa.Modules.SSO.Services;
 using CyneZa.Pages;
@@ -70,9 +68,9 @@ namespace CyneZa.Modules.SSO
         {
             return new GenericOperationModel(
                     title: sSOAccountModel.UserName,
-                    description: LocalizedResources.Instance["SSOAccount.DeleteConfirmationPopup.Content"],
-                    startOperationAction: () => Start(sSOAccountModel),
-                    onSuccess: OnSuccess);
+                    info: LocalizedResources.Instance["SSOAccount.DeleteConfirmationPopup.Content"],
+                    operationTask: () => Start(sSOAccountModel),
+                    onSuccessTask: OnSuccess);
         }
 
         /// <summary>
@@ -181,7 +179,7 @@ namespace CyneZa.Modules.SSO
                     await _fido2CredentialsService.DeleteWithCleanupAsync(sSOAccountModel.Id, sSOAccountModel.ServerName);
                 }
 
-                return new OperationResult(true, LocalizedResources.Instance["Label.DeleteConfirmationPage.Result.Success"]);
+                return new OperationResult(true, LocalizedResources.Instance["Label.DeleteConfirmationPage.Result.Success"], 3000);
 
             }, OnError);
         }

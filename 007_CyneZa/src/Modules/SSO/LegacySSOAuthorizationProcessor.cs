@@ -4,8 +4,7 @@ using CyneZa.Extensions;
 using CyneZa.Interfaces.Services;
 using CyneZa.Localization;
 using CyneZa.Models;
-using CyneZa.Models.PG;
-using CyneZa.Modules.Hes.Services;
+using CyneZa.Interfaces.Modules;
 using CyneZa.Modules.SSO.Models;
 using CyneZa.Modules.SSO.Services;
 using CyneZa.Pages;
@@ -14,10 +13,8 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Valvavan.SDK.Communication.Log;
 using Valvavan.SDK.Communication.Utils;
 using OtpNet;
-using CyneZa.Modules.AccessRequest.Model;
 
 namespace CyneZa.Modules.SSO
 {
@@ -58,9 +55,9 @@ namespace CyneZa.Modules.SSO
         {
             return new GenericOperationModel(
                        title: valvavanSSOAccount.UserName,
-                       description: string.Format(LocalizedResources.Instance["Label.PasswordlessAuthConfirmPage.Content"], new Uri(valvavanSSOAccount.ServerUrl).Host),
-                       startOperationAction: () => Start(sessionId, valvavanSSOAccount),
-                       onSuccess: OnSuccess,
+                       info: string.Format(LocalizedResources.Instance["Label.PasswordlessAuthConfirmPage.Content"], new Uri(valvavanSSOAccount.ServerUrl).Host),
+                       operationTask: () => Start(sessionId, valvavanSSOAccount),
+                       onSuccessTask: OnSuccess,
                        null,
                        false,
                        true);
@@ -91,7 +88,7 @@ namespace CyneZa.Modules.SSO
                 // OnError, and the operation is reported as failed.
                 await _fido2CredentialsService.HandleV4ServerRollbackAsync(valvavanSSOAccount.Id, valvavanSSOAccount.ServerUrl);
 
-                return new OperationResult(true, LocalizedResources.Instance["Label.ProgressIndicatorPage.Success"]);
+                return new OperationResult(true, LocalizedResources.Instance["Label.ProgressIndicatorPage.Success"], 3000);
 
             }, OnError);
 

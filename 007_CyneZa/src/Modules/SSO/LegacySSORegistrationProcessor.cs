@@ -1,6 +1,5 @@
 using Valvavan.SDK.Communication.HES.DTO;
 using Valvavan.SDK.Communication.HES.DTO.MobileClient;
-using Valvavan.SDK.Communication.Log;
 using Valvavan.SDK.Communication.Utils;
 using CyneZa.Communication;
 using CyneZa.Exceptions;
@@ -104,10 +103,10 @@ namespace CyneZa.Modules.SSO
 
             return new GenericOperationModel(
                         title: registrationParams.UserName,
-                        description: string.Format(LocalizedResources.Instance["Label.RegistrationConfirmationPage.Content"], new Uri(registrationParams.ServerUrl).Host),
-                        startOperationAction: () => Start(registrationParams),
-                        onSuccess: OnSuccess,
-                        showCheckbox: isVeryFirstRegistrationOperation,
+                        info: string.Format(LocalizedResources.Instance["Label.RegistrationConfirmationPage.Content"], new Uri(registrationParams.ServerUrl).Host),
+                        operationTask: () => Start(registrationParams),
+                        onSuccessTask: OnSuccess,
+                        isVeryFirstRegistrationOperation: isVeryFirstRegistrationOperation,
                         hideBackButton: hideBackButton);
         }
 
@@ -116,7 +115,7 @@ namespace CyneZa.Modules.SSO
         /// </summary>
         private async Task OnSuccess()
         {
-            var isTemporaryPinMode = AppSettings.Get<bool>(Defines.IS_TEMPORARY_PIN_MODE);
+            var isTemporaryPinMode = AppSettings.Get(Defines.IS_TEMPORARY_PIN_MODE, false);
 
             if (isTemporaryPinMode)
             {
@@ -299,7 +298,7 @@ namespace CyneZa.Modules.SSO
             }
 
             // Clean up temporary PIN mode on registration failure
-            var isTemporaryPinMode = AppSettings.Get<bool>(Defines.IS_TEMPORARY_PIN_MODE);
+            var isTemporaryPinMode = AppSettings.Get(Defines.IS_TEMPORARY_PIN_MODE, false);
             if (isTemporaryPinMode)
             {
                 _log.LogInformation("Registration failed in temporary PIN mode. Cleaning up encryption state.");

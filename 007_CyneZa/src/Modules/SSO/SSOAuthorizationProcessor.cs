@@ -134,8 +134,8 @@ namespace CyneZa.Modules.SSO
                             // handles it like any other server failure.
                             throw new LocalizationException("Exception.Server");
                         },
-                        onNonCloudServerError: OnError,
-                        onCloudServerBadRequest: async (ex) =>
+                        onError: OnError,
+                        onServerActionException: async (ex) =>
                         {
                             _log.LogError(ex, "Server rejected SSO sign-in for account {AccountId}", accountId);
                             // Account synchronisation is skipped when there is no account id.

@@ -15,13 +15,14 @@ using CyneZa.Models;
 using CyneZa.Modules.SSO.Services;
 using CyneZa.Modules.UserProfiles;
 using CyneZa.Pages.PinPages;
+#if IOS
 using CyneZa.Platforms.iOS.Utils;
+#endif
 using CyneZa.Sessions;
 using CyneZa.Utils;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
-using AppSettings = CyneZa.Modules.UserProfiles.AppSettings;
 
 namespace CyneZa.Modules.SSO;
 
@@ -264,7 +265,12 @@ class SSORegistrationProcessor
 
     async Task<string> GetAttestationData(string challenge)
     {
+#if IOS
         var attestationDataBytes = await ApplicationAttestation.GetAttestationData(challenge, _log);
+#else
+        // No App Attest service off the phone: the same as a device that does not support it.
+        byte[] attestationDataBytes = null;
+#endif
         var data = new AppleAttestationData { AttestationObject = attestationDataBytes };
         var serializedData = JsonSerializer.Serialize(data);
         return serializedData;

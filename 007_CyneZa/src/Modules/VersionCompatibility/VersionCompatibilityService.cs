@@ -359,8 +359,8 @@ namespace CyneZa.Modules.VersionCompatibility
                     SetRecommendedUpdatePostponedUntil(DateTime.UtcNow.Add(_recommendedUpdateRemindLaterInterval));
                     return Task.CompletedTask;
                 },
-                isDestructive: false,
-                secondaryButtonText: secondaryButtonText);
+                isCritical: false,
+                cancelButtonText: secondaryButtonText);
         }
 
         private VersionCompatibilityResultModel MapToModel(VersionCompatibilityResult entity)

@@ -3,9 +3,11 @@ using CyneZa.Resources;
 using CyneZa.Utils;
 using CyneZa.ViewModels;
 using CyneZa.ViewModels.PinViewModels;
+#if IOS
 using Foundation;
 using Microsoft.Maui.Platform;
 using UIKit;
+#endif
 
 namespace CyneZa.Pages.PinPages
 {
@@ -29,6 +31,7 @@ namespace CyneZa.Pages.PinPages
 
         private void LoginPage_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+#if IOS
             if (!_isToolbarCustomized && ToolbarItems.Count > 0)
             {
                 if (this.Handler is IPlatformViewHandler viewHandler)
@@ -59,6 +62,7 @@ namespace CyneZa.Pages.PinPages
                     _isToolbarCustomized = true;
                 }
             }
+#endif
         }
 
         protected override bool OnBackButtonPressed()

@@ -1,7 +1,6 @@
 using BarcodeScanning;
 using CommunityToolkit.Mvvm.Messaging;
 using CyneZa.Controls;
-using CyneZa.Controls.Messages;
 using Microsoft.Maui.Layouts;
 using CyneZa.Utils;
 using CyneZa.ViewModels.ScannerViewModels;

@@ -21,7 +21,12 @@ namespace CyneZa.Pages.ScannerPages
             MainThread.BeginInvokeOnMainThread(async () =>
             {
                 _scannerRequested = true;
+#if IOS
                 var cameraPerm = await Permissions.CheckStatusAsync<Permissions.Camera>();
+#else
+                // The stand-in camera needs no permission.
+                var cameraPerm = PermissionStatus.Granted;
+#endif
 
                 // The flag is checked again after the await because a TurnOffScanner or
                 // ReleaseScanner queued meanwhile clears it, and the camera then stays off.

@@ -1,7 +1,9 @@
 using Microsoft.Maui.Devices;
 using Mopups.Pages;
 using System;
+#if IOS
 using UIKit;
+#endif
 
 namespace CyneZa.Popups.ConfirmationPopup;
 
@@ -21,7 +23,9 @@ public partial class ConfirmationPopup : PopupPage
     private void ConfirmationPopup_Loaded(object sender, EventArgs e)
     {
         double nfloatResize = 0;
+#if IOS
         nfloatResize += UIApplication.SharedApplication.KeyWindow?.SafeAreaInsets.Bottom ?? 0;
+#endif
         stackLayout.Margin = new Microsoft.Maui.Thickness(0, 0, 0, nfloatResize);
     }
 }

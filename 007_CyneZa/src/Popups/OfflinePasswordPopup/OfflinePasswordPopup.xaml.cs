@@ -1,4 +1,3 @@
-using CyneZa.PageServices;
 using CyneZa.Resources;
 using Mopups.Pages;
 

@@ -1,7 +1,5 @@
 using CyneZa.Modules;
 using CyneZa.Resources;
-using CyneZa.Resources.Colors;
-using CyneZa.Resources.Styles;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration;

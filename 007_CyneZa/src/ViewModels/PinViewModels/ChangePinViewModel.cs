@@ -117,7 +117,7 @@ namespace CyneZa.ViewModels.PinViewModels
                     var unlockOutcome = await _encryptionService.UnlockWithPinAsync(enteredOldPin);
                     switch (unlockOutcome)
                     {
-                        case MasterKey.UnlockOutcome.Success:
+                        case MasterKey.UnlockOutcome.Unlocked:
                             ShowSetPinStep();
                             _oldPin = enteredOldPin;
                             return;
@@ -128,8 +128,8 @@ namespace CyneZa.ViewModels.PinViewModels
                             return;
                         // Both data-unavailable outcomes show the same message, for 7 s instead of
                         // 3 s, and keep the current step.
-                        case MasterKey.UnlockOutcome.DataUnavailableUninstalled:
-                        case MasterKey.UnlockOutcome.DataUnavailableAuth:
+                        case MasterKey.UnlockOutcome.KeyMissing:
+                        case MasterKey.UnlockOutcome.KeyInvalidated:
                             _toastsManager.ShowErrorToast(
                                 LocalizedResources.Instance["MasterKey.DataUnavailable.Message"], "", false, 7000);
                             return;

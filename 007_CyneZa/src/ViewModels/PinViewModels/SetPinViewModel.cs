@@ -1,7 +1,6 @@
 using CyneZa.Interfaces.Modules;
 using CyneZa.Interfaces.Services;
 using CyneZa.Models;
-using CyneZa.Models.Navigations;
 using CyneZa.Pages.PinPages;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls;

@@ -21,7 +21,6 @@ namespace CyneZa.ViewModels.ScannerViewModels
         readonly INavigationService _navigationService;
         readonly ILogger<AddWorkstationScannerViewModel> _log;
 
-        public Command<IReadOnlySet<BarcodeScanning.BarcodeResult>> ScanResultCommand { get; }
         public Command CancelCommand { get; }
 
         public AddWorkstationScannerViewModel(IFlowsDirector flowDirector, INavigationService navigationService,

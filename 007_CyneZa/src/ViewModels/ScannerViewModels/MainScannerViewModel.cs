@@ -44,7 +44,6 @@ namespace CyneZa.ViewModels.ScannerViewModels
             set => SetProperty(ref _isCameraAllowed, value);
         }
 
-        public Command<IReadOnlySet<BarcodeScanning.BarcodeResult>> ScanResultCommand { get; }
 
         public MainScannerViewModel(IFlowsDirector flowDirector, IPopUpsManager popUpsManager,
             IDiagnosticService diagnosticService, ILogger<MainScannerViewModel> log)

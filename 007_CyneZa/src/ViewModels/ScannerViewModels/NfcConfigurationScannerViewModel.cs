@@ -37,7 +37,6 @@ namespace CyneZa.ViewModels.ScannerViewModels
             set => SetProperty(ref _isCameraAllowed, value);
         }
 
-        public Command<IReadOnlySet<BarcodeResult>> ScanResultCommand { get; }
         public Command CancelCommand { get; }
 
         public NfcConfigurationScannerViewModel(IPopUpsManager popUpsManager,

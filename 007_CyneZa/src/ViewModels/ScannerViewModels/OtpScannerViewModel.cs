@@ -38,7 +38,6 @@ namespace CyneZa.ViewModels.ScannerViewModels
         private const string FAILED_TOAST = "Toast.Error.Failed";
         // End Section: OTP QR add flow toasts.
 
-        public Command<IReadOnlySet<BarcodeResult>> ScanResultCommand { get; }
         public Command CancelCommand { get; }
         public Command AddManuallyCommand { get; }
 
@@ -142,7 +141,7 @@ namespace CyneZa.ViewModels.ScannerViewModels
                     _log.LogError(e, "OTP QR scan: scheme={Scheme}, outcome=failed", scheme);
                     _diagnosticService.TrackError(e);
 
-                    _toastsManager.ShowErrorToast(LocalizedResources.Instance[failureToast], "", doNotAddIfSameTextAlreadyExist: false, 3000);
+                    _toastsManager.ShowErrorToast(LocalizedResources.Instance[failureToast], "", false, 3000);
                     // The page may have closed while this background task ran, so scanning resumes
                     // only if it is still on screen.
                     await ResumeIfStillShowing();
@@ -182,7 +181,7 @@ namespace CyneZa.ViewModels.ScannerViewModels
         {
             _log.LogInformation("OTP QR scan: scheme={Scheme}, outcome={Outcome}", scheme, outcome);
 
-            _toastsManager.ShowErrorToast(LocalizedResources.Instance[NOT_OTP_CODE_TOAST], "", doNotAddIfSameTextAlreadyExist: false, 3000);
+            _toastsManager.ShowErrorToast(LocalizedResources.Instance[NOT_OTP_CODE_TOAST], "", false, 3000);
             await ResumeIfStillShowing();
         }
 

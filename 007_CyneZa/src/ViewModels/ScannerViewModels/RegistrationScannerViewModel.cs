@@ -50,7 +50,6 @@ namespace CyneZa.ViewModels.ScannerViewModels
         private bool _isCameraAllowed;
         public bool IsCameraAllowed { get => _isCameraAllowed; set => SetProperty(ref _isCameraAllowed, value); }
 
-        public Command<IReadOnlySet<BarcodeResult>> ScanResultCommand { get; }
         public Command CancelCommand { get; }
 
         public RegistrationScannerViewModel(

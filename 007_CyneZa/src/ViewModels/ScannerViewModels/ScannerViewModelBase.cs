@@ -21,6 +21,12 @@ namespace CyneZa.ViewModels.ScannerViewModels
         // End Section: barcode scanner UI state.
 
         /// <summary>
+        /// Bound by BaseScannerPage to the camera's detection results; each scanner sets its own
+        /// handler in its constructor.
+        /// </summary>
+        public Command<IReadOnlySet<BarcodeResult>> ScanResultCommand { get; protected init; }
+
+        /// <summary>
         /// Re-arms scanning: clears the "same code scanned again" guard and lets
         /// the barcode analyzer run again.
         /// </summary>

@@ -58,7 +58,6 @@ namespace CyneZa.ViewModels.ScannerViewModels
         /// </summary>
         private int _onNavigatedLock = 0;
 
-        public Command<IReadOnlySet<BarcodeResult>> ScanResultCommand { get; }
         public Command CancelCommand { get; }
 
         public WorkstationUnlockScannerViewModel(

@@ -40,11 +40,12 @@ namespace CyneZa.Modules.SSO.Services
         public async Task<CyneZaSignInRequest> BuildSignInRequestAndPersistCounterAsync(
             string credentialId,
             AssertionOptions options,
-            string origin)
+            string origin,
+            CancellationToken cancellationToken = default)
         {
             var semaphore = _credentialLocks.GetOrAdd(credentialId, _ => new SemaphoreSlim(1, 1));
 
-            await semaphore.WaitAsync();
+            await semaphore.WaitAsync(cancellationToken);
             try
             {
                 _logger.LogInformation("Building sign-in request for credential {CredentialId}", credentialId);

@@ -5,6 +5,6 @@ namespace CyneZa.Modules.SSO.Services
 {
     public interface IFido2SignInRequestCoordinator
     {
-        Task<CyneZaSignInRequest> BuildSignInRequestAndPersistCounterAsync(string credentialId, AssertionOptions options, string origin);
+        Task<CyneZaSignInRequest> BuildSignInRequestAndPersistCounterAsync(string credentialId, AssertionOptions options, string origin, CancellationToken cancellationToken = default);
     }
 }

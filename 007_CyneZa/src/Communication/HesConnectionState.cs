@@ -1,0 +1,12 @@
+namespace CyneZa.Communication
+{
+    public enum HesConnectionState
+    {
+        Disconnected,
+        Connected,
+        Closed,
+        Error,
+        NoInternetConnection,
+        ServerTokenExpired
+    }
+}

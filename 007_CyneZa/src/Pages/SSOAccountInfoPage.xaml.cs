@@ -1,0 +1,17 @@
+using CyneZa.ViewModels;
+
+namespace CyneZa.Pages;
+
+public partial class SSOAccountInfoPage : ContentPage
+{
+    public SSOAccountInfoPage(SSOAccountInfoViewModel viewModel)
+    {
+        BindingContext = viewModel;
+        InitializeComponent();
+    }
+
+    private void Button_Clicked(object sender, EventArgs e)
+    {
+        Application.Current.Windows[0].Page.SendBackButtonPressed();
+    }
+}

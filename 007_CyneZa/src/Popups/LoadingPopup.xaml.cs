@@ -1,0 +1,11 @@
+using Mopups.Pages;
+
+namespace CyneZa.Popups;
+
+public partial class LoadingPopup : PopupPage
+{
+    public LoadingPopup()
+    {
+        InitializeComponent();
+    }
+}
