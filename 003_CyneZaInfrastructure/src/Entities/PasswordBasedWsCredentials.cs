@@ -12,10 +12,10 @@ public class PasswordBasedWsCredentials
     public string Id { get; set; } = string.Empty;
 
     [MaxLength(64)]
-    public string V3SSOAccountId { get; set; }
+    public string? V3SSOAccountId { get; set; }
 
     [MaxLength(64)]
-    public string V4SSOAccountId { get; set; }
+    public string? V4SSOAccountId { get; set; }
 
     [Required]
     [MaxLength(255)]

@@ -16,10 +16,10 @@ public class VscWsCredentials
     /// Neither SSO account id is marked required, so either one may be absent.
     /// </summary>
     [MaxLength(64)]
-    public string V3SSOAccountId { get; set; }
+    public string? V3SSOAccountId { get; set; }
 
     [MaxLength(64)]
-    public string V4SSOAccountId { get; set; }
+    public string? V4SSOAccountId { get; set; }
 
     [Required]
     [MaxLength(255)]

@@ -201,12 +201,10 @@ namespace CyneZa.Infrastructure.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("V3SSOAccountId")
-                        .IsRequired()
                         .HasMaxLength(64)
                         .HasColumnType("TEXT");
 
                     b.Property<string>("V4SSOAccountId")
-                        .IsRequired()
                         .HasMaxLength(64)
                         .HasColumnType("TEXT");
 
@@ -396,12 +394,10 @@ namespace CyneZa.Infrastructure.Migrations
                         .HasColumnType("TEXT");
 
                     b.Property<string>("V3SSOAccountId")
-                        .IsRequired()
                         .HasMaxLength(64)
                         .HasColumnType("TEXT");
 
                     b.Property<string>("V4SSOAccountId")
-                        .IsRequired()
                         .HasMaxLength(64)
                         .HasColumnType("TEXT");
 

@@ -71,8 +71,8 @@ namespace CyneZa.Infrastructure.Migrations
                 columns: table => new
                 {
                     Id = table.Column<string>(type: "TEXT", maxLength: 64, nullable: false),
-                    V3SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: false),
-                    V4SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: false),
+                    V3SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: true),
+                    V4SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: true),
                     Login = table.Column<string>(type: "TEXT", maxLength: 255, nullable: false),
                     ServerUrl = table.Column<string>(type: "TEXT", maxLength: 512, nullable: false),
                     CreatedDateTime = table.Column<DateTime>(type: "TEXT", nullable: false),
@@ -129,8 +129,8 @@ namespace CyneZa.Infrastructure.Migrations
                 columns: table => new
                 {
                     Id = table.Column<string>(type: "TEXT", maxLength: 64, nullable: false),
-                    V3SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: false),
-                    V4SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: false),
+                    V3SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: true),
+                    V4SSOAccountId = table.Column<string>(type: "TEXT", maxLength: 64, nullable: true),
                     Login = table.Column<string>(type: "TEXT", maxLength: 255, nullable: false),
                     ServerUrl = table.Column<string>(type: "TEXT", maxLength: 512, nullable: false),
                     CreatedDateTime = table.Column<DateTime>(type: "TEXT", nullable: false),

@@ -1,3 +1,4 @@
+using CyneZa.Utils;
 using Mopups.Pages;
 using Mopups.Services;
 
@@ -18,5 +19,8 @@ public partial class RegistrationInfoPopup : PopupPage
     {
         if (MopupService.Instance.PopupStack.Contains(this))
             await MopupService.Instance.RemovePageAsync(this);
+
+        // The scanner page kept its camera off while this popup covered it.
+        QrScannerPageHelper.TryEnableScanner();
     }
 }

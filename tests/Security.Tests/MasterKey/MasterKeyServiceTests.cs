@@ -107,7 +107,7 @@ namespace Security.Tests.MasterKey
         /// The phone's key hardware as IMasterKeyHardware describes it: a P-256 key per PIN key,
         /// each step an ECDH with the input hashed to a curve point; hold and biometric items by alias.
         /// </summary>
-        private sealed class Hardware : IMasterKeyHardware
+        internal sealed class Hardware : IMasterKeyHardware
         {
             public readonly Dictionary<string, ECDiffieHellman> PinKeys = new();
             public readonly Dictionary<string, byte[]> Items = new();
@@ -169,7 +169,7 @@ namespace Security.Tests.MasterKey
                     : HardwareResult<byte[]>.Fail(HardwareOutcome.KeyMissing);
         }
 
-        private sealed class Store : IWrapEntryStore
+        internal sealed class Store : IWrapEntryStore
         {
             public string Text;
             public bool Fails;
@@ -181,7 +181,7 @@ namespace Security.Tests.MasterKey
             public void Delete() => Text = null;
         }
 
-        private sealed class Counter : IAttemptCounter
+        internal sealed class Counter : IAttemptCounter
         {
             public int Count;
             public bool Fails;
