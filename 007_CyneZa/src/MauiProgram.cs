@@ -370,6 +370,17 @@ namespace CyneZa
 
             var app = builder.Build();
 
+            // At process start the database is brought up to date before any page or service reads it,
+            // and a failed move of it (ConfigureDatabase) is reported.
+            var databaseLogger = app.Services.GetRequiredService<ILogger<MauiApp>>();
+            if (DatabaseMoveError != null)
+                databaseLogger.LogError(DatabaseMoveError, "The database could not be moved, it is opened at {Path}", DatabasePath);
+            using (var dbContext = app.Services.GetRequiredService<IDbContextFactory<ApplicationContext>>().CreateDbContext())
+                Task.Run(() => CyneZa.Infrastructure.Utils.DatabaseUtils.InitializeDatabaseAtProcessStartAsync(dbContext, databaseLogger)).GetAwaiter().GetResult();
+
+            // Resolving starts it: the BLE unlock markers follow the workstation links from now on.
+            app.Services.GetRequiredService<BleWorkstationUnlockMarkerCoordinator>();
+
             return app;
         }
 

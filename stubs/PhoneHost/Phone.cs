@@ -33,6 +33,7 @@ sealed class Phone(MainLoop loop, AppDelegate app) : IPlatformApplication
         """;
 
     static readonly TimeSpan SettleTime = TimeSpan.FromSeconds(10);
+    const string Ready = "  [phone] ready";
 
     readonly Screen _screen = new();
     Window? _window;
@@ -51,7 +52,11 @@ sealed class Phone(MainLoop loop, AppDelegate app) : IPlatformApplication
         loop.Settle(SettleTime);
         Print();
 
+        // A program driving the phone (input redirected) sees each command echoed and a line when the
+        // screen after it is printed and the phone waits for the next command.
         var echo = Console.IsInputRedirected;
+        if (echo)
+            Console.WriteLine(Ready);
         var reader = new Thread(() =>
         {
             while (Console.ReadLine() is { } line)
@@ -77,6 +82,8 @@ sealed class Phone(MainLoop loop, AppDelegate app) : IPlatformApplication
             }
             loop.Settle(SettleTime);
             Print();
+            if (echo)
+                Console.WriteLine(Ready);
         }
 
         Quit();
@@ -93,10 +100,18 @@ sealed class Phone(MainLoop loop, AppDelegate app) : IPlatformApplication
 
         var context = new MauiContext(Services);
         _window = (Window)Application.CreateWindow(new ActivationState(context));
+        Alerts.Install(_window);
         // Each navigation page shown gets the platform's navigation view, as the phone's renderer does.
-        _window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Microsoft.Maui.Controls.Window.Page)) NavigationView.Attach(_window.Page, context); };
+        _window.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName != nameof(Microsoft.Maui.Controls.Window.Page))
+                return;
+            NavigationView.Attach(_window.Page, context);
+            Alerts.Attach(_window.Page);
+        };
         ((Microsoft.Maui.Controls.Application)Application).ModalPushed += (_, e) => NavigationView.Attach(e.Modal, context);
         NavigationView.Attach(_window.Page, context);
+        Alerts.Attach(_window.Page);
         Window.Created();
         app.FinishedLaunching?.Invoke(Services);
         Activate();

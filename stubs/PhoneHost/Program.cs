@@ -27,6 +27,8 @@ Console.WriteLine($"  [phone] data folder: {data}");
 var appAssembly = typeof(CyneZa.MauiProgram).Assembly;
 var loop = new MainLoop();
 Essentials.Install(data, appAssembly);
+// A workstation in Bluetooth range, when the data folder describes one (ble-workstation.json).
+Plugin.BLE.StandInWorkstation.Load(Path.Combine(data, "ble-workstation.json"))?.PutInRange();
 
 // What the app's AppDelegate (src/AppDelegate.cs, iOS only) does when the OS calls it.
 var appDelegate = new AppDelegate

@@ -39,7 +39,7 @@ sealed class Screen
     public static string Identity(Window? window)
     {
         var page = window is null ? null : CurrentPage(window);
-        return $"{page?.GetHashCode()}|{string.Join(",", MopupService.Instance.PopupStack.Select(p => p.GetHashCode()))}";
+        return $"{page?.GetHashCode()}|{string.Join(",", MopupService.Instance.PopupStack.Select(p => p.GetHashCode()))}|{string.Join(",", Alerts.Open.Select(a => a.GetHashCode()))}";
     }
 
     public static Page? CurrentPage(Window window)
@@ -76,11 +76,22 @@ sealed class Screen
         _lines.Clear();
         Camera = null;
 
+        // An alert is over everything; only the topmost one takes taps.
+        var alerts = Alerts.Open;
+        foreach (var alert in alerts.Reverse())
+        {
+            Line($"-- alert{(string.IsNullOrEmpty(alert.Title) ? "" : $" \"{alert.Title}\"")} --");
+            if (!string.IsNullOrEmpty(alert.Message))
+                Line($"   {alert.Message}");
+            foreach (var button in alert.Buttons)
+                Add("Button", button, null!, numbered: alert == alerts[^1], tap: () => alert.Answer(button));
+        }
+
         var popups = MopupService.Instance.PopupStack;
         foreach (var popup in popups.Reverse())
         {
             Line($"-- popup {popup.GetType().Name} --");
-            Walk(popup, numbered: true);
+            Walk(popup, numbered: alerts.Count == 0);
         }
 
         var page = window is null ? null : CurrentPage(window);
@@ -92,9 +103,9 @@ sealed class Screen
 
         var title = string.IsNullOrEmpty(page.Title) ? window!.Title : page.Title;
         Line($"== {page.GetType().Name}{(string.IsNullOrEmpty(title) ? "" : $" \"{title}\"")} ==");
-        var blocked = popups.Any(p => !p.BackgroundInputTransparent);
+        var blocked = alerts.Count > 0 || popups.Any(p => !p.BackgroundInputTransparent);
         if (blocked)
-            Line("   (behind the popup)");
+            Line(alerts.Count > 0 ? "   (behind the alert)" : "   (behind the popup)");
 
         Walk(page, numbered: !blocked);
 
@@ -182,6 +193,11 @@ sealed class Screen
             case Switch toggle:
                 Add("Switch", toggle.IsToggled ? "on" : "off", toggle, numbered,
                     toggle: () => { if (toggle.IsEnabled) toggle.IsToggled = !toggle.IsToggled; else Disabled(); });
+                return;
+
+            case RadioButton radio:
+                Add("Switch", $"{(radio.IsChecked ? "(o)" : "( )")} {radio.Content}", radio, numbered,
+                    toggle: () => { if (radio.IsEnabled) radio.IsChecked = true; else Disabled(); });
                 return;
 
             case CheckBox box:

@@ -226,9 +226,13 @@ namespace Plugin.BLE
             BleStandIn.OnLinkLost(this, reason);
         }
 
+        /// <summary>Peer side: the link ended, by either side.</summary>
+        public event Action LinkClosed;
+
         internal void CloseLink()
         {
             State = DeviceState.Disconnected;
+            LinkClosed?.Invoke();
             lock (_services)
             {
                 foreach (var service in _services)

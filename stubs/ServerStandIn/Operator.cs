@@ -23,6 +23,7 @@ sealed class Operator(State state, Workstation workstation)
           task password USER|CREDID UPN PASSWORD [active_directory|entra_id] [DOMAIN]
           task sync USER|CREDID ACCOUNTID local|ad|entra|microsoft LOGIN PASSWORD [URL] [OTPSECRET]
           task delete USER|CREDID ACCOUNTID
+          revoke USER|CREDID [forbid|off]             the phone is removed (mobile_not_found) or blocked (request_forbidden)
           version REQUIRED [RECOMMENDED]             app versions ("-" for none)
           profile sso|nfc|admin on|off | lifetime MINUTES | role user|admin | jwt MINUTES
           list                                       what the server keeps
@@ -126,6 +127,13 @@ sealed class Operator(State state, Workstation workstation)
                 break;
             case "task":
                 QueueTask(a);
+                break;
+            case "revoke":
+                foreach (var cred in state.FindCredentials(a[1]))
+                {
+                    cred.Revoked = a.Length < 3 ? "mobile_not_found" : a[2] == "forbid" ? "request_forbidden" : null;
+                    Console.WriteLine($"credential {cred.Id} of {cred.UserName}: {cred.Revoked ?? "allowed again"}");
+                }
                 break;
             case "version":
                 state.RequiredVersion = a[1] == "-" ? null : a[1];

@@ -173,7 +173,7 @@ app.MapPost("/api/mobile/jwt/{requestId}", async (string requestId, HttpRequest 
     try
     {
         var cred = await state.VerifyAssertionAsync((await Body(http))?["assertionResponse"], request);
-        return Data(state.IssueJwt(cred));
+        return cred.Revoked != null ? Revoked(cred) : Data(state.IssueJwt(cred));
     }
     catch (Exception ex) when (ex is Fido2VerificationException or InvalidOperationException or JsonException)
     {
@@ -182,8 +182,12 @@ app.MapPost("/api/mobile/jwt/{requestId}", async (string requestId, HttpRequest 
     }
 });
 
+IResult Revoked(PhoneCredential cred) =>
+    Error(cred.Revoked == "mobile_not_found" ? 404 : 403, cred.Revoked!, "the phone's access was revoked");
+
 app.MapGet("/api/mobile/verify-access", (HttpRequest http) =>
-    state.CredentialFromJwt(Bearer(http)) is null ? Results.Unauthorized() : Data(null));
+    state.CredentialFromJwt(Bearer(http)) is not { } cred ? Results.Unauthorized()
+    : cred.Revoked != null ? Revoked(cred) : Data(null));
 
 app.MapGet("/api/mobile/user-profile", (HttpRequest http) =>
     state.CredentialFromJwt(Bearer(http)) is null ? Results.Unauthorized() : Data(new JsonObject

@@ -35,6 +35,7 @@ sealed class PhoneCredential
     public string EncryptionKey = "";    // the phone's RSA public key, Base64
     public string Os = "", Model = "", AppVersion = "";
     public byte[] NfcKey = RandomNumberGenerator.GetBytes(4);
+    public string? Revoked;              // set by the operator: "mobile_not_found" or "request_forbidden"
 }
 
 /// <summary>A sign-in (SSO authorization) request, or a JWT request, waiting for an assertion.</summary>

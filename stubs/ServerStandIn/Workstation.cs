@@ -24,7 +24,7 @@ sealed class Vsc
 
 sealed class Workstation(IHubContext<MobileHub> cloudHub, IHubContext<LegacyHub> legacyHub)
 {
-    public readonly string Id = State.NewId();
+    public readonly string Id = Guid.NewGuid().ToString();   // a workstation id is a Guid, in the form the app compares (Guid.ToString())
     public readonly string ConnectionId = "ws-" + State.NewId();
     public string Name = "WORKSTATION-1", Domain = "", FullDomain = "", TenantId = Guid.NewGuid().ToString();
     public bool Approved = true;

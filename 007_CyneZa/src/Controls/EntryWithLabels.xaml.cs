@@ -14,14 +14,14 @@ namespace CyneZa.Controls
             BindableProperty.Create(nameof(TitleText), typeof(string), typeof(EntryWithLabels), string.Empty, BindingMode.TwoWay);
 
         public static readonly BindableProperty TextProperty =
-            BindableProperty.Create(nameof(Text), typeof(string), typeof(EntryWithLabels), string.Empty, BindingMode.OneWayToSource);
+            BindableProperty.Create(nameof(Text), typeof(string), typeof(EntryWithLabels), string.Empty, BindingMode.TwoWay);
 
         public static readonly BindableProperty PlaceholderProperty =
             BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(EntryWithLabels), string.Empty, BindingMode.TwoWay);
 
 
         public static readonly BindableProperty ErrorTextProperty =
-            BindableProperty.Create(nameof(ErrorText), typeof(string), typeof(EntryWithLabels), string.Empty, BindingMode.OneWayToSource);
+            BindableProperty.Create(nameof(ErrorText), typeof(string), typeof(EntryWithLabels), string.Empty, BindingMode.OneWay);
 
         public static readonly BindableProperty IsPasswordProperty =
             BindableProperty.Create(nameof(IsPassword), typeof(bool), typeof(EntryWithLabels), false, BindingMode.TwoWay);

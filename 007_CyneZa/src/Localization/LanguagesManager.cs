@@ -32,7 +32,7 @@ namespace CyneZa.Localization
             try
             {
                 LanguageModel newLanguage = null;
-                string sltdCult = Preferences.Get(Defines.SELECTED_CULTURE_KEY, string.Empty);
+                string sltdCult = AppSettings.Get(Defines.SELECTED_CULTURE_KEY, string.Empty);
                 
                 if (!string.IsNullOrEmpty(sltdCult))
                 {
@@ -81,7 +81,7 @@ namespace CyneZa.Localization
                 Thread.CurrentThread.CurrentCulture = CurrentLanguage.Culture;
                 Thread.CurrentThread.CurrentUICulture = CurrentLanguage.Culture;
 
-                Preferences.Set(Defines.SELECTED_CULTURE_KEY, languageModel.Culture.Name);
+                AppSettings.Set(Defines.SELECTED_CULTURE_KEY, languageModel.Culture.Name);
 
                 UpdateAvailableLanguages();
 

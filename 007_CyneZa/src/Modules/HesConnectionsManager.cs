@@ -56,6 +56,8 @@ namespace CyneZa.Modules
             await newConnection.Start(null);
 
             newConnection.ConnectionInterruptedByServer += ConnectionInterruptedByServer;
+            // Messages the server pushes on this connection (a VSC disabled at the workstation).
+            ActivatorUtilities.CreateInstance<SharedMessagesHandler>(_serviceProvider, new HesMessenger(newConnection)).Initialize();
 
             _ = _connections.TryAdd(ssoAccountModel.Id, newConnection);
             // The key is per account: the constant, an underscore, then the account id. For

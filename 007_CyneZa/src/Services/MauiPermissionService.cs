@@ -25,7 +25,12 @@ namespace CyneZa.Services
         }
 
         private static Task<PermissionStatus> CheckBluetoothStatusAsync() =>
+#if IOS
             Permissions.CheckStatusAsync<Permissions.Bluetooth>();
+#else
+            // The phone's stand-in permission (stubs/Devices): not determined until the primer asks.
+            StandIns.BluetoothPermissionStandIn.CheckStatusAsync();
+#endif
 
         public async Task<bool> RequestBluetoothPermissionAsync()
         {

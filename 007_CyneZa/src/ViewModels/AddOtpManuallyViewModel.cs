@@ -179,7 +179,7 @@ namespace CyneZa.ViewModels
         {
             return string.IsNullOrEmpty(SecretErrorText) &&
                 string.IsNullOrEmpty(AccountNameErrorText) &&
-                string.IsNullOrEmpty(SecretErrorText);
+                string.IsNullOrEmpty(SecondsErrorText);
         }
 
         private async void AddOtpEntry(object obj)

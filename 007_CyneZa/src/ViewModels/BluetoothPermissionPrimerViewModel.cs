@@ -97,7 +97,12 @@ namespace CyneZa.ViewModels
         }
 
         private static Task<PermissionStatus> RequestBluetoothPermissionOsAsync()
+#if IOS
             => Permissions.RequestAsync<Permissions.Bluetooth>();
+#else
+            // The phone's stand-in permission dialog (stubs/Devices).
+            => StandIns.BluetoothPermissionStandIn.RequestAsync();
+#endif
 
         private void TryComplete(bool proceed)
         {

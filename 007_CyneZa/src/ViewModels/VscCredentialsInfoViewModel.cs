@@ -6,6 +6,7 @@ using CyneZa.Modules.Ble.Services;
 using CyneZa.Modules.SSO.Models;
 using CyneZa.Modules.SSO.Services;
 using CyneZa.Pages;
+using CyneZa.Procedures;
 using Microsoft.Extensions.Logging;
 using System.Windows.Input;
 
@@ -24,6 +25,9 @@ namespace CyneZa.ViewModels
         private readonly IGenericOperationsFactory _genericOperationsFactory;
         private readonly IWorkstationBleOperationsService _bleOperationsService;
         private readonly ISSOAccountsService _ssoAccountsService;
+        private readonly IHesConnectionsManager _hesConnectionsManager;
+        private readonly IValvavanSSOAccountService _valvavanSSOAccountService;
+        private readonly IDiagnosticService _diagnosticService;
         private readonly ILogger<VscCredentialsInfoViewModel> _log;
 
         private VscWsCredentialsModel _credentials;
@@ -64,7 +68,7 @@ namespace CyneZa.ViewModels
         public bool HasV3SSOAccount => V3SSOAccountModel != null;
         public bool HasV4SSOAccount => V4SSOAccountModel != null;
 
-        /// <summary>The workstation has a live Bluetooth link, so it can be locked from here.</summary>
+        /// <summary>A legacy server credential: the workstation is locked through that server.</summary>
         public bool CanLock
         {
             get => _canLock;
@@ -89,6 +93,9 @@ namespace CyneZa.ViewModels
             IGenericOperationsFactory genericOperationsFactory,
             IWorkstationBleOperationsService bleOperationsService,
             ISSOAccountsService ssoAccountsService,
+            IHesConnectionsManager hesConnectionsManager,
+            IValvavanSSOAccountService valvavanSSOAccountService,
+            IDiagnosticService diagnosticService,
             ILogger<VscCredentialsInfoViewModel> log)
         {
             _navigationService = navigationService;
@@ -97,6 +104,9 @@ namespace CyneZa.ViewModels
             _genericOperationsFactory = genericOperationsFactory;
             _bleOperationsService = bleOperationsService;
             _ssoAccountsService = ssoAccountsService;
+            _hesConnectionsManager = hesConnectionsManager;
+            _valvavanSSOAccountService = valvavanSSOAccountService;
+            _diagnosticService = diagnosticService;
             _log = log;
 
             OpenSSOAccountCommand = new Command<SSOAccountModel>(async account =>
@@ -105,8 +115,8 @@ namespace CyneZa.ViewModels
                     await _navigationService.NavigateToPage<SSOAccountInfoPage>(account);
             });
             ShowOfflinePasswordCommand = new Command(async () => await OnShowOfflinePassword());
-            LockCommand = new Command(async () => await OnLock());
-            BleLockCommand = LockCommand;
+            LockCommand = new Command(async () => await OnServerLock());
+            BleLockCommand = new Command(async () => await OnLock());
             DeleteCommand = new Command(async () => await OnDelete());
         }
 
@@ -144,6 +154,30 @@ namespace CyneZa.ViewModels
             }
         }
 
+        /// <summary>Locks through the legacy server the credential was enrolled with (LockWorkstationProc shows its own result).</summary>
+        async Task OnServerLock()
+        {
+            try
+            {
+                var ssoAccount = string.IsNullOrEmpty(_credentials.V3SSOAccountId)
+                    ? (await _valvavanSSOAccountService.GetAllIncludingMigrated()).FirstOrDefault(a => a.ServerUrl == _credentials.ServerUrl)
+                    : await _valvavanSSOAccountService.GetByIdOrNull(_credentials.V3SSOAccountId);
+                if (ssoAccount == null)
+                {
+                    _toastsManager.ShowErrorToast(LocalizedResources.Instance["Toast.Error.Authorization"]);
+                    return;
+                }
+                var serverMessenger = await _hesConnectionsManager.GetServerMessenger(ssoAccount);
+                await new LockWorkstationProc(_workstation.WorkstationId, serverMessenger, _toastsManager, _popUpsManager, _diagnosticService, _log).Run(ssoAccount.SwVaultId);
+                await _hesConnectionsManager.RemoveConnection(ssoAccount.ServerUrl, ssoAccount.Id);
+            }
+            catch (Exception ex)
+            {
+                _log.LogError(ex, "Error while locking the workstation through the server");
+                _toastsManager.ShowErrorToast(LocalizedResources.Instance["Exception.PcLock.Failed"]);
+            }
+        }
+
         async Task OnDelete()
         {
             try
@@ -166,7 +200,8 @@ namespace CyneZa.ViewModels
             _workstation = param.WorkstationModel;
             RaisePropertyChanged(string.Empty);
 
-            CanLock = Guid.TryParse(_workstation?.WorkstationId, out var workstationId) && _bleOperationsService.IsConnected(workstationId);
+            CanLock = !credentials.IsCloudServer && _workstation != null;
+            ShowBleLockButton = Guid.TryParse(_workstation?.WorkstationId, out var workstationId) && _bleOperationsService.IsConnected(workstationId);
 
             try
             {

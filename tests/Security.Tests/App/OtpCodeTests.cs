@@ -14,7 +14,7 @@ namespace Security.Tests.App
         private static readonly byte[] Seed64 = Encoding.ASCII.GetBytes("1234567890123456789012345678901234567890123456789012345678901234");
 
         // RFC 4226 section 5.3: HMAC over the 8-byte big-endian counter, dynamic truncation.
-        private static string Code(byte[] key, OtpHashMode hash, long counter, int digits)
+        internal static string Code(byte[] key, OtpHashMode hash, long counter, int digits)
         {
             var message = BitConverter.GetBytes(counter);
             if (BitConverter.IsLittleEndian) Array.Reverse(message);

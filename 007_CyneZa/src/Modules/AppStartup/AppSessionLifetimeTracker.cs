@@ -126,7 +126,7 @@ public class AppSessionLifetimeTracker : IAppSessionLifetimeTracker
     {
         try
         {
-            return Preferences.Get(Defines.IS_AUTHENTICATION_PENDING, false);
+            return AppSettings.Get(Defines.IS_AUTHENTICATION_PENDING, false);
         }
         catch (Exception ex)
         {
@@ -139,7 +139,7 @@ public class AppSessionLifetimeTracker : IAppSessionLifetimeTracker
     {
         try
         {
-            Preferences.Set(Defines.IS_AUTHENTICATION_PENDING, true);
+            AppSettings.Set(Defines.IS_AUTHENTICATION_PENDING, true);
             _logger.LogInformation("Recorded an outstanding authentication demand: " + reason);
         }
         catch (Exception ex)
@@ -154,7 +154,7 @@ public class AppSessionLifetimeTracker : IAppSessionLifetimeTracker
     {
         try
         {
-            Preferences.Remove(Defines.IS_AUTHENTICATION_PENDING);
+            AppSettings.Remove(Defines.IS_AUTHENTICATION_PENDING);
             _logger.LogInformation("Cleared the outstanding authentication demand: " + reason);
         }
         catch (Exception ex)

@@ -90,6 +90,7 @@ namespace CyneZa.Modules.AppStartup
                     }
 
                     _storagePrepared = true;
+                    LanguagesManager.Initialize();
 
                     if (IsStopped)
                     {
@@ -101,8 +102,6 @@ namespace CyneZa.Modules.AppStartup
                         // Treated as a cold start, so OpenLoginPage sets the root instead of
                         // pushing, and HandleDeepLink takes its cold-start branch.
                         isResume = false;
-
-                        LanguagesManager.Initialize();
                     }
                 }
 

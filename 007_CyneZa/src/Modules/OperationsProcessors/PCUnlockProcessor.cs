@@ -129,7 +129,7 @@ namespace CyneZa.Modules.OperationsProcessors
 
         private async Task<OperationResult> RunUnlock(PCUnlockParams unlockParams)
         {
-            _isBluetoothOnlyUnlockPreferred = Preferences.Get(Defines.BLE_ONLY_PC_UNLOCK, false);
+            _isBluetoothOnlyUnlockPreferred = AppSettings.Get(Defines.BLE_ONLY_PC_UNLOCK, false);
             // If the account was added from workstation info and has no password, ask the user for one
             // and store it before even trying to wake the workstation over Bluetooth.
             bool hasPassword = await EnsurePasswordAsync(unlockParams);

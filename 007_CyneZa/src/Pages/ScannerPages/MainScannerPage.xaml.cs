@@ -14,6 +14,10 @@ namespace CyneZa.Pages.ScannerPages
         {
             BindingContext = viewModel;
             InitializeComponent();
+
+            // The camera runs while the scanner tab is on screen, as on the other scanner pages.
+            Appearing += (_, _) => { if (Utils.AppStateContainer.IsOnSleep == false) TurnOnScanner(); };
+            Disappearing += (_, _) => TurnOffScanner();
         }
 
         public override void TurnOnScanner()

@@ -108,7 +108,12 @@ namespace CyneZa.ViewModels.ScannerViewModels
 
                     // CheckStatusAsync reads the current status without prompting; the request
                     // itself happens in OnNavigatingTo.
+#if IOS
                     var cameraStatus = await Permissions.CheckStatusAsync<Permissions.Camera>();
+#else
+                    // The stand-in camera needs no permission.
+                    var cameraStatus = PermissionStatus.Granted;
+#endif
                     IsCameraAllowed = cameraStatus == PermissionStatus.Granted;
                     if (IsCameraAllowed)
                     {

@@ -138,6 +138,11 @@ namespace CyneZa.ViewModels.ScannerViewModels
 
                         _wasInfoDisplayed = true;
                     }
+                    else if (_wasInfoRead)
+                    {
+                        // Back from the operation page (cancelled or failed): scanning resumes.
+                        ResumeScanning();
+                    }
                 }
                 else
                 {

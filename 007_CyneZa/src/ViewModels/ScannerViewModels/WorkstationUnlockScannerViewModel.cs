@@ -140,7 +140,12 @@ namespace CyneZa.ViewModels.ScannerViewModels
                     #endregion
 
                     // This only checks the permission; the request happens in OnNavigatingTo.
+#if IOS
                     var cameraPermissionStatus = await Permissions.CheckStatusAsync<Permissions.Camera>();
+#else
+                    // The stand-in camera needs no permission.
+                    var cameraPermissionStatus = PermissionStatus.Granted;
+#endif
                     IsCameraAllowed = cameraPermissionStatus == PermissionStatus.Granted;
 
                     if (IsCameraAllowed)
