@@ -16,7 +16,8 @@ sealed class Operator(State state, Workstation workstation)
           workstation NAME [DOMAIN [FULLDOMAIN]]     name the stand-in workstation
           ws-account USER PASSWORD                   a Windows account of the workstation
           ws-approve on|off                          whether the server lets phones reach it
-          ws-disable VSCNAME                         the user disables a smart card at the workstation
+          ws-disable VSCNAME                         the user disables a smart card at the workstation (a legacy
+                                                     phone is told at its next operation there)
           enrol pla|la|entrapla USER [ACCOUNTTYPE]   workstation enrolment request (QR text)
           unlock                                     workstation unlock request (QR text)
           logon-settings FULLDOMAIN CSP CONFIG TEMPLATE   passwordless logon settings of a domain

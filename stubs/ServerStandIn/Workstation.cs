@@ -46,6 +46,7 @@ sealed class Workstation(IHubContext<MobileHub> cloudHub, IHubContext<LegacyHub>
     readonly List<Vsc> _vscs = new();
     readonly Dictionary<string, Vsc> _pendingVsc = new();                                        // by phone connection
     readonly Dictionary<string, (Vsc Vsc, RSA Key, string? RenewRequestId)> _pendingCsr = new(); // by phone connection
+    readonly List<(string Who, string VscName)> _disabledUntold = new();                        // legacy phones not connected then
 
     public string NewEnrolment(string kind, string user)
     {
@@ -88,8 +89,15 @@ sealed class Workstation(IHubContext<MobileHub> cloudHub, IHubContext<LegacyHub>
         }
         if (vsc == null) { Console.WriteLine("no such virtual smart card " + vscName); return; }
         Console.WriteLine($"[workstation] {vsc.Name} disabled by the user");
-        if (vsc.Peer != null)
-            await SendAsync(vsc.Peer, "VscAuthDisabledByUserSharedMessage", new JsonObject { ["VscName"] = vsc.Name });
+        if (vsc.Peer == null) return;
+        // A phone connects to the legacy server only while it runs an operation: it is told on its next one.
+        if (!vsc.Peer.Cloud && !LegacyHub.Vaults.ContainsKey(vsc.Peer.ConnectionId))
+        {
+            lock (_lock) _disabledUntold.Add((vsc.Peer.Who, vsc.Name));
+            Console.WriteLine($"[workstation] {vsc.Peer.Who} is told when its phone next reaches the workstation");
+            return;
+        }
+        await SendAsync(vsc.Peer, "VscAuthDisabledByUserSharedMessage", new JsonObject { ["VscName"] = vsc.Name });
     }
 
     static string? S(JsonObject m, string name) =>
@@ -121,6 +129,17 @@ sealed class Workstation(IHubContext<MobileHub> cloudHub, IHubContext<LegacyHub>
     public async Task ReceiveAsync(Peer peer, string type, JsonObject m)
     {
         Console.WriteLine($"[workstation] ← {peer.Who}: {type}");
+        if (!peer.Cloud)
+        {
+            List<string> untold;
+            lock (_lock)
+            {
+                untold = _disabledUntold.Where(d => d.Who == peer.Who).Select(d => d.VscName).ToList();
+                _disabledUntold.RemoveAll(d => d.Who == peer.Who);
+            }
+            foreach (var name in untold)
+                await SendAsync(peer, "VscAuthDisabledByUserSharedMessage", new JsonObject { ["VscName"] = name });
+        }
         try
         {
             switch (type)

@@ -79,18 +79,6 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job3_Lock_over_bluetooth_locks_the_linked_workstation()
-        {
-            var operations = Operations();
-            Assert.True((await operations.UnlockWorkstationAsync(Card(), applyVscOfflineCodesUpdateIfNeeded: false)).Success);
-
-            var result = await operations.LockWorkstationAsync(_workstation.Id);
-
-            Assert.True(result.Success, result.ResultTitle);
-            Assert.True(_workstation.Locked);
-        }
-
-        [Fact]
         public async Task Job3_Lock_without_a_link_fails()
         {
             var result = await Operations().LockWorkstationAsync(_workstation.Id);

@@ -1,15 +1,13 @@
 using System.Reflection;
+using System.Text.Json;
+using System.Text.RegularExpressions;
 using CyneZa.Communication.ServerMessaging;
 using CyneZa.Interfaces.Modules;
-using CyneZa.Interfaces.Services;
-using CyneZa.Models.Workstations;
 using CyneZa.Modules;
 using Microsoft.Data.Sqlite;
-using Microsoft.Extensions.Logging.Abstractions;
 using Security.Tests.App;
 using Security.Tests.Host;
 using Valvavan.SharedMessages.Logon;
-using Valvavan.SharedMessages.VscProvisioning;
 using Xunit;
 
 namespace Security.Tests.Jobs
@@ -75,7 +73,7 @@ namespace Security.Tests.Jobs
         }
 
         /// <summary>The last code without its connection id: the code of a legacy server.</summary>
-        public string LegacyQr => System.Text.RegularExpressions.Regex.Replace(Server.Qr!, "&connectionId=[^&]*", "");
+        public string LegacyQr => Regex.Replace(Server.Qr!, "&connectionId=[^&]*", "");
 
         /// <summary>Opens a workstation code; with two accounts on the server, links it to the cloud (older) or legacy one.</summary>
         public async Task<string> OpenAsync(string qr, bool legacy = false)
@@ -122,10 +120,20 @@ namespace Security.Tests.Jobs
             screen = await WaitForAsync(login + " | ");
             var lines = screen.Split('\n');
             var item = Array.FindIndex(lines, l => l.Contains("Item: WS-ALPHA | "));
-            var parts = lines[item].Split(" | ");
+            // A linked workstation's item also says what disconnecting does.
+            var parts = lines[item].Split(" | ").Where(p => !p.StartsWith("Disconnecting ")).ToArray();
             var index = Enumerable.Range(0, (parts.Length - 1) / 2).First(k => parts[1 + 2 * k] == login);
             var target = lines.Skip(item).Where(l => l.Contains("Button: " + button)).ElementAt(index);
             await Phone.RunAsync("tap " + target.Trim().Split('.')[0]);
+        }
+
+        /// <summary>Starts the app again on its data folder and signs in with the PIN.</summary>
+        public async Task RestartAsync()
+        {
+            await Phone.RestartAsync();
+            foreach (var digit in "1234")
+                await Phone.RunAsync($"tap \"{digit}\"");
+            await WaitForAsync("== WorkstationsPage");
         }
 
         public long Count(string sql)
@@ -265,9 +273,67 @@ namespace Security.Tests.Jobs
             await _w.Server.WaitForAsync("disabled");
             Assert.Equal(0, _w.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%lea'"));
         }
+
+        [Fact]
+        public async Task A_card_the_user_disables_at_the_workstation_leaves_the_phone_at_its_next_legacy_operation()
+        {
+            await _w.Server.CommandAsync("enrol pla dan");
+            await _w.OpenAsync(_w.LegacyQr, legacy: true);
+            var vsc = (await _w.Server.WaitForAsync("for dan provisioned")).Split(' ')[1];
+            await _w.Server.CommandAsync("ws-disable " + vsc);
+
+            await _w.WaitForAsync("dan | Passwordless");
+            await _w.TapCredentialAsync("dan");
+            await _w.WaitForAsync("User name: dan");
+            await _w.Phone.RunAsync("tap Lock workstation");
+            await _w.Server.WaitForAsync("VscAuthDisabledByUserSharedMessage");
+            await _w.WaitForAsync("The workstation for dan was deleted.");
+            await _w.WaitForAsync("== WorkstationsPage");
+            Assert.Equal(0, _w.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%dan'"));
+            // The toast goes after three seconds.
+            while (_w.Phone.Screen.Contains("-- popup"))
+                await _w.Phone.RunAsync("wait 1");
+        }
+
+        [Fact]
+        public async Task A_card_unlocked_over_bluetooth_locks_the_workstation_from_its_details_over_bluetooth()
+        {
+            await _w.Server.CommandAsync("enrol pla ivy");
+            await _w.OpenAsync(_w.Server.Qr!);
+            var pin = Regex.Match(await _w.Server.WaitForAsync("\"Pin\""), "\"Pin\":\"(\\d+)\"").Groups[1].Value;
+            await _w.Server.WaitForAsync("for ivy provisioned");
+            var list = await _w.Server.CommandAsync("list");
+            // The server's workstation comes in Bluetooth range holding the card; the user allowed Bluetooth before.
+            var ble = Path.Combine(_w.Phone.DataFolder, "ble-workstation.json");
+            File.WriteAllText(ble, JsonSerializer.Serialize(new
+            {
+                Id = Regex.Match(list, @"workstation (\S+) ").Groups[1].Value,
+                Name = "WS-ALPHA",
+                Cards = new[]
+                {
+                    new { User = "ivy", Domain = "CORP", Pin = pin, PhoneId = Regex.Match(list, @"user=ivy domain=CORP phone=(\S+)").Groups[1].Value },
+                },
+            }));
+            File.WriteAllText(Path.Combine(_w.Phone.DataFolder, "bluetooth-permission.txt"), "Granted");
+            try
+            {
+                await _w.RestartAsync();
+                await _w.TapCredentialAsync("ivy", "Unlock");
+                await _w.WaitForAsync("Button: Disconnect");
+                Assert.Contains("[workstation WS-ALPHA] unlocked with the virtual smart card of ivy", _w.Phone.Output);
+                await _w.TapCredentialAsync("ivy");
+                await _w.WaitForAsync("User name: ivy");
+                Assert.Contains("[workstation WS-ALPHA] locked by the phone", await _w.Phone.RunAsync("tap Lock workstation"));
+            }
+            finally
+            {
+                File.Delete(ble);
+                await _w.RestartAsync();
+            }
+        }
     }
 
-    /// <summary>The procedure rules the jobs rest on, and the pushed-message handler, through the app's own classes.</summary>
+    /// <summary>The procedure rules the jobs rest on, through the app's own classes.</summary>
     public class WorkstationProcedureTests
     {
         /// <summary>A messenger whose MessageReceived handlers the test raises (the stand-in records their add calls).</summary>
@@ -306,23 +372,6 @@ namespace Security.Tests.Jobs
             var messenger = Fake<IHesMessenger>.Create();
             await Assert.ThrowsAsync<TimeoutException>(() => RunLogon(Procedure("PcLogonWithPasswordUsingHesProc", "ws1", messenger.Object)));
             Assert.Contains(messenger.Calls, c => c.Name == "remove_MessageReceived");
-        }
-
-        [Fact]
-        public async Task A_card_the_user_disabled_at_the_workstation_is_deleted_from_the_phone()
-        {
-            var messenger = Fake<IHesMessenger>.Create();
-            var credentials = Fake<IVscWsCredentialsService>.Create();
-            var card = new VscWsCredentialsModel { VscName = "VSC-1", UserName = "bob" };
-            credentials.Returns["GetAllVscCredentialsAsync"] = new List<VscWsCredentialsModel> { new() { VscName = "VSC-2" }, card };
-            new SharedMessagesHandler(credentials.Object, Fake<IToastsManager>.Create().Object, messenger.Object,
-                Fake<INavigationService>.Create().Object, NullLogger<SharedMessagesHandler>.Instance).Initialize();
-
-            Assert.Contains(messenger.Calls, c => c.Name == "AddTypeToWhitelist" && (Type)c.Args[0] == typeof(VscAuthDisabledByUserSharedMessage));
-            Raise(messenger, new VscAuthDisabledByUserSharedMessage("ws1", "VSC-1"));
-            for (var i = 0; i < 50 && !credentials.Calls.Any(c => c.Name == "DeleteVscCredentialsAsync"); i++)
-                await Task.Delay(100);
-            Assert.Same(card, credentials.Calls.Single(c => c.Name == "DeleteVscCredentialsAsync").Args[0]);
         }
     }
 }
