@@ -1,3 +1,5 @@
+using Microsoft.Data.Sqlite;
+
 namespace Security.Tests.Host
 {
     /// <summary>
@@ -101,6 +103,53 @@ namespace Security.Tests.Host
                 await RunAsync("wait 1");
             }
             return Screen;
+        }
+
+        /// <summary>From the first screen of a new phone, goes through the onboarding to the registration scanner.</summary>
+        public async Task ToScannerAsync()
+        {
+            for (var slide = 2; slide <= 4; slide++)
+                await RunAsync("tap Next");
+            await RunAsync("tap Start");
+            await RunAsync("tap Got it");
+        }
+
+        /// <summary>Taps the PIN keys, digit by digit.</summary>
+        public async Task EnterPinAsync(string pin)
+        {
+            foreach (var digit in pin)
+                await RunAsync($"tap \"{digit}\"");
+        }
+
+        /// <summary>
+        /// Registers a new phone with the request that <paramref name="operatorCommand"/> makes the server print: scanned
+        /// from the onboarding (or, <paramref name="byLink"/>, opened as a link on it), confirmed, and the PIN set
+        /// twice; ends on the biometrics step.
+        /// </summary>
+        public async Task RegisterAsync(string operatorCommand, string pin, bool byLink = false)
+        {
+            if (!byLink)
+                await ToScannerAsync();
+            await Server!.CommandAsync(operatorCommand);
+            await RunAsync((byLink ? "link " : "scan ") + Server.Qr);
+            await WaitForAsync("Register this phone");
+            // The confirm button is the image button under the "Confirm" label.
+            await RunAsync("tap 4");
+            foreach (var page in new[] { "== SetPinPage", "== ConfirmPinPage" })
+            {
+                await WaitForAsync(page);
+                await EnterPinAsync(pin);
+            }
+            await WaitForAsync("== BiometricEnablingPage");
+        }
+
+        /// <summary>The number the query counts in the app's database.</summary>
+        public long Count(string sql)
+        {
+            using var db = new SqliteConnection($"Data Source={Path.Combine(DataFolder, "AppData", "valvavan.db")};Mode=ReadOnly;Pooling=False");
+            db.Open();
+            using var query = new SqliteCommand(sql, db);
+            return (long)query.ExecuteScalar()!;
         }
 
         /// <summary>Closes the app ("quit") and starts it again on the same data folder; returns the first screen.</summary>

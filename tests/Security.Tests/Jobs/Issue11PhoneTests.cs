@@ -20,16 +20,7 @@ namespace Security.Tests.Jobs
         {
             Server = await ServerSession.StartAsync();
             Phone = await PhoneSession.StartAsync(Server);
-            foreach (var command in new[] { "tap Next", "tap Next", "tap Next", "tap Start", "tap Got it" })
-                await Phone.RunAsync(command);
-            await Server.CommandAsync("signup alice");
-            await Phone.RunAsync("scan " + Server.Qr);
-            await Phone.RunAsync("tap 4");
-            for (var i = 0; i < 4; i++)
-                await Phone.RunAsync("tap 4");
-            for (var i = 0; i < 4; i++)
-                await Phone.RunAsync("tap 5");
-            await Phone.WaitForAsync("BiometricEnablingPage");
+            await Phone.RegisterAsync("signup alice", "1111");
             await Phone.RunAsync("tap Skip");
             await Server.CommandAsync("legacy carol");
             await Phone.RunAsync("link " + Server.Qr);
@@ -54,8 +45,7 @@ namespace Security.Tests.Jobs
         public async Task RestartAsync()
         {
             await Phone.RestartAsync();
-            for (var i = 0; i < 4; i++)
-                await Phone.RunAsync("tap 2");
+            await Phone.EnterPinAsync("1111");
             await Phone.WaitForAsync("WORKSTATION-1 |");
         }
 

@@ -13,25 +13,11 @@ namespace Security.Tests.Jobs
     [Collection(PhoneCollection.Name)]
     public class LinksScannerSettingsTests
     {
-        private static async Task PinAsync(PhoneSession phone, string pin)
-        {
-            foreach (var digit in pin)
-                await phone.RunAsync($"tap \"{digit}\"");
-        }
-
         /// <summary>Opens a legacy sign-up link on the onboarding screen, confirms it and sets the PIN 1234; ends on the tabs.</summary>
         private static async Task<PhoneSession> RegisterByLinkAsync(ServerSession server)
         {
             var phone = await PhoneSession.StartAsync(server);
-            await server.CommandAsync("legacy bob");
-            await phone.RunAsync("link " + server.Qr);
-            await phone.WaitForAsync("Register this phone");
-            await phone.RunAsync("tap 4");
-            await phone.WaitForAsync("== SetPinPage");
-            await PinAsync(phone, "1234");
-            await phone.WaitForAsync("== ConfirmPinPage");
-            await PinAsync(phone, "1234");
-            await phone.WaitForAsync("== BiometricEnablingPage");
+            await phone.RegisterAsync("legacy bob", "1234", byLink: true);
             await phone.RunAsync("tap Skip");
             await phone.WaitForAsync("Tab: Accounts");
             return phone;
@@ -91,7 +77,7 @@ namespace Security.Tests.Jobs
             Assert.Contains("Про застосунок", await phone.RunAsync("tap About"));
 
             Assert.Contains("Введіть PIN-код", await phone.RestartAsync());
-            await PinAsync(phone, "1234");
+            await phone.EnterPinAsync("1234");
             await phone.WaitForAsync("Tab: Сканер *");
         }
 

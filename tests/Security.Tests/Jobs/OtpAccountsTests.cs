@@ -24,29 +24,12 @@ namespace Security.Tests.Jobs
         {
             Server = await ServerSession.StartAsync();
             Phone = await PhoneSession.StartAsync(Server);
-            await Server.CommandAsync("signup alice");
-            for (var slide = 2; slide <= 4; slide++)
-                await Phone.RunAsync("tap Next");
-            await Phone.RunAsync("tap Start");
-            await Phone.RunAsync("tap Got it");
-            await Phone.RunAsync("scan " + Server.Qr);
-            await Phone.WaitForAsync("Register this phone");
-            // The confirm button is the image button under the "Confirm" label.
-            await Phone.RunAsync("tap 4");
-            await Phone.WaitForAsync("== SetPinPage");
-            await EnterPinAsync();
-            await Phone.WaitForAsync("== ConfirmPinPage");
-            await EnterPinAsync();
-            await Phone.WaitForAsync("== BiometricEnablingPage");
+            await Phone.RegisterAsync("signup alice", Pin);
             await Phone.RunAsync("tap Skip");
             await Phone.WaitForAsync("Tab: Accounts");
         }
 
-        public async Task EnterPinAsync()
-        {
-            for (var i = 0; i < 6; i++)
-                await Phone.RunAsync("tap \"1\"");
-        }
+        public const string Pin = "111111";
 
         public Task DisposeAsync()
         {
@@ -192,7 +175,7 @@ namespace Security.Tests.Jobs
             Assert.DoesNotContain("Label: ivy", list);
 
             Assert.Contains("== LoginPage", await Phone.RestartAsync());
-            await registered.EnterPinAsync();
+            await Phone.EnterPinAsync(RegisteredPhone.Pin);
             await Phone.WaitForAsync("Tab: Accounts");
             list = await ToAccountsAsync();
             Assert.Contains("Label: Renamed", list);

@@ -1,5 +1,4 @@
 using System.Text.Json.Nodes;
-using Microsoft.Data.Sqlite;
 using Security.Tests.Host;
 using Xunit;
 
@@ -12,14 +11,6 @@ namespace Security.Tests.Jobs
     [Collection(PhoneCollection.Name)]
     public class RegisterPinLoginTests
     {
-        private static async Task ToScannerAsync(PhoneSession phone)
-        {
-            for (var slide = 2; slide <= 4; slide++)
-                await phone.RunAsync("tap Next");
-            await phone.RunAsync("tap Start");
-            await phone.RunAsync("tap Got it");
-        }
-
         /// <summary>Types the PIN; with <paramref name="expect"/>, lets the app run until it prints that (or the data file <paramref name="inFile"/> holds it) and asserts it did.</summary>
         private static async Task PinAsync(PhoneSession phone, string pin, string? expect = null, string? inFile = null)
         {
@@ -43,27 +34,6 @@ namespace Security.Tests.Jobs
             await phone.RunAsync("tap 4");
         }
 
-        /// <summary>Signs the phone up and sets the PIN; ends on the biometrics step.</summary>
-        private static async Task RegisterAsync(PhoneSession phone, ServerSession server, string pin)
-        {
-            await server.CommandAsync("signup alice");
-            await ToScannerAsync(phone);
-            await ScanAndConfirmAsync(phone, server.Qr!);
-            await phone.WaitForAsync("== SetPinPage");
-            await PinAsync(phone, pin);
-            await phone.WaitForAsync("== ConfirmPinPage");
-            await PinAsync(phone, pin);
-            await phone.WaitForAsync("== BiometricEnablingPage");
-        }
-
-        private static long Count(PhoneSession phone, string table)
-        {
-            using var db = new SqliteConnection($"Data Source={Path.Combine(phone.DataFolder, "AppData", "valvavan.db")};Mode=ReadOnly;Pooling=False");
-            db.Open();
-            using var query = new SqliteCommand($"SELECT COUNT(*) FROM {table}", db);
-            return (long)query.ExecuteScalar()!;
-        }
-
         private static string Read(PhoneSession phone, params string[] path) => File.ReadAllText(Path.Combine([phone.DataFolder, .. path]));
 
         [Fact]
@@ -72,12 +42,12 @@ namespace Security.Tests.Jobs
             using var server = await ServerSession.StartAsync();
             using var phone = await PhoneSession.StartAsync(server);
             await server.CommandAsync("signup alice");
-            await ToScannerAsync(phone);
+            await phone.ToScannerAsync();
             await ScanAndConfirmAsync(phone, server.Qr!);
 
             Assert.Contains("Step 3 of", await phone.WaitForAsync("== SetPinPage"));
             await server.WaitForAsync("kept for alice");
-            Assert.Equal(1, Count(phone, "Fido2Credentials"));
+            Assert.Equal(1, phone.Count("SELECT COUNT(*) FROM Fido2Credentials"));
 
             await PinAsync(phone, "1234");
             Assert.Contains("Step 4 of", await phone.WaitForAsync("== ConfirmPinPage"));
@@ -98,7 +68,7 @@ namespace Security.Tests.Jobs
         {
             using var server = await ServerSession.StartAsync();
             using var phone = await PhoneSession.StartAsync(server);
-            await ToScannerAsync(phone);
+            await phone.ToScannerAsync();
 
             Assert.Contains("Wrong QR code", await phone.RunAsync("scan valvavan://authenticator/?action=signin&v=2&url=x&requestId=1"));
 
@@ -120,12 +90,12 @@ namespace Security.Tests.Jobs
             using var server = await ServerSession.StartAsync();
             using var phone = await PhoneSession.StartAsync(server);
             await server.CommandAsync("legacy bob");
-            await ToScannerAsync(phone);
+            await phone.ToScannerAsync();
             await ScanAndConfirmAsync(phone, server.Qr!);
 
             await phone.WaitForAsync("== SetPinPage");
             await server.WaitForAsync("registered");
-            Assert.Equal(1, Count(phone, "ValvavanSSOAccounts"));
+            Assert.Equal(1, phone.Count("SELECT COUNT(*) FROM ValvavanSSOAccounts"));
         }
 
         [Fact]
@@ -133,7 +103,7 @@ namespace Security.Tests.Jobs
         {
             using var server = await ServerSession.StartAsync();
             using var phone = await PhoneSession.StartAsync(server);
-            await RegisterAsync(phone, server, "1234");
+            await phone.RegisterAsync("signup alice", "1234");
             await phone.RunAsync("tap Enable");
             await phone.WaitForAsync("Tab: Accounts");
 
@@ -159,7 +129,7 @@ namespace Security.Tests.Jobs
         {
             using var server = await ServerSession.StartAsync();
             using var phone = await PhoneSession.StartAsync(server);
-            await RegisterAsync(phone, server, "1234");
+            await phone.RegisterAsync("signup alice", "1234");
             await phone.RunAsync("tap Skip");
             await phone.WaitForAsync("Tab: Accounts");
             await phone.RunAsync("tap Profile");
@@ -186,7 +156,7 @@ namespace Security.Tests.Jobs
             using var server = await ServerSession.StartAsync();
             await server.CommandAsync("profile lifetime 0");
             using var phone = await PhoneSession.StartAsync(server);
-            await RegisterAsync(phone, server, "1234");
+            await phone.RegisterAsync("signup alice", "1234");
             await phone.RunAsync("tap Skip");
             await phone.WaitForAsync("Tab: Accounts");
 
@@ -203,7 +173,7 @@ namespace Security.Tests.Jobs
         {
             using var server = await ServerSession.StartAsync();
             using var phone = await PhoneSession.StartAsync(server);
-            await RegisterAsync(phone, server, "1234");
+            await phone.RegisterAsync("signup alice", "1234");
             await phone.RunAsync("tap Skip");
             await phone.WaitForAsync("Tab: Accounts");
             await phone.RestartAsync();
@@ -226,7 +196,7 @@ namespace Security.Tests.Jobs
             {
                 using (var phone = await PhoneSession.StartAsync(server, folder))
                 {
-                    await RegisterAsync(phone, server, "1234");
+                    await phone.RegisterAsync("signup alice", "1234");
                     await phone.RunAsync("tap Skip");
                     await phone.WaitForAsync("Tab: Accounts");
                 }
@@ -252,7 +222,7 @@ namespace Security.Tests.Jobs
         {
             using var server = await ServerSession.StartAsync();
             using var phone = await PhoneSession.StartAsync(server);
-            await RegisterAsync(phone, server, "1234");
+            await phone.RegisterAsync("signup alice", "1234");
             await phone.RunAsync("tap Enable");
             await phone.WaitForAsync("Tab: Accounts");
             await phone.RunAsync("tap Profile");
@@ -269,8 +239,8 @@ namespace Security.Tests.Jobs
         {
             Assert.Equal("{}", Read(phone, "securestorage.json").Trim());
             Assert.Equal("{}", Read(phone, "AppData", "settings.json").Trim());
-            Assert.Equal(0, Count(phone, "Fido2Credentials"));
-            Assert.Equal(0, Count(phone, "UserProfiles"));
+            Assert.Equal(0, phone.Count("SELECT COUNT(*) FROM Fido2Credentials"));
+            Assert.Equal(0, phone.Count("SELECT COUNT(*) FROM UserProfiles"));
             var keys = Path.Combine(phone.DataFolder, "AppData", "SecureEnclave");
             Assert.True(!Directory.Exists(keys) || Directory.GetFiles(keys).Length == 0);
         }

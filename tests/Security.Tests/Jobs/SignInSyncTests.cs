@@ -62,20 +62,7 @@ namespace Security.Tests.Jobs
         private async Task<PhoneSession> RegisteredPhoneAsync(string operatorCommand)
         {
             var phone = await PhoneSession.StartAsync(Server);
-            for (var slide = 2; slide <= 4; slide++)
-                await phone.RunAsync("tap Next");
-            await phone.RunAsync("tap Start");
-            await phone.RunAsync("tap Got it");
-            await Server.CommandAsync(operatorCommand);
-            await phone.RunAsync("scan " + Server.Qr);
-            await ConfirmAsync(phone, "Register this phone");
-            foreach (var page in new[] { "== SetPinPage", "== ConfirmPinPage" })
-            {
-                await phone.WaitForAsync(page);
-                for (var i = 0; i < 6; i++)
-                    await phone.RunAsync("tap \"1\"");
-            }
-            await phone.WaitForAsync("== BiometricEnablingPage");
+            await phone.RegisterAsync(operatorCommand, "111111");
             await phone.RunAsync("tap Skip");
             await phone.WaitForAsync("Tab: Profile");
             return phone;

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using CyneZa.Communication.ServerMessaging;
 using CyneZa.Interfaces.Modules;
 using CyneZa.Modules;
-using Microsoft.Data.Sqlite;
 using Security.Tests.App;
 using Security.Tests.Host;
 using Valvavan.SharedMessages.Logon;
@@ -26,21 +25,7 @@ namespace Security.Tests.Jobs
         {
             Server = await ServerSession.StartAsync(443);
             Phone = await PhoneSession.StartAsync(Server);
-            await Server.CommandAsync("signup alice");
-            for (var slide = 2; slide <= 4; slide++)
-                await Phone.RunAsync("tap Next");
-            await Phone.RunAsync("tap Start");
-            await Phone.RunAsync("tap Got it");
-            await Phone.RunAsync("scan " + Server.Qr);
-            await Phone.WaitForAsync("Register this phone");
-            await Phone.RunAsync("tap 4");
-            foreach (var page in new[] { "== SetPinPage", "== ConfirmPinPage" })
-            {
-                await Phone.WaitForAsync(page);
-                foreach (var digit in "1234")
-                    await Phone.RunAsync($"tap \"{digit}\"");
-            }
-            await Phone.WaitForAsync("== BiometricEnablingPage");
+            await Phone.RegisterAsync("signup alice", "1234");
             await Phone.RunAsync("tap Skip");
             await Phone.WaitForAsync("Tab: Workstations");
 
@@ -131,17 +116,8 @@ namespace Security.Tests.Jobs
         public async Task RestartAsync()
         {
             await Phone.RestartAsync();
-            foreach (var digit in "1234")
-                await Phone.RunAsync($"tap \"{digit}\"");
+            await Phone.EnterPinAsync("1234");
             await WaitForAsync("== WorkstationsPage");
-        }
-
-        public long Count(string sql)
-        {
-            using var db = new SqliteConnection($"Data Source={Path.Combine(Phone.DataFolder, "AppData", "valvavan.db")};Mode=ReadOnly;Pooling=False");
-            db.Open();
-            using var query = new SqliteCommand(sql, db);
-            return (long)query.ExecuteScalar()!;
         }
 
         public Task DisposeAsync()
@@ -175,7 +151,7 @@ namespace Security.Tests.Jobs
             await _w.OpenAsync(_w.LegacyQr, legacy: true);
             await _w.Server.WaitForAsync("for ben provisioned");
             await _w.WaitForAsync("ben | Passwordless");
-            Assert.Equal(1, _w.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%ben' AND IsCloudServer = 0"));
+            Assert.Equal(1, _w.Phone.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%ben' AND IsCloudServer = 0"));
         }
 
         [Fact]
@@ -215,7 +191,7 @@ namespace Security.Tests.Jobs
             await _w.Server.WaitForAsync(@"unlocked for .\cora");
 
             await _w.WaitForAsync("== WorkstationsPage");
-            Assert.Equal(1, _w.Count(@"SELECT COUNT(*) FROM PasswordBasedWsCredentials WHERE Login = '.\cora'"));
+            Assert.Equal(1, _w.Phone.Count(@"SELECT COUNT(*) FROM PasswordBasedWsCredentials WHERE Login = '.\cora'"));
             await _w.WaitForAsync("cora | Password");
             await _w.TapCredentialAsync("cora");
             await _w.WaitForAsync("== EditWorkstationAccountPage");
@@ -223,7 +199,7 @@ namespace Security.Tests.Jobs
             await _w.WaitForAsync("ConfirmationPopup");
             await _w.Phone.RunAsync("tap 4");
             await _w.WaitForAsync("== WorkstationsPage");
-            Assert.Equal(0, _w.Count(@"SELECT COUNT(*) FROM PasswordBasedWsCredentials WHERE Login = '.\cora'"));
+            Assert.Equal(0, _w.Phone.Count(@"SELECT COUNT(*) FROM PasswordBasedWsCredentials WHERE Login = '.\cora'"));
         }
 
         [Fact]
@@ -271,7 +247,7 @@ namespace Security.Tests.Jobs
             await _w.WaitForAsync("Delete these credentials?");
             await _w.Phone.RunAsync("tap 4");
             await _w.Server.WaitForAsync("disabled");
-            Assert.Equal(0, _w.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%lea'"));
+            Assert.Equal(0, _w.Phone.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%lea'"));
         }
 
         [Fact]
@@ -289,7 +265,7 @@ namespace Security.Tests.Jobs
             await _w.Server.WaitForAsync("VscAuthDisabledByUserSharedMessage");
             await _w.WaitForAsync("The workstation for dan was deleted.");
             await _w.WaitForAsync("== WorkstationsPage");
-            Assert.Equal(0, _w.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%dan'"));
+            Assert.Equal(0, _w.Phone.Count("SELECT COUNT(*) FROM VscWsCredentials WHERE Login LIKE '%dan'"));
             // The toast goes after three seconds.
             while (_w.Phone.Screen.Contains("-- popup"))
                 await _w.Phone.RunAsync("wait 1");
