@@ -1,3 +1,5 @@
+using CyneZa.Interfaces.Services;
+using CyneZa.Localization;
 using CyneZa.Modules.AppStartup;
 using CyneZa.Pages;
 using CyneZa.Pages.PinPages;
@@ -9,15 +11,26 @@ public partial class App : Application
 {
     readonly IAppStartupHandler _appStartupHandler;
     readonly IAppSessionLifetimeTracker _appSessionLifetimeTracker;
+    readonly INavigationService _navigationService;
 
-    public App(IAppStartupHandler appStartupHandler, IAppSessionLifetimeTracker appSessionLifetimeTracker)
+    public App(IAppStartupHandler appStartupHandler, IAppSessionLifetimeTracker appSessionLifetimeTracker, INavigationService navigationService)
     {
         _appStartupHandler = appStartupHandler;
         _appSessionLifetimeTracker = appSessionLifetimeTracker;
+        _navigationService = navigationService;
 
         InitializeComponent();
 
         AppLinkingUtil.LinkRequested += AppLinkingUtil_LinkRequested;
+        LanguagesManager.LanguageChanged += LanguagesManager_LanguageChanged;
+    }
+
+    // The pages take their texts when they are created, so the shell comes up again in the new
+    // language, on the Profile tab where the language was chosen.
+    async void LanguagesManager_LanguageChanged(LanguageChangedArgs args)
+    {
+        await _navigationService.SetRootPage<AppShell>();
+        await _navigationService.NavigateToTab(TabPages.Settings);
     }
 
     /// <summary>

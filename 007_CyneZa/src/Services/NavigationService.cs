@@ -386,6 +386,10 @@ namespace CyneZa.Services
                         await CallOnClosing(removedPage);
                 }
 
+                // The modals go with the old root page as well.
+                foreach (var modal in Navigation.ModalStack.ToList())
+                    await CallOnClosing(modal);
+
                 // AppShell is set as the window page directly; any other page is wrapped in a NavigationPage.
                 if (shell is not null)
                 {

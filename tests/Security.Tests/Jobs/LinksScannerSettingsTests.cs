@@ -63,7 +63,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Language_switch_changes_the_texts_and_the_scanner_home_tab_opens_after_restart()
+        public async Task Language_switch_changes_the_texts_at_once_and_the_scanner_home_tab_opens_after_restart()
         {
             using var server = await ServerSession.StartAsync();
             using var phone = await RegisterByLinkAsync(server);
@@ -73,12 +73,17 @@ namespace Security.Tests.Jobs
             await phone.RunAsync("toggle 3");
             Assert.Contains("Ukrainian", await phone.RunAsync("tap English"));
             await phone.RunAsync("tap Ukrainian");
-            await phone.RunAsync("back");
-            Assert.Contains("Про застосунок", await phone.RunAsync("tap About"));
+            Assert.Contains("Про застосунок", await phone.WaitForAsync("Tab: Профіль *"));
 
             Assert.Contains("Введіть PIN-код", await phone.RestartAsync());
             await phone.EnterPinAsync("1234");
             await phone.WaitForAsync("Tab: Сканер *");
+
+            // The Profile page's own language row, back to English.
+            await phone.RunAsync("tap Профіль");
+            Assert.Contains("Ukrainian", await phone.RunAsync("tap 8"));
+            await phone.RunAsync("tap English");
+            Assert.Contains("Change PIN", await phone.WaitForAsync("Tab: Profile *"));
         }
 
         [Fact]

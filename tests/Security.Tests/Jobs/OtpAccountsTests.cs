@@ -169,6 +169,7 @@ namespace Security.Tests.Jobs
             await Phone.WaitForAsync("Label: hank2");
 
             await Phone.RunAsync($"tap {After(Phone.Screen, "ivy", "Button: (button)").Number}");
+            await Phone.WaitForAsync("Button: Delete");
             Assert.Contains("-- popup ConfirmationPopup --", await Phone.RunAsync("tap Delete"));
             await Phone.RunAsync("tap 4");
             var list = await Phone.WaitForAsync("Button: Add OTP");

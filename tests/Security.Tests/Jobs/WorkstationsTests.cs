@@ -272,14 +272,14 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task A_card_unlocked_over_bluetooth_locks_the_workstation_from_its_details_over_bluetooth()
+        public async Task After_a_server_unlock_the_primer_comes_again_and_a_card_unlocked_over_bluetooth_locks_the_workstation_from_its_details()
         {
             await _w.Server.CommandAsync("enrol pla ivy");
             await _w.OpenAsync(_w.Server.Qr!);
             var pin = Regex.Match(await _w.Server.WaitForAsync("\"Pin\""), "\"Pin\":\"(\\d+)\"").Groups[1].Value;
             await _w.Server.WaitForAsync("for ivy provisioned");
             var list = await _w.Server.CommandAsync("list");
-            // The server's workstation comes in Bluetooth range holding the card; the user allowed Bluetooth before.
+            // The server's workstation comes in Bluetooth range holding the card; Bluetooth is not yet answered.
             var ble = Path.Combine(_w.Phone.DataFolder, "ble-workstation.json");
             File.WriteAllText(ble, JsonSerializer.Serialize(new
             {
@@ -290,11 +290,18 @@ namespace Security.Tests.Jobs
                     new { User = "ivy", Domain = "CORP", Pin = pin, PhoneId = Regex.Match(list, @"user=ivy domain=CORP phone=(\S+)").Groups[1].Value },
                 },
             }));
-            File.WriteAllText(Path.Combine(_w.Phone.DataFolder, "bluetooth-permission.txt"), "Granted");
+            File.Delete(Path.Combine(_w.Phone.DataFolder, "bluetooth-permission.txt"));
             try
             {
                 await _w.RestartAsync();
+                // The server unlock's success replaces the page under the primer of the Bluetooth attempt beside it.
+                await _w.Server.CommandAsync("unlock");
+                await _w.UnlockAsync(_w.Server.Qr!, "ivy");
+                await _w.Server.WaitForAsync("unlocked for ivy");
+                await _w.Phone.WaitForAsync("== WorkstationsPage");
                 await _w.TapCredentialAsync("ivy", "Unlock");
+                await _w.Phone.WaitForAsync("== BluetoothPermissionPrimerPage");
+                await _w.Phone.RunAsync("tap Continue");
                 await _w.WaitForAsync("Button: Disconnect");
                 Assert.Contains("[workstation WS-ALPHA] unlocked with the virtual smart card of ivy", _w.Phone.Output);
                 await _w.TapCredentialAsync("ivy");
