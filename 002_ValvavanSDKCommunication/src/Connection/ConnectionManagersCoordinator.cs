@@ -10,7 +10,7 @@ namespace Valvavan.SDK.Communication.Connection
 {
     public sealed class ConnectionManagersCoordinator
     {
-        public IReadOnlyList<IConnectionManager> ActiveManagers => _activeManagers.AsReadOnly();
+        public IReadOnlyList<IConnectionManager> ActiveManagers { get { lock (_activeManagersLock) return _activeManagers.ToList().AsReadOnly(); } }
         public IReadOnlyCollection<IConnectionController> ConnectionControllers => _connectionControllers.AsReadOnly();
 
         readonly List<IConnectionManager> _activeManagers = new List<IConnectionManager>();
