@@ -47,7 +47,7 @@ namespace Valvavan.SDK.Communication.HES.Client
             {
                 foreach (var domain in _allowedCertificates)
                 {
-                    if (request.Address.AbsoluteUri.StartsWith(domain, StringComparison.InvariantCultureIgnoreCase))
+                    if (MatchesDomain(request.Address.AbsoluteUri, domain))
                     {
                         return true;
                     }
@@ -55,6 +55,14 @@ namespace Valvavan.SDK.Communication.HES.Client
             }
 
             return sslPolicyErrors == SslPolicyErrors.None;
+        }
+
+        static bool MatchesDomain(string uri, string domain)
+        {
+            if (string.IsNullOrEmpty(domain) || !uri.StartsWith(domain, StringComparison.InvariantCultureIgnoreCase))
+                return false;
+
+            return uri.Length == domain.Length || domain.EndsWith("/") || "/:?#".IndexOf(uri[domain.Length]) >= 0;
         }
 
         static void Log(ILog log, string message)
