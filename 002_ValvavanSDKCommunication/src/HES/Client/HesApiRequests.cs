@@ -25,8 +25,8 @@ namespace Valvavan.SDK.Communication.HES.Client
             var requestUrl = serverUrl + REGISTER_REQUEST;
             HttpContent stringContent = new StringContent(JsonSerializer.Serialize(workstationInfoDto), Encoding.UTF8, "application/json");
 
-            var client = new HttpClient();
-            HttpResponseMessage response = await client.PostAsync(requestUrl, stringContent);
+            using var client = new HttpClient();
+            using HttpResponseMessage response = await client.PostAsync(requestUrl, stringContent);
             
             if (!response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.BadRequest)
             {
@@ -49,8 +49,8 @@ namespace Valvavan.SDK.Communication.HES.Client
             StringUtils.EnsureTrailingChar(ref serverUrl, "/");
             var requestUrl = serverUrl + CHALLENGE_REQUEST;
 
-            var client = new HttpClient();
-            HttpResponseMessage response = await client.GetAsync(requestUrl);
+            using var client = new HttpClient();
+            using HttpResponseMessage response = await client.GetAsync(requestUrl);
             
             if (response.IsSuccessStatusCode)
             {
@@ -66,8 +66,8 @@ namespace Valvavan.SDK.Communication.HES.Client
             var requestUrl = serverUrl + TOKEN_REQUEST;
             HttpContent stringContent = new StringContent(JsonSerializer.Serialize(tokenCredentialsDTO), Encoding.UTF8, "application/json");
 
-            var client = new HttpClient();
-            HttpResponseMessage response = await client.PostAsync(requestUrl, stringContent);
+            using var client = new HttpClient();
+            using HttpResponseMessage response = await client.PostAsync(requestUrl, stringContent);
             string responseText = await response.Content.ReadAsStringAsync();
             if (response.IsSuccessStatusCode)
             {
