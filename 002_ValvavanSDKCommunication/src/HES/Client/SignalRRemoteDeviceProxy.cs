@@ -514,6 +514,11 @@ namespace Valvavan.SDK.Communication.HES.Client
         {
             _hubConnection.Closed -= HubConnection_Closed;
             _hubConnection.Closed += HubConnection_Closed;
+            if (_commandQueue != null)
+            {
+                UnsubscribeFromQueueAndConnectionEvents();
+                SubscribeToQueueAndConnectionEvents();
+            }
             await _hubConnection.StartAsync().ConfigureAwait(false);
         }
 
@@ -521,6 +526,8 @@ namespace Valvavan.SDK.Communication.HES.Client
         {
             await _hubConnection.StopAsync().ConfigureAwait(false);
             _hubConnection.Closed -= HubConnection_Closed;
+            if (_commandQueue != null)
+                UnsubscribeFromQueueAndConnectionEvents();
         }
 
         #region Incoming Requests from HES to device methods
@@ -637,6 +644,9 @@ namespace Valvavan.SDK.Communication.HES.Client
             catch (Exception ex)
             {
                 _log.WriteLine(ex.Message, LogErrorSeverity.Information);
+
+                if (hesResponse == null)
+                    await SendErrorMessageReply("RemoteCommandResponse", ex.Message);
             }
 
             if (hesResponse != null && hesResponse.Code != ValvavanErrorCode.Ok)
