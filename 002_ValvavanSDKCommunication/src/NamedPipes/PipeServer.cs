@@ -22,6 +22,7 @@ namespace Valvavan.SDK.Communication.NamedPipes
 
 
         readonly Logger _log;
+        private readonly object _clientsCountLock = new object();
         private readonly SynchronizationContext _synchronizationContext;
         public string ServerId { get; }
         readonly IDictionary<string, ICommunicationServer> _servers;
@@ -158,7 +159,10 @@ namespace Valvavan.SDK.Communication.NamedPipes
         {
             try
             {
-                ConnectedClientsCount++;
+                lock (_clientsCountLock)
+                {
+                    ConnectedClientsCount++;
+                }
                 OnClientConnected(eventArgs);
 
                 StartNamedPipeServer();
@@ -173,7 +177,10 @@ namespace Valvavan.SDK.Communication.NamedPipes
         {
             try
             {
-                ConnectedClientsCount--;
+                lock (_clientsCountLock)
+                {
+                    ConnectedClientsCount--;
+                }
                 OnClientDisconnected(eventArgs);
 
                 StopNamedPipeServer(eventArgs.ClientId);
