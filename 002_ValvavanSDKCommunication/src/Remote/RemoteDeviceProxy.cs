@@ -497,6 +497,10 @@ namespace Valvavan.SDK.Communication.Remote
 
         public Task Shutdown()
         {
+            if (_commandQueue != null)
+            {
+                UnsubscribeFromQueueAndConnectionEvents();
+            }
             return Task.CompletedTask;
         }
 
