@@ -117,7 +117,7 @@ namespace CyneZa.Core.Security
         /// <returns>Master password for encryption</returns>
         private static async Task<byte[]> CreateMasterPassword(byte[] pin)
         {
-            var aes = Aes.Create();
+            using var aes = Aes.Create();
             aes.GenerateIV();
             aes.GenerateKey();
             byte[] password = aes.Key;
