@@ -26,7 +26,9 @@ namespace CyneZa.Core.Utils
 
             // Add fails on a duplicate item, so any existing entry is removed first.
             SecKeyChain.Remove(record);
-            SecKeyChain.Add(record);
+            var status = SecKeyChain.Add(record);
+            if (status != SecStatusCode.Success)
+                return Task.FromException(new System.InvalidOperationException($"Keychain add failed: {status}"));
 
             return Task.CompletedTask;
         }
