@@ -25,6 +25,10 @@ namespace CyneZa.Extensions
                     exceptionProblems.Add(innerEx.Message);
                 }
             }
+            else
+            {
+                exceptionProblems.Add(ex.Message);
+            }
 
             return string.Join("\n", exceptionProblems);
         }
