@@ -16,6 +16,11 @@ namespace Valvavan.BLE.Common
         {
             CommandCode = commandCode;
             IsResponseExpected = isResponseExpected;
+
+            if (IsResponseExpected)
+            {
+                _responseCompletionSource = new TaskCompletionSource<BleResponse>();
+            }
         }
 
         public BleCommand(BleIncomingMessage message)
