@@ -14,7 +14,7 @@ namespace CyneZa.SharedCore.Extensions
             {
                 exceptions.AddRange(aex.InnerExceptions.Select(e => e.Message));
             }
-            else if (ex.InnerException != null)
+            else
             {
                 exceptions.Add(ex.Message);
                 while (ex.InnerException != null)
