@@ -57,7 +57,10 @@ namespace CyneZa.Communication.Authorization
             var tokenResult = await _registry.GetTokenAsync(
                 credentialId,
                 cancellation => SignInAsync(serverAddress, credentialId, cancellation));
-            _lastToken = tokenResult;
+            if (credentialId == _fido2CredentialsId && serverAddress == _serverAddress)
+            {
+                _lastToken = tokenResult;
+            }
             
             return tokenResult.RawData;
         }
