@@ -63,11 +63,11 @@ namespace CyneZa.Communication
 
             var httpContent = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Accept.Clear();
             // Asks for JSON, the format the failure body is parsed as.
             httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent);
+            using HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent);
             _logger.LogInformation($"Finished {nameof(RegisterSoftwareVaultRequest)} {response.StatusCode} {response.ReasonPhrase}");
             if (response.IsSuccessStatusCode)
             {
