@@ -44,7 +44,7 @@ namespace CyneZa.Communication.ServerMessaging
 
         public async Task SendMessage(string recipientId, object msg)
         {
-            string json = JsonConvert.SerializeObject(msg, Formatting.None, new JsonSerializerSettings
+            string json = JsonConvert.SerializeObject(msg, typeof(object), Formatting.None, new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.Auto,
                 SerializationBinder = _typesBinder,
