@@ -92,7 +92,7 @@ namespace CyneZa.Communication
 
         public async Task<bool> Start(string address = null)
         {
-            if (_stopped || Interlocked.CompareExchange(ref _startLock, 1, 0) == 0)
+            if (Interlocked.CompareExchange(ref _startLock, 1, 0) == 0)
             {
                 try
                 {
@@ -271,10 +271,11 @@ namespace CyneZa.Communication
         {
             _log.LogInformation("Sending message: " + recipientId);
 
-            if (_hubConnectionState == HesConnectionState.Disconnected)
+            var connection = _connection;
+            if (_hubConnectionState == HesConnectionState.Disconnected || connection == null)
                 throw new ValvavanException(ValvavanErrorCode.ConnectionFailed);
 
-            ValvavanResponse response = await _connection.InvokeAsync<ValvavanResponse>("SendMessage", recipientId, dto).ConfigureAwait(false);
+            ValvavanResponse response = await connection.InvokeAsync<ValvavanResponse>("SendMessage", recipientId, dto).ConfigureAwait(false);
 
             if (!response.Succeeded)
                 throw new ServerActionException(response.ErrorCode, response.ErrorMessage);
@@ -353,6 +354,7 @@ namespace CyneZa.Communication
                 var retryRequestMessage = await CloneHttpRequestMessageAsync(request);
                 retryRequestMessage.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
 
+                response.Dispose();
                 response = await base.SendAsync(retryRequestMessage, cancellationToken);
             }
 
