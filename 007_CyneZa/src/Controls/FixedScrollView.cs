@@ -8,10 +8,30 @@ namespace CyneZa.Controls
     public class FixedScrollView : ScrollView
     {
 #if IOS
+        Foundation.NSObject? _didShowObserver;
+        Foundation.NSObject? _willHideObserver;
+
         public FixedScrollView()
         {
-            UIKit.UIKeyboard.Notifications.ObserveDidShow(OnKeyboardHasBeenShown);
-            UIKit.UIKeyboard.Notifications.ObserveWillHide(OnKeyboardHiding);
+            _didShowObserver = UIKit.UIKeyboard.Notifications.ObserveDidShow(OnKeyboardHasBeenShown);
+            _willHideObserver = UIKit.UIKeyboard.Notifications.ObserveWillHide(OnKeyboardHiding);
+        }
+
+        protected override void OnHandlerChanged()
+        {
+            base.OnHandlerChanged();
+            if (Handler == null)
+            {
+                _didShowObserver?.Dispose();
+                _didShowObserver = null;
+                _willHideObserver?.Dispose();
+                _willHideObserver = null;
+            }
+            else if (_didShowObserver == null)
+            {
+                _didShowObserver = UIKit.UIKeyboard.Notifications.ObserveDidShow(OnKeyboardHasBeenShown);
+                _willHideObserver = UIKit.UIKeyboard.Notifications.ObserveWillHide(OnKeyboardHiding);
+            }
         }
 
         void OnKeyboardHasBeenShown(object sender, UIKit.UIKeyboardEventArgs args)
@@ -42,7 +62,7 @@ namespace CyneZa.Controls
             if (diff > 0)
             {
                 Margin = new Thickness(Margin.Left, 0, Margin.Right, diff * DeviceDisplay.MainDisplayInfo.Density);
-                _ = ScrollToAsync(X, diff, true);
+                _ = ScrollToAsync(ScrollX, diff, true);
             }
         }
 #endif
