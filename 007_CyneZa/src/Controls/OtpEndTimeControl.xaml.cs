@@ -91,7 +91,9 @@ public partial class OtpEndTimeControl
             SKShader shader = SKShader.CreateLinearGradient(new SKPoint(0, 255),
                                                             new SKPoint(255, 0),
                                                             colors, (float[])null, SKShaderTileMode.Clamp);
+            SKShader oldShader = strokeArcPaint.Shader;
             strokeArcPaint.Shader = shader;
+            oldShader?.Dispose();
 
             path.AddArc(rect, ovalStartAngle, ovalSweepAngle);
             canvas.DrawPath(path, strokeArcPaint);
