@@ -16,6 +16,7 @@ public partial class ProgressActivity : ContentView
 
     SKCanvasView _canvas;
     bool _timerActive = true;
+    bool _timerRunning = true;
 
     float OvalStartAngle = 90;
     float OvalSweepAngle = 270;
@@ -49,31 +50,40 @@ public partial class ProgressActivity : ContentView
         Content = _canvas;
 
         this.Unloaded += OnUnloaded;
+        this.Loaded += OnLoaded;
 
         Dispatcher.StartTimer(TimeSpan.FromMilliseconds(16), OnTimerTick);
     }
 
 
 
+    void OnLoaded(object? sender, EventArgs e)
+    {
+        _timerActive = true;
+        _canvas.PaintSurface -= OnCanvasViewPaintSurface;
+        _canvas.PaintSurface += OnCanvasViewPaintSurface;
+
+        if (!_timerRunning)
+        {
+            _timerRunning = true;
+            Dispatcher.StartTimer(TimeSpan.FromMilliseconds(16), OnTimerTick);
+        }
+    }
+
     void OnUnloaded(object? sender, EventArgs e)
     {
-        this.Unloaded -= OnUnloaded;
-
         _timerActive = false;
         if (_canvas is not null)
         {
             _canvas.PaintSurface -= OnCanvasViewPaintSurface;
-            _canvas = null;
         }
-
-        _firstArcPaint.Dispose();
-        _secondArcPaint.Dispose();
     }
 
     bool OnTimerTick()
     {
         if (!_timerActive || _canvas is null)
         {
+            _timerRunning = false;
             return false;
         }
 
