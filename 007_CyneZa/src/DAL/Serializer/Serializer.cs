@@ -9,7 +9,7 @@ namespace CyneZa.DAL.Serializer
         {
             T data = default;
 
-            using (var fs = new FileStream(path, FileMode.OpenOrCreate))
+            using (var fs = new FileStream(path, FileMode.Open))
             {
                 data = (T)JsonSerializer.Deserialize(fs, typeof(T));
             }
