@@ -31,7 +31,7 @@ namespace CyneZa.Drawable
             canvas.Translate(info.Width / 2, info.Height / 2);
             canvas.Scale(info.Height / (bounds.Height * 1.8f));
             canvas.Translate(-bounds.MidX, -bounds.MidY);
-            SKPaint paint = new SKPaint();
+            using SKPaint paint = new SKPaint();
 
             SKColor color1;
             SKColor.TryParse("#0E5F93", out color1);
@@ -39,7 +39,7 @@ namespace CyneZa.Drawable
             SKColor.TryParse("#43C7D9", out color2);
             SKColor[] shaderColors = { color1, color2 };
 
-            var shader = SKShader.CreateLinearGradient(new SKPoint(0, 255), new SKPoint(255, 0), shaderColors, null, SKShaderTileMode.Clamp);
+            using var shader = SKShader.CreateLinearGradient(new SKPoint(0, 255), new SKPoint(255, 0), shaderColors, null, SKShaderTileMode.Clamp);
             paint.Shader = shader;
 
             canvas.DrawPath(path, paint);
