@@ -196,10 +196,9 @@ namespace CyneZa
                 return;
             }
 
-            // Checked as string prefixes; the custom scheme needs "/?" right after the host, but
-            // any URL starting with the https host matches, including one whose host only begins
-            // with it.
-            if (linkData.StartsWith("valvavan://authenticator/?") || linkData.StartsWith("https://applink.example"))
+            // Checked as string prefixes; the custom scheme needs "/?" right after the host, and
+            // the https host needs "/" right after it, so the host must match in full.
+            if (linkData.StartsWith("valvavan://authenticator/?") || linkData.StartsWith("https://applink.example/"))
             {
                 LifecycleDiagnostics.Log($"MainActivity#{InstanceId} OnNewIntent: stored link for handling");
                 AppLinkingUtil.SetLinking(linkData);
