@@ -285,7 +285,7 @@ namespace CyneZa
             services.AddDbContext<ApplicationContext>(options =>
                 options.UseSqlite($"Data Source={dbPath}"),
                 ServiceLifetime.Scoped,
-                ServiceLifetime.Scoped
+                ServiceLifetime.Singleton
             );
 
             services.AddDbContextFactory<ApplicationContext>(options =>
