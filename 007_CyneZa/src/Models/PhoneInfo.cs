@@ -35,6 +35,10 @@ namespace CyneZa.Models
         /// <returns>
         /// A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table. 
         /// </returns>
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => unchecked(
+            (((Id?.GetHashCode() ?? 0) * 31
+            + (Model?.GetHashCode() ?? 0)) * 31
+            + (OsVersion?.GetHashCode() ?? 0)) * 31
+            + (CurrentAppVersion?.GetHashCode() ?? 0));
     }
 }
