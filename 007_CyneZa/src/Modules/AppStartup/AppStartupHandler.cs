@@ -38,6 +38,7 @@ namespace CyneZa.Modules.AppStartup
         /// once.
         /// </summary>
         private bool _storagePrepared;
+        private int _linkFlowsStarted;
         /// <summary>
         /// Set once per handler, before the migration is awaited.
         /// </summary>
@@ -192,8 +193,11 @@ namespace CyneZa.Modules.AppStartup
                     // turned down.
                     if (!openedWithLink)
                     {
-                        await _navigationService.SetRootPage<OnboardingPage>();
-                        _wipeDataService.WipeAllData();
+                        var linkFlowsStarted = _linkFlowsStarted;
+                        await _wipeDataService.WipeAllData();
+                        // A registration link opened during the wipe keeps its page.
+                        if (linkFlowsStarted == _linkFlowsStarted)
+                            await _navigationService.SetRootPage<OnboardingPage>();
                     }
                 }
 
@@ -309,6 +313,7 @@ namespace CyneZa.Modules.AppStartup
             }
 
             _logger.LogInformation("Handling deep link for not registered user: " + url);
+            _linkFlowsStarted++;
             // The message goes out before the registration workflow starts.
             WeakReferenceMessenger.Default.Send(new AppOpenedWithLinkMessage());
             var handleLinkResult = await _flowsDirector.TryStartRegistrationWorkflowFromLink(url);
