@@ -76,10 +76,15 @@ sealed class ServerInitializationCoordinator : IServerInitializationCoordinator
                 Environment.CurrentManagedThreadId,
                 MainThread.IsMainThread);
 
-            // Reset registration state so a fresh list of pipelines can be started.
+            // Reset registration state so a fresh list of pipelines can be started; a pipeline still
+            // running stays registered and is shared, so it neither runs twice nor is cancelled.
             lock (_pipelineRegistrationLock)
             {
-                _initializationByServerUrl.Clear();
+                foreach (var entry in _initializationByServerUrl)
+                {
+                    if (entry.Value.IsCompleted)
+                        _initializationByServerUrl.TryRemove(entry.Key, out _);
+                }
             }
 
             var allAccounts = await _authenticatorFido2CredentialsService.GetFido2Credentials();
