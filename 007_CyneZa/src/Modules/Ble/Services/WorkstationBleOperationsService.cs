@@ -308,7 +308,7 @@ namespace CyneZa.Modules.Ble.Services
                     }
                     else
                     {
-                        throw new InvalidOperationException($"Unknown account type: {workstationCredential.GetType().Name}");
+                        throw new InvalidOperationException($"Unknown account type: {workstationCredential.Credential.GetType().Name}");
                     }
 
                     _logger.LogInformation("Workstation unlocked successfully");
