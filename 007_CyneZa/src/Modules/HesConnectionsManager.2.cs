@@ -50,7 +50,13 @@ namespace CyneZa.Modules
 
             newConnection.ConnectionInterruptedByServer += ConnectionInterruptedByServer;
 
-            _connections.TryAdd(ssoAccountModel.Id, newConnection);
+            var storedConnection = _connections.GetOrAdd(ssoAccountModel.Id, newConnection);
+            if (!ReferenceEquals(storedConnection, newConnection))
+            {
+                newConnection.ConnectionInterruptedByServer -= ConnectionInterruptedByServer;
+                await newConnection.Clear();
+                return storedConnection;
+            }
 
             var key = $"{Defines.PHONE_INFO_CACHE}_{ssoAccountModel.Id}";
             await UpdatePhoneInfo(newConnection, key, ssoAccountModel.SwVaultId);
