@@ -59,7 +59,12 @@ namespace CyneZa.Modules
             // Messages the server pushes on this connection (a VSC disabled at the workstation).
             ActivatorUtilities.CreateInstance<SharedMessagesHandler>(_serviceProvider, new HesMessenger(newConnection)).Initialize();
 
-            _ = _connections.TryAdd(ssoAccountModel.Id, newConnection);
+            if (!_connections.TryAdd(ssoAccountModel.Id, newConnection))
+            {
+                newConnection.ConnectionInterruptedByServer -= ConnectionInterruptedByServer;
+                await newConnection.Clear();
+                return await GetHesConnection(ssoAccountModel);
+            }
             // The key is per account: the constant, an underscore, then the account id. For
             // example, id "42" gives the constant followed by "_42".
             var phoneInfoCacheKey = Defines.PHONE_INFO_CACHE + "_" + ssoAccountModel.Id;
