@@ -50,6 +50,7 @@ namespace CyneZa.Modules
             var currentPage = AppWindow.CurrentPage;
             var currentModalPage = AppWindow.CurrentModalPage;
             bool wasLoginPageOpened = false;
+            bool loginNavigationFailed = false;
 
             if (_needToLogin)
             {
@@ -104,8 +105,10 @@ namespace CyneZa.Modules
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        _logger.LogError(ex, "Failed to show login page");
+                        loginNavigationFailed = true;
                     }
                 });
                 _logger.LogInformation($"Login page was opened: {wasLoginPageOpened}");
@@ -130,7 +133,8 @@ namespace CyneZa.Modules
                 }
             }
 
-            _needToLogin = false;
+            if (!loginNavigationFailed)
+                _needToLogin = false;
             return wasLoginPageOpened;
         }
 
