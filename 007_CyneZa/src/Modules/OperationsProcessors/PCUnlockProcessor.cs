@@ -476,9 +476,6 @@ namespace CyneZa.Modules.OperationsProcessors
                                     unlockParams.IsNewServerConnectionFlow,
                                     unlockParams.WorkstationConnectionId,
                                     unlockParams.RoutingId);
-
-                                if (isSuccess && string.IsNullOrEmpty(workstationId))
-                                    await _accountService.EditWorkstationId(accountModel.Id, unlockParams.UnlockingWorkstationId);
                             }
                             else if (accountBaseModel is VscWsCredentialsModel vscAuthCredentials)
                             {
