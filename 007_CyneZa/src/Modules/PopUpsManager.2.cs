@@ -76,8 +76,8 @@ public class PopUpsManager : IPopUpsManager
         {
             // The count includes this toast until the finally block, so the check after the delay
             // sees every toast of this kind still waiting. Example: two copies 300 ms apart leave
-            // the count at 2 when the first check runs at 1000 ms, so the first toast stays on the
-            // stack.
+            // the count at 2 when the first check runs at 1000 ms, so the first toast is closed by
+            // the later check.
             Interlocked.Increment(ref countOfCopiedToasts);
             var copiedToast = new Popups.ToastsViews.CopiedToast();
             await MainThread.InvokeOnMainThreadAsync(async () =>
@@ -92,11 +92,11 @@ public class PopUpsManager : IPopUpsManager
             {
                 try
                 {
-                    // The toast may already be gone, for example after CloseAll, so it is removed
-                    // only if it is still on the stack.
-                    if (Mopups.Services.MopupService.Instance.PopupStack.Contains(copiedToast))
+                    // A toast may already be gone, for example after CloseAll, so only the copied
+                    // toasts still on the stack are removed, earlier ones included.
+                    foreach (var toast in Mopups.Services.MopupService.Instance.PopupStack.OfType<Popups.ToastsViews.CopiedToast>().ToList())
                     {
-                        await Mopups.Services.MopupService.Instance.RemovePageAsync(copiedToast, true);
+                        await Mopups.Services.MopupService.Instance.RemovePageAsync(toast, true);
                     }
                 }
                 catch (Exception)
