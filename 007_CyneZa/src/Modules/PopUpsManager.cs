@@ -154,14 +154,14 @@ namespace CyneZa.Modules
 
                 await Task.Delay(1000);
 
-                // Only a call that finds itself the sole pending copied toast removes its toast.
-                // With two overlapping calls, the first sees 2 here and skips removal, and the
-                // second sees 1.
+                // Only a call that finds itself the sole pending copied toast removes the copied
+                // toasts. With two overlapping calls, the first sees 2 here and skips removal, and
+                // the second sees 1.
                 if (countOfCopiedToasts == 1)
                 {
                     try
                     {
-                        await MainThread.InvokeOnMainThreadAsync(() => RemoveIfPresentAsync(copiedToast));
+                        await ClosePopups<CopiedToast>();
                     }
                     catch (Exception)
                     {
@@ -197,7 +197,7 @@ namespace CyneZa.Modules
                 {
                     try
                     {
-                        await MainThread.InvokeOnMainThreadAsync(() => RemoveIfPresentAsync(successToast));
+                        await ClosePopups<SuccessToast>();
                     }
                     catch (Exception)
                     {
@@ -230,7 +230,7 @@ namespace CyneZa.Modules
                 {
                     try
                     {
-                        await MainThread.InvokeOnMainThreadAsync(() => RemoveIfPresentAsync(infoToast));
+                        await ClosePopups<InfoToast>();
                     }
                     catch (Exception)
                     {
