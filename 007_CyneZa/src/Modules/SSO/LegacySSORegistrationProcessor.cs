@@ -70,6 +70,7 @@ namespace CyneZa.Modules.SSO
         private readonly ILogger _log;
         private string _rsaKeysStoreKeyId;
         private bool _isVeryFirstRegistrationOperation;
+        private bool _keyPairCreatedByThisRun;
 
         public LegacySSORegistrationProcessor(
             INavigationService navigationService,
@@ -133,6 +134,7 @@ namespace CyneZa.Modules.SSO
         {
             var result = await ErrorsHandler.HandleHesServerOperationErrors(async () =>
             {
+                _keyPairCreatedByThisRun = false;
                 // The flow is disposed when the lambda exits, on both success and exception.
                 using var flow = _dataSessions.BeginFlow();
 
@@ -181,9 +183,13 @@ namespace CyneZa.Modules.SSO
                 var otp = new Totp(Base32Encoding.ToBytes(registrationParams.OtpSecret));
                 var verificationCode = otp.ComputeTotp();
 
-                // The key pair is created before the request because its public key is part of the
-                // request.
-                _RSAKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
+                // For a new account the key pair is created before the request because its public
+                // key is part of the request. A stored account keeps its existing key pair.
+                if (existingAccount == null)
+                {
+                    _RSAKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
+                    _keyPairCreatedByThisRun = true;
+                }
 
                 var model = _phoneInfoService.GetDeviceModel();
                 var os = _phoneInfoService.GetOsWithVersion();
@@ -292,7 +298,7 @@ namespace CyneZa.Modules.SSO
 
             // The key name is still unset when the failure happens before the account id is
             // chosen, for example in master-key preparation. In that case no keys are deleted.
-            if (!string.IsNullOrEmpty(_rsaKeysStoreKeyId))
+            if (_keyPairCreatedByThisRun && !string.IsNullOrEmpty(_rsaKeysStoreKeyId))
             {
                 _RSAKeysHelper.DeleteKeys(_rsaKeysStoreKeyId);
             }
