@@ -39,6 +39,7 @@ namespace CyneZa.Modules.SSO
 
         private string _rsaKeysStoreKeyId;
         private bool _isVeryFirstRegistrationOperation; // Flag to explicitly track first registration
+        private bool _rsaKeysCreated; // True when the key pair was created by the current attempt
 
         public SSORegistrationProcessor(
             Fido2AuthenticationHelper fido2AuthenticationHelper, 
@@ -109,6 +110,7 @@ namespace CyneZa.Modules.SSO
             return ErrorsHandler.HandleCloudServerOperationErrors(
                  async () =>
                  {
+                     _rsaKeysCreated = false;
                      if (_isVeryFirstRegistrationOperation)
                      {
                          bool encryptionInitialized = await _encryptionInitializationHelper.TryInitializeEncryptionWithTemporaryPinAsync();
@@ -142,6 +144,7 @@ namespace CyneZa.Modules.SSO
                      {
                          // Create new RSA key pair for new account
                          _rsaKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
+                         _rsaKeysCreated = true;
                      }
 
                      string encryptionKey = _rsaKeysHelper.GetBase64PublicKey(_rsaKeysStoreKeyId);
@@ -220,7 +223,7 @@ namespace CyneZa.Modules.SSO
             _log.LogError(ex, "Exception when trying to register SSO account");
 
             // Clean up any keys created during the failed registration attempt
-            if (!string.IsNullOrEmpty(_rsaKeysStoreKeyId))
+            if (_rsaKeysCreated && !string.IsNullOrEmpty(_rsaKeysStoreKeyId))
             {
                 _rsaKeysHelper.DeleteKeys(_rsaKeysStoreKeyId);
             }
