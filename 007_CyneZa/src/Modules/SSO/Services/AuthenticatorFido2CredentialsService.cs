@@ -178,6 +178,7 @@ namespace CyneZa.Modules.SSO.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Error when deleting credential data");
+                throw;
             }
         }
 
@@ -367,7 +368,8 @@ namespace CyneZa.Modules.SSO.Services
 
             await dbContext.SaveChangesAsync();
 
-            _fido2CredentialsRepository.Remove(CREDENTIALS_INFO_FILE_NAME);
+            _ssoAccountsInfoRepository.Remove(CREDENTIALS_INFO_FILE_NAME);
+            _ssoAccountsInfoList = new List<SSOAccountInfo>();
 
             _logger.LogInformation("FIDO2 migration completed. Migrated {Count} item(s).", migratedCount);
 
