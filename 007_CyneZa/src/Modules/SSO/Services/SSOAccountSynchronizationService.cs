@@ -155,7 +155,7 @@ namespace CyneZa.Modules.SSO.Services
                 }
 
                 // For other errors, don't change account status
-                return true;
+                return false;
             }
             catch (Exception ex2)
             {
