@@ -50,9 +50,16 @@ namespace CyneZa.Modules
         {
             Task.Run(async () =>
             {
-                if (obj is VscAuthDisabledByUserSharedMessage vscAuthDisabledByUserMsg)
+                try
                 {
-                    await OnVscAuthDisabledByUser(vscAuthDisabledByUserMsg);
+                    if (obj is VscAuthDisabledByUserSharedMessage vscAuthDisabledByUserMsg)
+                    {
+                        await OnVscAuthDisabledByUser(vscAuthDisabledByUserMsg);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _log.LogError(ex, "Failed to handle server message");
                 }
             });
         }
