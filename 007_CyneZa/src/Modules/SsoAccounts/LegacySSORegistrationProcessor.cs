@@ -34,9 +34,11 @@ namespace CyneZa.Modules.SsoAccounts
         readonly ILogger _log;
 
         /// <summary>
-        /// Empty until Start picks an account id; OnError deletes keys only when this is set.
+        /// Empty until Start picks an account id; OnError deletes keys only when this is set
+        /// and the pair was created by the current attempt.
         /// </summary>
         string _rsaKeysStoreKeyId;
+        bool _rsaKeysCreatedForAttempt;
         /// <summary>
         /// Set by GetModel and read inside Start, so GetModel must run first.
         /// </summary>
@@ -133,9 +135,12 @@ namespace CyneZa.Modules.SsoAccounts
                         Totp totp = new Totp(Base32Encoding.ToBytes(registrationParams.OtpSecret));
                         string verificationCode = totp.ComputeTotp();
 
-                        // The pair is created before the request because its public key is sent
-                        // with it. If anything after this throws, OnError deletes it.
-                        _RSAKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
+                        // A new account gets a pair created before the request because its public
+                        // key is sent with it; an existing account keeps its pair. If anything
+                        // after this throws, OnError deletes a pair created here.
+                        _rsaKeysCreatedForAttempt = account == null;
+                        if (_rsaKeysCreatedForAttempt)
+                            _RSAKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
 
                         string deviceModel = _phoneInfoService.GetDeviceModel();
                         string osName = _phoneInfoService.GetOsWithVersion();
@@ -250,7 +255,7 @@ namespace CyneZa.Modules.SsoAccounts
         {
             _log.LogError(ex, "Exception when trying to register legacy SSO account");
 
-            if (!string.IsNullOrEmpty(_rsaKeysStoreKeyId))
+            if (!string.IsNullOrEmpty(_rsaKeysStoreKeyId) && _rsaKeysCreatedForAttempt)
                 _RSAKeysHelper.DeleteKeys(_rsaKeysStoreKeyId);
 
             bool isTemporaryMode = Preferences.Get(Defines.IS_TEMPORARY_PIN_MODE, false);
