@@ -102,6 +102,8 @@ namespace CyneZa.Modules.SsoAccounts
         {
             return await ErrorsHandler.HandleCloudServerOperationErrors(async () =>
             {
+                _rsaKeysStoreKeyId = null;
+
                 // Initialize encryption with temporary PIN for the very first registration
                 if (_isVeryFirstRegistrationOperation)
                 {
@@ -124,7 +126,7 @@ namespace CyneZa.Modules.SsoAccounts
                 var existingSsoAccount = existingCredentials.FirstOrDefault();
                 string accountId = existingSsoAccount?.Id ?? Guid.NewGuid().ToString();
 
-                _rsaKeysStoreKeyId = "HICEK_" + accountId;
+                var rsaKeysStoreKeyId = "HICEK_" + accountId;
 
                 var model = _phoneInfoService.GetDeviceModel();
                 var OS = _phoneInfoService.GetOsWithVersion();
@@ -133,9 +135,10 @@ namespace CyneZa.Modules.SsoAccounts
                 
                 if (existingSsoAccount == null)
                 {
+                    _rsaKeysStoreKeyId = rsaKeysStoreKeyId;
                     _rsaKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
                 }
-                var encryptionKeyBase64 = _rsaKeysHelper.GetBase64PublicKey(_rsaKeysStoreKeyId);
+                var encryptionKeyBase64 = _rsaKeysHelper.GetBase64PublicKey(rsaKeysStoreKeyId);
 
                 var request = new CyneZaSignUpRequest()
                 {
