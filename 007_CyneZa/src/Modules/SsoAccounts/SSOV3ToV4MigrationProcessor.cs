@@ -98,15 +98,16 @@ namespace CyneZa.Modules.SsoAccounts
                 # endregion
 
                 # region register and authorize the v4 account
+                var existingCredentialIds = (await _fido2CredentialsService.GetFido2Credentials(c => c.RpId == assertionOptions.RpId)).Select(c => c.CredentialId).ToList();
                 var sreModel = _genericOperationsFactory.CreateSSORegistrationModel(url, v4QrCodeUrl, hideOverlay: false, showBackButton: false);
                 var sreResult = await sreModel.OperationTask();
                 // A failed registration is returned as-is, so the v3 account is left unmarked.
                 if (!sreResult.Success)
                     return sreResult;
 
-                // Takes the first stored credential whose RpId matches the assertion's RpId. This
-                // relies on the registration above having stored one; with none, it throws.
-                var newCredential = (await _fido2CredentialsService.GetFido2Credentials(c => c.RpId == assertionOptions.RpId)).FirstOrDefault()
+                // Takes the stored credential matching the assertion's RpId that did not exist before
+                // the registration above. This relies on the registration having stored one; with none, it throws.
+                var newCredential = (await _fido2CredentialsService.GetFido2Credentials(c => c.RpId == assertionOptions.RpId)).FirstOrDefault(c => !existingCredentialIds.Contains(c.CredentialId))
                     ?? throw new LocalizationException("Toast.Error.CredentialNotFound");
                 var authModel = _genericOperationsFactory.CreateSSOAuthorizationModel(assertionOptions, newCredential, url, originalRequestId);
                 var authResult = await authModel.OperationTask();
@@ -124,10 +125,11 @@ namespace CyneZa.Modules.SsoAccounts
                     var host = new Uri(url).Host;
                     await _notificationService.CreateAsync("Notification.SsoAccountMigratedToV4", newCredential.DisplayName, host);
                     # endregion
+
+                    _log.LogInformation("Successfully finished SSO v3→v4 migration");
+                    _diagnosticService.TrackEvent("SuccessfulSSOSignIn");
                 }
 
-                _log.LogInformation("Successfully finished SSO v3→v4 migration");
-                _diagnosticService.TrackEvent("SuccessfulSSOSignIn");
                 return authResult;
             }, OnError);
             return result;
