@@ -149,6 +149,7 @@ namespace CyneZa.Modules.SsoAccounts.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Error when deleting credential data");
+                throw;
             }
         }
 
@@ -235,6 +236,7 @@ namespace CyneZa.Modules.SsoAccounts.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Error when deleting all credentials");
+                throw;
             }
         }
 
@@ -310,7 +312,9 @@ namespace CyneZa.Modules.SsoAccounts.Services
             await dbContext.SaveChangesAsync();
             
             // Clear files after successful migration
-            _fido2CredentialsRepository.Remove(CREDENTIALS_INFO_FILE_NAME);
+            foreach (var info in credentialInfos)
+                _fido2CredentialsRepository.Remove(info.Id);
+            _ssoAccountsInfoRepository.Remove(CREDENTIALS_INFO_FILE_NAME);
             
             _logger.LogInformation("FIDO2 migration completed. Migrated {Count} item(s).", migratedCount);
             return migratedCount;
