@@ -37,6 +37,7 @@ namespace CyneZa.Modules.VersionCompatibility
         private readonly ILogger<VersionCompatibilityService> _logger;
         private readonly Lock _checkServerCompatibilityLock = new();
         private readonly Dictionary<string, Task<ServerVersionCompatibilityResultModel>> _checkServerCompatibilityExecutions = new(StringComparer.OrdinalIgnoreCase);
+        private readonly SemaphoreSlim _mergeSnapshotSemaphore = new(1, 1);
 
         public VersionCompatibilityService(
             IWebApiClient webApiClient,
@@ -290,6 +291,7 @@ namespace CyneZa.Modules.VersionCompatibility
 
         private async Task MergeSingleServerResultIntoStoredSnapshotAsync(ServerVersionCompatibilityResultModel serverResult)
         {
+            await _mergeSnapshotSemaphore.WaitAsync();
             try
             {
                 var appVersion = Microsoft.Maui.ApplicationModel.AppInfo.Current.VersionString;
@@ -316,6 +318,10 @@ namespace CyneZa.Modules.VersionCompatibility
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to merge per-server compatibility into cache");
+            }
+            finally
+            {
+                _mergeSnapshotSemaphore.Release();
             }
         }
 
