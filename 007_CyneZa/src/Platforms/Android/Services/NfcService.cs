@@ -92,14 +92,14 @@ namespace CyneZa.Platforms.Android.Services
 
             pendingIntent = PendingIntent.GetActivity(mainActivity, 0, nfcIntent, pendingIntentFlags);
 
-            techList = new string[][] { new string[] { nameof(NfcA) },
-                                        new string[] { nameof(NfcB) },
-                                        new string[] { nameof(NfcF) },
-                                        new string[] { nameof(NfcV) },
-                                        new string[] { nameof(IsoDep) },
-                                        new string[] { nameof(NdefFormatable) },
-                                        new string[] { nameof(MifareClassic) },
-                                        new string[] { nameof(MifareUltralight) }};
+            techList = new string[][] { new string[] { "android.nfc.tech.NfcA" },
+                                        new string[] { "android.nfc.tech.NfcB" },
+                                        new string[] { "android.nfc.tech.NfcF" },
+                                        new string[] { "android.nfc.tech.NfcV" },
+                                        new string[] { "android.nfc.tech.IsoDep" },
+                                        new string[] { "android.nfc.tech.NdefFormatable" },
+                                        new string[] { "android.nfc.tech.MifareClassic" },
+                                        new string[] { "android.nfc.tech.MifareUltralight" }};
 
             readerCallback = new ReaderCallback();
             writeTagFilters = new IntentFilter[] { tag, ndef, tech };
@@ -265,7 +265,7 @@ namespace CyneZa.Platforms.Android.Services
             cancellationToken.ThrowIfCancellationRequested();
 
             // 0x03 becomes AUTH0, so access from page 3 onward requires the password.
-            return await SetTagPasswordAsync(DetectedTag, password, 0x03);
+            return await SetTagPasswordAsync(DetectedTag, password, 0x03, cancellationToken: cancellationToken);
         }
         private async Task<bool> SetTagPasswordAsync(Tag tag, byte[] password, byte startPageToProtect, byte authLimit = 0, CancellationToken cancellationToken = default)
         {
@@ -296,9 +296,9 @@ namespace CyneZa.Platforms.Android.Services
                 var configPages = await nfc.ReadPagesAsync(228);
                 cancellationToken.ThrowIfCancellationRequested();
                 byte config0 = configPages[0];
-                config0 &= unchecked((byte)~(1 << 1)); // Clear bit 1
-                config0 &= unchecked((byte)~0b1_1100_0); // Clear old authLimit bits
-                config0 |= (byte)(authLimit << 2); // Set new authLimit bits
+                config0 &= unchecked((byte)~(1 << 7)); // Clear bit 7
+                config0 &= unchecked((byte)~0b111); // Clear old authLimit bits
+                config0 |= authLimit; // Set new authLimit bits
                 var newConfigPage = new byte[] { config0, configPages[1], configPages[2], configPages[3] };
                 await nfc.WritePageAsync(228, newConfigPage);
 
@@ -500,8 +500,8 @@ namespace CyneZa.Platforms.Android.Services
                 var configPages = await nfc.ReadPagesAsync(228);
 
                 byte config0 = configPages[0];
-                config0 &= unchecked((byte)~(1 << 1));     // Clear PROT bit 1
-                config0 &= unchecked((byte)~0b1_1100_0); // Clear old authLimit bits
+                config0 &= unchecked((byte)~(1 << 7));     // Clear PROT bit 7
+                config0 &= unchecked((byte)~0b111); // Clear old authLimit bits
 
                 byte[] newConfigPage = new byte[] { config0, configPages[1], configPages[2], configPages[3] };
                 await nfc.WritePageAsync(228, newConfigPage);
