@@ -43,14 +43,18 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
 
         _tagOperation = operation;
         _operationTcs = new TaskCompletionSource<bool>();
+        var operationTcs = _operationTcs;
 
         // Cancelling invalidates the session. Whichever of this callback and DidInvalidate
         // completes the task first wins.
-        cancellationToken.Register(() =>
+        var registration = cancellationToken.Register(() =>
         {
+            if (operationTcs.Task.IsCompleted)
+                return;
             _session?.InvalidateSession();
-            _operationTcs.TrySetCanceled();
+            operationTcs.TrySetCanceled();
         });
+        operationTcs.Task.ContinueWith(_ => registration.Dispose(), TaskScheduler.Default);
 
         // Polls only ISO 14443 tags and routes callbacks to this object.
         _session = new NFCTagReaderSession(NFCPollingOption.Iso14443, this, null)
@@ -261,7 +265,9 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
                 }
 
                 var readCmd = NSData.FromArray([0x30, 0xE3]);
-                var (configPage, _) = await tag.SendMiFareCommandAsync(readCmd);
+                var (configPage, readError) = await tag.SendMiFareCommandAsync(readCmd);
+                if (readError != null)
+                    return false;
 
                 // The write payload is four bytes: the first three read from page 0xE3, then AUTH0
                 // set to 0xFF.
@@ -272,7 +278,9 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
                     configPage[2],
                     0xFF
                 ]);
-                await tag.SendMiFareCommandAsync(writePwCmd);
+                var (_, writeError) = await tag.SendMiFareCommandAsync(writePwCmd);
+                if (writeError != null)
+                    return false;
 
                 return true;
             },
@@ -298,12 +306,16 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
             {
                 // Write PWD to address 0xE5 
                 var writePwCmd = NSData.FromArray([0xA2, 0xE5, .. password]);
-                await tag.SendMiFareCommandAsync(writePwCmd);
+                var (_, writePwError) = await tag.SendMiFareCommandAsync(writePwCmd);
+                if (writePwError != null)
+                    return false;
 
                 // Write PACK to address 0xE6
                 var pack = new byte[4] { 0, 0, 0, 0 };
                 var writeCmd = NSData.FromArray([0xA2, 0xE6, .. pack]);
-                await tag.SendMiFareCommandAsync(writeCmd);
+                var (_, writePackError) = await tag.SendMiFareCommandAsync(writeCmd);
+                if (writePackError != null)
+                    return false;
 
                 // Read the configuration page 0xE4
                 var readCmd = NSData.FromArray([0x30, 0xE4]);
@@ -317,7 +329,9 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
                 modifyConfig &= 0b11100011;
 
                 var writeConfigCmd = NSData.FromArray([0xA2, 0xE4, modifyConfig, configPage[1], configPage[2], configPage[3]]);
-                await tag.SendMiFareCommandAsync(writeConfigCmd);
+                var (_, writeConfigError) = await tag.SendMiFareCommandAsync(writeConfigCmd);
+                if (writeConfigError != null)
+                    return false;
 
                 // Read the configuration page 0xE3
                 var pwdAuthCmd = NSData.FromArray([0x30, 0xE3]);
@@ -325,7 +339,9 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
 
                 // Keeps the first three bytes of page 0xE3 and replaces only the fourth, AUTH0.
                 var writePAckCmd = NSData.FromArray([0xA2, 0xE3, configPage2[0], configPage2[1], configPage2[2], 0xE5]);
-                await tag.SendMiFareCommandAsync(writePAckCmd);
+                var (_, writeAuthError) = await tag.SendMiFareCommandAsync(writePAckCmd);
+                if (writeAuthError != null)
+                    return false;
 
                 return true;
             },
@@ -341,25 +357,31 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
         // The message is built before the session, so a bad URL fails before any scan begins.
         var ndefMessage = CreateUrlNdefMessage(url);
 
-        return StartSessionAndWaitForCompletion(
+        return EnsureSucceededAsync(StartSessionAndWaitForCompletion(
             async (tag) =>
             {
                 var error = await tag.WriteNdefMessageAsync(ndefMessage);
                 if (error != null)
                 {
-                    // DidDetectTags catches this and completes with false, so the returned Task
-                    // succeeds even when the write fails.
+                    // DidDetectTags catches this and completes with false, which the returned
+                    // Task reports as a failure.
                     throw new NSErrorException(error);
                 }
 
                 return true;
             },
             alertMessage,
-            cancellationToken);
+            cancellationToken));
     }
 
 
     #region Private Methods
+
+    private static async Task EnsureSucceededAsync(Task<bool> operation)
+    {
+        if (!await operation)
+            throw new InvalidOperationException("Writing the URL to the tag failed.");
+    }
 
     private NFCNdefMessage CreateUrlNdefMessage(string url)
     {
