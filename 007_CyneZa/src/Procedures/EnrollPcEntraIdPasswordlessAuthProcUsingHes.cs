@@ -79,6 +79,7 @@ namespace CyneZa.Procedures
             finally
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived; ;
+                _timer.Stop();
                 _timer.Elapsed -= Timer_Elapsed;
             }
         }
