@@ -63,6 +63,8 @@ namespace CyneZa.Procedures
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived;
                 _timer.Elapsed -= Timer_Elapsed;
+                _timer.Stop();
+                _timer.Dispose();
             }
         }
 
