@@ -52,6 +52,7 @@ namespace CyneZa.Procedures
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived;
                 _timer.Elapsed -= Timer_Elapsed;
+                _timer.Dispose();
             }
         }
 
