@@ -19,7 +19,8 @@ namespace CyneZa.Security
         /// CryptographicException until Initialize runs.
         /// </summary>
         static SecureString _masterPassword = new SecureString();
-        internal static bool IsInitialized => _masterPassword != null && _masterPassword.Length != 0;
+        static readonly object _keyLock = new object();
+        internal static bool IsInitialized { get { lock (_keyLock) return _masterPassword != null && _masterPassword.Length != 0; } }
 
         internal static void Initialize(byte[] masterKey)
         {
@@ -29,28 +30,37 @@ namespace CyneZa.Security
 
             // Atomic swap, so a concurrent reader gets either the old or the new SecureString,
             // never a partly assigned field.
-            var exchanged = Interlocked.Exchange(ref _masterPassword, password);
-            exchanged?.Dispose(); // dispose no longer-referenced instance
+            lock (_keyLock)
+            {
+                var exchanged = Interlocked.Exchange(ref _masterPassword, password);
+                exchanged?.Dispose(); // dispose no longer-referenced instance
+            }
         }
 
         internal static byte[] CopyMasterKey()
         {
-            return ConvertSecureStringToBytes(_masterPassword);
+            lock (_keyLock)
+            {
+                return ConvertSecureStringToBytes(_masterPassword);
+            }
         }
 
         internal static void Deinitialize()
         {
             // Reset to an empty SecureString instead of null so the not-initialized checks keep
             // applying.
-            var exchanged = Interlocked.Exchange(ref _masterPassword, new SecureString());
-            exchanged?.Dispose();
+            lock (_keyLock)
+            {
+                var exchanged = Interlocked.Exchange(ref _masterPassword, new SecureString());
+                exchanged?.Dispose();
+            }
         }
 
         internal static byte[] Encrypt(byte[] data)
         {
             try
             {
-                byte[] masterKey = ConvertSecureStringToBytes(_masterPassword);
+                byte[] masterKey = CopyMasterKey();
                 return Valvavan.SDK.Communication.Security.CryptoHelper.Encrypt(data, masterKey, CryptoKeyType.AEAD);
             }
             catch (TimeoutException)
@@ -73,7 +83,7 @@ namespace CyneZa.Security
         {
             try
             {
-                byte[] masterKey = ConvertSecureStringToBytes(_masterPassword);
+                byte[] masterKey = CopyMasterKey();
                 Valvavan.SDK.Communication.Security.CryptoHelper.EncryptToFile(data, fileNamePath, masterKey, CryptoKeyType.AEAD);
             }
             catch (TimeoutException)
@@ -86,7 +96,7 @@ namespace CyneZa.Security
         {
             try
             {
-                byte[] masterKey = ConvertSecureStringToBytes(_masterPassword);
+                byte[] masterKey = CopyMasterKey();
                 return Valvavan.SDK.Communication.Security.CryptoHelper.Decrypt(encryptedData, masterKey, CryptoKeyType.AEAD);
             }
             catch (TimeoutException)
@@ -105,7 +115,7 @@ namespace CyneZa.Security
         {
             try
             {
-                byte[] masterKey = ConvertSecureStringToBytes(_masterPassword);
+                byte[] masterKey = CopyMasterKey();
                 return Valvavan.SDK.Communication.Security.CryptoHelper.DecryptFromFile(fileNamePath, masterKey, CryptoKeyType.AEAD);
             }
             catch (TimeoutException)
