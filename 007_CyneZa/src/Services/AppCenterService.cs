@@ -94,14 +94,14 @@ class AppCenterService : Interfaces.Services.IAppCenterService
 
     async Task<string> GetAndroidSecret()
     {
-        var client = new HttpClient();
+        using var client = new HttpClient();
         var secret = await client.GetStringAsync("https://authenticator-function.example/api/AndroidSecretFunction");
         return secret;
     }
 
     async Task<string> GetiOSSecret()
     {
-        var client = new HttpClient();
+        using var client = new HttpClient();
         return await client.GetStringAsync("https://authenticator-function.example/api/iOSSecretFunction");
     }
 }
