@@ -57,11 +57,13 @@ public class EncryptionService : IEncryptionService
         }
         catch (ValvavanException ex) when (ex.ErrorCode == ValvavanErrorCode.InvalidCredentialsProvided)
         {
+            CryptoHelper.Deinitialize();
             _log.LogError(ex.Message);
             return false;
         }
         catch (Exception ex)
         {
+            CryptoHelper.Deinitialize();
             _log.LogError(ex, "Exception when initializing encryption");
             return false;
         }
