@@ -73,6 +73,8 @@ namespace CyneZa.Services
             _fido2CredentialsRepository.Save(fido2Credential.Id, fido2Credential);
 
             GetFido2CredentialInfoList();
+            if (_ssoAccountsInfoList == null)
+                throw new IOException("Unable to read list of credentials");
             _ssoAccountsInfoList.Add(accountInfo);
             _ssoAccountsInfoRepository.Save(CREDENTIALS_INFO_FILE_NAME, _ssoAccountsInfoList);
 
@@ -124,7 +126,7 @@ namespace CyneZa.Services
             }
 
             _ssoAccountsInfoRepository.Remove(CREDENTIALS_INFO_FILE_NAME);
-            _ssoAccountsInfoList.Clear();
+            _ssoAccountsInfoList?.Clear();
 
             _logger.LogInformation("Successfully deleted all credentials");
         }
@@ -153,8 +155,9 @@ namespace CyneZa.Services
             catch (IOException ex)
             {
                 _logger.LogInformation("IOException when reading list of credentials: " + ex.Message);
-                _ssoAccountsInfoList ??= new List<SSOAccountInfo>();
-                return _ssoAccountsInfoList;
+                if (!_ssoAccountsInfoRepository.Contains(CREDENTIALS_INFO_FILE_NAME))
+                    _ssoAccountsInfoList ??= new List<SSOAccountInfo>();
+                return _ssoAccountsInfoList ?? new List<SSOAccountInfo>();
             }
         }
     }
