@@ -10,7 +10,19 @@ namespace CyneZa.Services
 
         public void HandleError(Exception ex)
         {
-            Application.Current.MainPage.DisplayAlert("Error", ex.Message, "OK").ConfigureAwait(false);
+            _ = DisplayAlertObserved(ex);
+        }
+
+        private async Task DisplayAlertObserved(Exception ex)
+        {
+            try
+            {
+                await DisplayAlert(ex);
+            }
+            catch (Exception alertEx)
+            {
+                System.Diagnostics.Debug.WriteLine(alertEx);
+            }
         }
 
         public async Task HandleErrorAsync(Exception ex)
