@@ -35,7 +35,7 @@ namespace CyneZa.Services
             if (!state)
             {
                 await Task.Delay(100);
-                _appStateTcs?.SetResult(true);
+                _appStateTcs?.TrySetResult(true);
             }
         }
 
@@ -573,13 +573,19 @@ namespace CyneZa.Services
             }
 
             var teardown = CallOnClosing(root);
-            if (teardown.IsCompleted)
+            if (teardown.IsFaulted)
+            {
+                _log.LogWarning(teardown.Exception, "Teardown of {Page} failed while releasing abandoned UI", root.GetType().Name);
+            }
+            else if (teardown.IsCompleted)
             {
                 _log.LogInformation("Released abandoned UI subscriptions for {Page}", root.GetType().Name);
             }
             else
             {
                 _log.LogWarning("Teardown of {Page} did not complete synchronously; some subscriptions may outlive the app close", root.GetType().Name);
+                var pageName = root.GetType().Name;
+                _ = teardown.ContinueWith(t => _log.LogWarning(t.Exception, "Teardown of {Page} failed while releasing abandoned UI", pageName), TaskContinuationOptions.OnlyOnFaulted);
             }
 
             DetachAbandonedTree(root);
