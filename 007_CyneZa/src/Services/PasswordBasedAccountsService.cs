@@ -302,8 +302,8 @@ namespace CyneZa.Services
 
             _logger.LogInformation($"Edited password-based account: {newLogin} (ID: {account.Id})");
 
-            // Return the account with the formatted login
-            account.UserName = newLogin;
+            // Return the account with the username taken back out of the formatted login
+            account.UserName = ExtractUsername(newLogin, (int)account.Type);
             return account;
         }
 
