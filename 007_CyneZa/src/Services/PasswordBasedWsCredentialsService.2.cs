@@ -241,6 +241,7 @@ namespace CyneZa.Services
                 var exists = await dbContext.PasswordBasedWsCredentials
                     .Where(c => credIds.Contains(c.Id) 
                         && c.Login == newLogin 
+                        && c.ServerUrl == account.ServerUrl
                         && c.Id != account.Id)
                     .AnyAsync();
                 if (exists)
