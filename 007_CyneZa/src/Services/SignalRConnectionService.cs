@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -21,6 +22,7 @@ namespace CyneZa.Services
     class SignalRConnectionService : ISignalRConnectionService
     {
         private readonly Dictionary<string, SignalRClientConnection> _serverConnections = new Dictionary<string, SignalRClientConnection>();
+        private readonly SemaphoreSlim _createLock = new SemaphoreSlim(1, 1);
         private readonly IAuthenticatorFido2CredentialsService _fido2CredentialsService;
         private readonly IDiagnosticService _diagnosticService;
         private readonly IServiceProvider _serviceProvider;
@@ -44,27 +46,46 @@ namespace CyneZa.Services
                 throw new LocalizationException("Toast.Error.Authorization");
             }
 
-            // Keyed by account, not URL: a later call with a different server URL still returns
-            // the existing connection.
-            if (_serverConnections.TryGetValue(sSOAccountId, out SignalRClientConnection signalRConnection))
+            await _createLock.WaitAsync();
+            try
             {
-                _logger.LogInformation("SignalR connection client for server {0} is already started. Returning existing item with connection Id {1}",
-                    serverUrl, signalRConnection.GetConnectionId());
+                // Keyed by account, not URL: a later call with a different server URL still returns
+                // the existing connection.
+                if (TryGetConnection(sSOAccountId, out SignalRClientConnection signalRConnection))
+                {
+                    _logger.LogInformation("SignalR connection client for server {0} is already started. Returning existing item with connection Id {1}",
+                        serverUrl, signalRConnection.GetConnectionId());
+                    return signalRConnection;
+                }
+
+                signalRConnection = GetSignalRClientConnection();
+                signalRConnection.Initialize(serverUrl, sSOAccountId);
+                // If Start throws, nothing is cached and no handler is attached.
+                await signalRConnection.Start();
+
+                // Attached only after Start completes, so state changes during startup never reach the
+                // handler.
+                signalRConnection.ConnectionStateChanged += SignalRConnection_ConnectionStateChanged;
+
+                lock (_serverConnections)
+                {
+                    _serverConnections[sSOAccountId] = signalRConnection;
+                }
+                _logger.LogInformation("Created SignalR connection client for server: {0}", serverUrl);
                 return signalRConnection;
             }
+            finally
+            {
+                _createLock.Release();
+            }
+        }
 
-            signalRConnection = GetSignalRClientConnection();
-            signalRConnection.Initialize(serverUrl, sSOAccountId);
-            // If Start throws, nothing is cached and no handler is attached.
-            await signalRConnection.Start();
-
-            // Attached only after Start completes, so state changes during startup never reach the
-            // handler.
-            signalRConnection.ConnectionStateChanged += SignalRConnection_ConnectionStateChanged;
-
-            _serverConnections.Add(sSOAccountId, signalRConnection);
-            _logger.LogInformation("Created SignalR connection client for server: {0}", serverUrl);
-            return signalRConnection;
+        private bool TryGetConnection(string sSOAccountId, out SignalRClientConnection signalRConnection)
+        {
+            lock (_serverConnections)
+            {
+                return _serverConnections.TryGetValue(sSOAccountId, out signalRConnection);
+            }
         }
 
         private void SignalRConnection_ConnectionStateChanged(object sender, HesConnectionState state)
@@ -77,7 +98,10 @@ namespace CyneZa.Services
                 {
                     // Removes by AuthCredentialsId, which must match the account id used as the
                     // key for the entry to be found.
-                    _serverConnections.Remove(signalRConnection.AuthCredentialsId);
+                    lock (_serverConnections)
+                    {
+                        _serverConnections.Remove(signalRConnection.AuthCredentialsId);
+                    }
                     _logger.LogInformation("Removed SignalR connection client for server after disconnecting by SignalR logic: {0}", signalRConnection.Address);
                 }
             }
@@ -86,13 +110,16 @@ namespace CyneZa.Services
         public async Task StopSignalRConnection(string serverAddress, string sSOAccountId)
         {
             // Unknown account ids are ignored; serverAddress only appears in the log.
-            if (_serverConnections.TryGetValue(sSOAccountId, out SignalRClientConnection signalRConnection))
+            if (TryGetConnection(sSOAccountId, out SignalRClientConnection signalRConnection))
             {
                 // Detached before Stop, so any state change raised while stopping does not reach
                 // the handler.
                 signalRConnection.ConnectionStateChanged -= SignalRConnection_ConnectionStateChanged;
                 await signalRConnection.Stop();
-                _serverConnections.Remove(sSOAccountId);
+                lock (_serverConnections)
+                {
+                    _serverConnections.Remove(sSOAccountId);
+                }
                 _logger.LogInformation("Stopped and removed SignalR connection client for server: {0}", serverAddress);
             }
         }
