@@ -351,6 +351,7 @@ public class VscAuthCredentialsService : IVscAuthCredentialsService
     /// </summary>
     public async Task<bool> AreCredentialsUnique(string username, string domain, string workstationId, string serverUrl)
     {
+        domain = string.IsNullOrWhiteSpace(domain) ? null : domain;
         // Check if account already exists
         var workstationAccount = await _dbContext.WorkstationAccounts
             .FirstOrDefaultAsync(w => w.WorkstationId == workstationId);
@@ -402,6 +403,7 @@ public class VscAuthCredentialsService : IVscAuthCredentialsService
     /// </summary>
     public async Task<VscAuthCredentialsModel?> GetVscCredentials(string username, string domain, string workstationId, string serverUrl)
     {
+        domain = string.IsNullOrWhiteSpace(domain) ? null : domain;
         var workstationAccount = await _dbContext.WorkstationAccounts
             .FirstOrDefaultAsync(w => w.WorkstationId == workstationId);
 
