@@ -409,11 +409,12 @@ namespace CyneZa.Services
 
             // Check for VSC credentials with the same criteria
             var credIds = workstation.VscWsCredentialsIds;
+            var storedDomain = string.IsNullOrWhiteSpace(domain) ? null : domain;
             var exists = await dbContext.VscWsCredentials
                .Where(c =>
                    credIds.Contains(c.Id) &&
                    c.Login == username &&
-                   c.Domain == domain &&
+                   c.Domain == storedDomain &&
                    c.ServerUrl == serverUrl)
                .AnyAsync();
 
@@ -475,11 +476,12 @@ namespace CyneZa.Services
                 }
 
                 var credIds = workstation.VscWsCredentialsIds;
+                var storedDomain = string.IsNullOrWhiteSpace(domain) ? null : domain;
                 var credential = await dbContext.VscWsCredentials
                     .FirstOrDefaultAsync(c =>
                         credIds.Contains(c.Id) &&
                         c.Login == username &&
-                        c.Domain == domain &&
+                        c.Domain == storedDomain &&
                         c.ServerUrl == serverUrl);
 
                 if (credential != null)
