@@ -376,7 +376,7 @@ public class VscWsCredentialsService(
         return !await dbContext.VscWsCredentials.
             AnyAsync(c => credIds.Contains(c.Id) &&
             c.Login == username &&
-            c.Domain == domain &&
+            c.Domain == (string.IsNullOrWhiteSpace(domain) ? null : domain) &&
             c.ServerUrl == serverUrl);
     }
 
@@ -417,7 +417,7 @@ public class VscWsCredentialsService(
         VscWsCredentials entity = await dbContext.VscWsCredentials.
             FirstOrDefaultAsync(c => credIds.Contains(c.Id) &&
             c.Login == username &&
-            c.Domain == domain &&
+            c.Domain == (string.IsNullOrWhiteSpace(domain) ? null : domain) &&
             c.ServerUrl == serverUrl);
 
         if (entity is not null)
