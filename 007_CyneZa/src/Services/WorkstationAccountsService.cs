@@ -225,7 +225,7 @@ public class WorkstationAccountsService : IWorkstationAccountsService
         return await dbContext.WorkstationAccounts
             .AsNoTracking()
             .Where(w => w.WorkstationId == workstationId && w.BleDeviceId != null)
-            .OrderByDescending(w => w.Id)
+            .OrderByDescending(w => w.CreatedDateTime)
             .Select(w => w.BleDeviceId)
             .FirstOrDefaultAsync();
     }
@@ -344,8 +344,6 @@ public class WorkstationAccountsService : IWorkstationAccountsService
                         workstationDict[fileAccount.WorkstationId].PasswordBasedWsCredentialsIds.Add(fileAccount.Id);
                     }
                 }
-
-                _accountFileManager.RemoveAll();
             }
 
             if (vscAccounts != null)
@@ -412,11 +410,12 @@ public class WorkstationAccountsService : IWorkstationAccountsService
                     }
                 }
 
-                _vscFileManager.RemoveAll();
             }
 
             var existingWorkstations = await dbContext.WorkstationAccounts.ToListAsync();
-            var existingWorkstationDict = existingWorkstations.ToDictionary(w => w.WorkstationId);
+            var existingWorkstationDict = existingWorkstations
+                .GroupBy(w => w.WorkstationId)
+                .ToDictionary(g => g.Key, g => g.First());
 
             foreach (var kvp in workstationDict)
             {
@@ -446,6 +445,11 @@ public class WorkstationAccountsService : IWorkstationAccountsService
             }
 
             await dbContext.SaveChangesAsync();
+
+            if (passwordBasedAccounts != null)
+                _accountFileManager.RemoveAll();
+            if (vscAccounts != null)
+                _vscFileManager.RemoveAll();
 
             _logger.LogInformation($"Successfully migrated {migratedCredentialsCount} credentials and {migratedWorkstationsCount} workstations from file to database");
             return migratedCredentialsCount + migratedWorkstationsCount;
@@ -489,6 +493,8 @@ public class WorkstationAccountsService : IWorkstationAccountsService
             {
                 workstation.PasswordBasedWsCredentialsIds.Remove(credentialId);
             }
+
+            workstation.VscWsCredentialsIds.Remove(credentialId);
 
             if (workstation.PasswordBasedWsCredentialsIds.Count == 0 && workstation.VscWsCredentialsIds.Count == 0)
             {
