@@ -47,7 +47,7 @@ namespace CyneZa.Utils
                 byte[] rpIdHash = SHA256.HashData(Encoding.UTF8.GetBytes(createOptions.Rp.Id));
                 uint signCount = 0;
 
-                ECDsa ecdsa = ECDsa.Create();
+                using ECDsa ecdsa = ECDsa.Create();
                 ecdsa.GenerateKey(ECCurve.NamedCurves.nistP256);
                 ECParameters ecParams = ecdsa.ExportParameters(false);
                 // Only the private key is kept. During assertion the public key is rebuilt from
@@ -130,7 +130,7 @@ namespace CyneZa.Utils
                 // uint.MaxValue this wraps to 0 in an unchecked context.
                 uint nextSignCount = signCount + 1;
 
-                var ecdsa = GetECDsaFromBytes(privateKey);
+                using var ecdsa = GetECDsaFromBytes(privateKey);
                 var ecdsaParams = ecdsa.ExportParameters(true);
 
                 CredentialPublicKey credentialPublicKey = GetCredentialPublicKey(ecdsaParams);
