@@ -19,7 +19,7 @@ public static class MauiExtensions
         if (Application.Current is not Application currentApp)
             return null;
 
-        return currentApp.FindMauiContext();
+        return currentApp.FindMauiContext(fallbackToAppMauiContext: false);
     }
 
     internal static IEnumerable<Element> GetParentsPath(this Element self)
