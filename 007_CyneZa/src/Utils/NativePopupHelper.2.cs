@@ -53,6 +53,8 @@ namespace CyneZa.Utils
 
             confirmAction.SetValueForKey(Color.FromArgb(confirmButtonColorHexString).ToPlatform(),
                 new Foundation.NSString("_titleTextColor"));
+            okAction.SetValueForKey(Color.FromArgb(cancelButtonColorHexString).ToPlatform(),
+                new Foundation.NSString("_titleTextColor"));
 
             alert.AddAction(okAction);
             alert.AddAction(confirmAction);
