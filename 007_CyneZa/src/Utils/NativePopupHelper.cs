@@ -46,6 +46,7 @@ public class NativePopupHelper
         // UIAlertAction has no public title-color property, so the color is set through key-value
         // coding. The hex string must parse as a MAUI color.
         confirmAction.SetValueForKey(Color.FromArgb(confirmButtonColorHexString).ToPlatform(), new NSString("_titleTextColor"));
+        cancelAction.SetValueForKey(Color.FromArgb(cancelButtonColorHexString).ToPlatform(), new NSString("_titleTextColor"));
         alerController.AddAction(cancelAction);
         alerController.AddAction(confirmAction);
 
