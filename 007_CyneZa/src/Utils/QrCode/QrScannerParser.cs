@@ -23,7 +23,10 @@ namespace CyneZa.Utils.QrCode
             // both "Secret=" and "secret=" present, the earlier one is read.
             if (scannedData.Contains(param))
             {
-                int lastIndexOfParam = scannedData.IndexOf(param, StringComparison.InvariantCultureIgnoreCase) + param.Length;
+                int indexOfParam = IndexOfKey(param, scannedData);
+                if (indexOfParam < 0) // param only found inside a longer key
+                    return string.Empty;
+                int lastIndexOfParam = indexOfParam + param.Length;
                 // A value ends at the next '&' after its key.
                 int lastIndexOfValue = scannedData.IndexOf('&', lastIndexOfParam);
 
@@ -33,7 +36,7 @@ namespace CyneZa.Utils.QrCode
 
                 // With no '&' after the key, IndexOf gives -1, so the value runs to the end of the
                 // text.
-                if (lastIndexOfValue <= lastIndexOfParam) // reached end of string before finding end of value
+                if (lastIndexOfValue < lastIndexOfParam) // reached end of string before finding end of value
                     lastIndexOfValue = scannedData.Length;
 
                 var buff = scannedData.Substring(lastIndexOfParam, lastIndexOfValue - lastIndexOfParam);
@@ -47,6 +50,21 @@ namespace CyneZa.Utils.QrCode
             // %XX sequences are decoded; '+' is kept as is.
             var result = Uri.UnescapeDataString(value);
             return result;
+        }
+
+        private static int IndexOfKey(string param, string scannedData)
+        {
+            int index = scannedData.IndexOf(param, StringComparison.InvariantCultureIgnoreCase);
+            if (param.Length == 0 || !char.IsLetterOrDigit(param[0]))
+                return index;
+            while (index > 0)
+            {
+                char before = scannedData[index - 1];
+                if (!char.IsLetterOrDigit(before) && before != '-' && before != '_')
+                    break;
+                index = scannedData.IndexOf(param, index + 1, StringComparison.InvariantCultureIgnoreCase);
+            }
+            return index;
         }
     }
 }
