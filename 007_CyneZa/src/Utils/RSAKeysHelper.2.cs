@@ -92,6 +92,12 @@ namespace CyneZa.Utils
 
             NSData signedData = privateKey.CreateSignature(SecKeyAlgorithm.RsaSignatureMessagePkcs1v15SHA256, NSData.FromArray(data), out NSError error);
 
+            if (error != null || signedData == null)
+            {
+                _logger.LogError("Error during Signing Data: " + error?.LocalizedDescription);
+                throw new CryptographicNativeException("Failed to sign data: " + error?.LocalizedDescription);
+            }
+
             return signedData.ToArray();
         }
 
