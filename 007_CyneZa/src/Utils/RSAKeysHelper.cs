@@ -160,6 +160,8 @@ namespace CyneZa.Utils
 #if IOS
             var privateKey = GetPrivateKey(keyId);
             var signature = privateKey.CreateSignature(SecKeyAlgorithm.RsaSignatureMessagePkcs1v15Sha256, NSData.FromArray(data), out NSError error);
+            if (error != null || signature == null)
+                throw new CryptographicNativeException($"Failed to sign data: {error?.LocalizedDescription}");
             return signature.ToArray();
 #else
             using var privateKey = GetPrivateKey(keyId);
@@ -191,7 +193,8 @@ namespace CyneZa.Utils
 
         public void CreateKeyPair(string keyId)
         {
-            CreatePrivateKey(keyId);
+            if (!CreatePrivateKey(keyId))
+                throw new CryptographicNativeException("Failed to create RSA key pair");
         }
 
         /// <summary>
