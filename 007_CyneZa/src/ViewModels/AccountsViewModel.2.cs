@@ -192,7 +192,7 @@ public class AccountsViewModel : ViewModelBase
             }
 
             //Remove deleted
-            foreach (var otpViewModel in OtpViewModels)
+            foreach (var otpViewModel in OtpViewModels.ToList())
             {
                 if (otpEntries.Any(o => o.Id == otpViewModel.Id) == false)
                 {
