@@ -240,7 +240,7 @@ namespace CyneZa.ViewModels
                         otpViewModel.Update(otpEntry);
                     }
                 }
-                foreach (var otpViewModel in OtpViewModels)
+                foreach (var otpViewModel in OtpViewModels.ToList())
                 {
                     if (!otpEntries.Any(o => o.Id == otpViewModel.Id))
                     {
@@ -263,6 +263,7 @@ namespace CyneZa.ViewModels
         {
             // A fresh collection means every view model is rebuilt on navigation, whereas
             // OnReturnedTo keeps the existing ones and only reconciles them.
+            OtpViewModels.ToList().ForEach(viewModel => viewModel.Dispose());
             OtpViewModels = new ObservableCollection<OtpViewModel>();
 
             // A null result is treated as no entries, which removes every listed account.
