@@ -71,9 +71,17 @@ namespace CyneZa.ViewModels
 
                         if (hardwareOutcome == HardwareOutcome.Success)
                         {
-                            UnlockOutcome unlockOutcome = await _encryptionService
-                                .UnlockWithBiometricAsync(_biometricCts?.Token ?? CancellationToken.None)
-                                .ConfigureAwait(false);
+                            UnlockOutcome unlockOutcome;
+                            try
+                            {
+                                unlockOutcome = await _encryptionService
+                                    .UnlockWithBiometricAsync(_biometricCts?.Token ?? CancellationToken.None);
+                            }
+                            catch
+                            {
+                                await _encryptionService.DisableBiometricAsync();
+                                throw;
+                            }
 
                             if (unlockOutcome == UnlockOutcome.Unlocked)
                             {
