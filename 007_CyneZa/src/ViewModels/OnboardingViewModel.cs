@@ -46,8 +46,8 @@ namespace CyneZa.ViewModels
         {
             _navigationService = navigationService;
 
-            // OnButtonPressed runs on a background task, and the command does not wait for it.
-            ButtonPressedCommand = new Command(() => Task.Run(OnButtonPressed));
+            // OnButtonPressed runs on the calling (UI) thread, and the command awaits it.
+            ButtonPressedCommand = new Command(async () => await OnButtonPressed());
             LinkCommand = new Command<string>((url) =>
             {
                 // The browser is opened from the main thread.
