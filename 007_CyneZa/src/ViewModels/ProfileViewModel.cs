@@ -309,7 +309,7 @@ namespace CyneZa.ViewModels
                 }
 
                 var logController = new LogController();
-                var compressedLogs = await logController.GetCompressedLogs();
+                using var compressedLogs = await logController.GetCompressedLogs();
 
                 // A null result means no archive could be built. No file is written and only a
                 // toast is shown.
