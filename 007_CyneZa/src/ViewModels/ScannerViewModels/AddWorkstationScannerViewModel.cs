@@ -8,6 +8,7 @@ using BarcodeScanning;
 using CyneZa.Interfaces.Modules;
 using CyneZa.Interfaces.Services;
 using Microsoft.Extensions.Logging;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.Maui.ApplicationModel;
@@ -69,8 +70,9 @@ namespace CyneZa.ViewModels.ScannerViewModels
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _log.LogError(ex, "Failed to handle scanned workstation code");
                 // Release the IsAnalyzing lock so the scanner does not get stuck
                 ResumeScanning();
                 throw;
