@@ -87,6 +87,10 @@ namespace CyneZa.ViewModels.ScannerViewModels
                             throw new LocalizationException("NfcConfigurationScannerPage.WrongQR");
                         }
                     }
+                    else
+                    {
+                        throw new LocalizationException("NfcConfigurationScannerPage.WrongQR");
+                    }
                 }
             }
             catch (LocalizationException ex)
