@@ -112,12 +112,13 @@ namespace CyneZa.ViewModels.ScannerViewModels
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
-                // Resumes scanning and clears the repeat guard before rethrowing, so an error
+                // Resumes scanning and clears the repeat guard before logging, so an error
                 // never leaves the scanner paused.
                 ResumeScanning();
-                throw;
+                _log.LogError(e, "Exception while handling scanned code");
+                _diagnosticService.TrackError(e);
             }
         }
 
