@@ -96,7 +96,7 @@ namespace CyneZa.ViewModels.ScannerViewModels
                     if (barcodeResult.DisplayValue.StartsWith("valvavan://authenticator/?"))
                     {
                         RepeatGuard.Hold(barcodeResult.DisplayValue);
-                        _log.LogInformation($"QR code scanned for workstation unlock: {barcodeResult.DisplayValue}");
+                        _log.LogInformation($"QR code scanned for workstation unlock: {WorkstationName}");
                         // _params must have been set by OnNavigatingTo; if it was not, this throws
                         // and the catch below resumes scanning.
                         await _flowDirector.StartWsSpecificUnlockWorkflow(
