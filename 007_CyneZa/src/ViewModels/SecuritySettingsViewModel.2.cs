@@ -86,33 +86,41 @@ public class SecuritySettingsViewModel : ViewModelBase
     {
         MainThread.BeginInvokeOnMainThread(async () =>
         {
-            if (_savedIsBiometricEnabled != IsBiometricEnabled &&
-                await _authenticationService.IsAvailableBiometric())
+            try
             {
-                try
+                if (_savedIsBiometricEnabled != IsBiometricEnabled &&
+                    await _authenticationService.IsAvailableBiometric())
                 {
-                    var hasPermission = await _authenticationService.AuthenticateBiometric(
-                        _biometricCts?.Token ?? default);
-
-                    if (hasPermission)
+                    try
                     {
-                        if (IsBiometricEnabled)
-                            _authenticationService.EnableBiometric();
+                        var hasPermission = await _authenticationService.AuthenticateBiometric(
+                            _biometricCts?.Token ?? default);
+
+                        if (hasPermission)
+                        {
+                            if (IsBiometricEnabled)
+                                _authenticationService.EnableBiometric();
+                            else
+                                _authenticationService.DisableBiometric();
+
+                            _savedIsBiometricEnabled = IsBiometricEnabled;
+                        }
                         else
-                            _authenticationService.DisableBiometric();
-
-                        _savedIsBiometricEnabled = IsBiometricEnabled;
+                        {
+                            IsBiometricEnabled = _savedIsBiometricEnabled;
+                        }
                     }
-                    else
+                    catch (OperationCanceledException)
                     {
+                        _log.LogDebug("Biometric authentication was canceled (e.g. page closed)");
                         IsBiometricEnabled = _savedIsBiometricEnabled;
                     }
                 }
-                catch (OperationCanceledException)
-                {
-                    _log.LogDebug("Biometric authentication was canceled (e.g. page closed)");
-                    IsBiometricEnabled = _savedIsBiometricEnabled;
-                }
+            }
+            catch (Exception ex)
+            {
+                _log.LogError(ex, "Error changing biometric setting");
+                IsBiometricEnabled = _savedIsBiometricEnabled;
             }
         });
     }
