@@ -173,17 +173,25 @@ namespace CyneZa.ViewModels
         /// </summary>
         async Task Create()
         {
-            if (await Methods.AskForRequiredPermissionAsync())
+            try
             {
-                await _navigationService.NavigateToPage<AddWorkstationScannerPage>();
+                if (await Methods.AskForRequiredPermissionAsync())
+                {
+                    await _navigationService.NavigateToPage<AddWorkstationScannerPage>();
+                }
+                else
+                {
+                    await _popUpsManager.ShowConfirmationPopup(
+                        LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Title"],
+                        LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Description"],
+                        LocalizedResources.Instance["Button.Settings"],
+                        OnOpenSettings);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await _popUpsManager.ShowConfirmationPopup(
-                    LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Title"],
-                    LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Description"],
-                    LocalizedResources.Instance["Button.Settings"],
-                    OnOpenSettings);
+                _log.LogError(ex, "Error while opening add workstation scanner");
+                _diagnosticService.TrackError(ex);
             }
         }
 
