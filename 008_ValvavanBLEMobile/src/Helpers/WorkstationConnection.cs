@@ -29,7 +29,6 @@ namespace Valvavan.BLE.Mobile.Helpers
             _workstationId = workstationId;
             _adapter = adapter ?? throw new ArgumentNullException(nameof(adapter));
             _logger = logger ?? throw new ArgumentNullException(nameof(logger));
-            _adapter.DeviceDiscovered += Adapter_DeviceDiscovered;
             _deviceInfo = deviceInfo;
 		}
 
@@ -128,6 +127,8 @@ namespace Valvavan.BLE.Mobile.Helpers
 
                 // Wait for the device with matching GUID to be discovered
                 _deviceTcs = new TaskCompletionSource<IDevice>();
+                _adapter.DeviceDiscovered -= Adapter_DeviceDiscovered;
+                _adapter.DeviceDiscovered += Adapter_DeviceDiscovered;
                 
                 // Scan timeout
                 const int totalTimeoutSeconds = 15;
@@ -136,6 +137,7 @@ namespace Valvavan.BLE.Mobile.Helpers
                 
                 if (await Task.WhenAny(_deviceTcs.Task, timeoutTask).ConfigureAwait(false) == timeoutTask)
                 {
+                    cancellationToken.ThrowIfCancellationRequested();
                     _deviceTcs.TrySetException(new DeviceNotFoundException($"Target device not found after {totalTimeoutSeconds} seconds of scanning"));
                     await _deviceTcs.Task.ConfigureAwait(false);
                     throw new DeviceNotFoundException($"Target device not found after {totalTimeoutSeconds} seconds of scanning");
@@ -167,6 +169,7 @@ namespace Valvavan.BLE.Mobile.Helpers
             {
                 // Clean up
                 _deviceTcs = null;
+                _adapter.DeviceDiscovered -= Adapter_DeviceDiscovered;
                 if (_semaphoreTaken)
                 {
                     s_connectSemaphore.Release();
