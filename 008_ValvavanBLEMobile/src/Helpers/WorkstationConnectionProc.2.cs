@@ -196,6 +196,7 @@ namespace Valvavan.BLE.Mobile.Helpers
             if (completedTask == timeoutTask)
             {
                 await StopScanningSafeAsync();
+                cancellationToken.ThrowIfCancellationRequested();
                 throw new DeviceNotFoundException($"Target device not found after {10} seconds of scanning");
             }
 
