@@ -670,8 +670,8 @@ public sealed class WorkstationConnectionProc
             endedIn = _endedIn;
             // A phase still in progress adds its time up to this call; for example, a scan entered
             // at 1200 ms and logged at 7300 ms shows 6100 ms.
-            if (endedIn != ConnectPhase.NotStarted && endedIn != ConnectPhase.Done)
-                phaseMs[(int)endedIn] = Math.Max(phaseMs[(int)endedIn], 0) + (long)(now - _phaseStartedAt).TotalMilliseconds;
+            if (_phase != ConnectPhase.NotStarted && _phase != ConnectPhase.Done)
+                phaseMs[(int)_phase] = Math.Max(phaseMs[(int)_phase], 0) + (long)(now - _phaseStartedAt).TotalMilliseconds;
         }
 
         _logger.LogInformation(
