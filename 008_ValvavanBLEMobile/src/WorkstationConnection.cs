@@ -50,6 +50,7 @@ public sealed class WorkstationConnection
 
             if (completedTask == timeoutTask)
             {
+                cancellationToken.ThrowIfCancellationRequested();
                 _deviceTcs.TrySetException(new DeviceNotFoundException($"Target device not found after {scanTimeoutSec} seconds of scanning"));
                 await _deviceTcs.Task.ConfigureAwait(false);
 
