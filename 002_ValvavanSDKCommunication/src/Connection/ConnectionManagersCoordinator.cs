@@ -11,7 +11,7 @@ namespace Valvavan.SDK.Communication.Connection
     public sealed class ConnectionManagersCoordinator
     {
         public IReadOnlyList<IConnectionManager> ActiveManagers { get { lock (_activeManagersLock) return _activeManagers.ToList().AsReadOnly(); } }
-        public IReadOnlyCollection<IConnectionController> ConnectionControllers => _connectionControllers.AsReadOnly();
+        public IReadOnlyCollection<IConnectionController> ConnectionControllers { get { lock (_deviceConnectionsLock) return _connectionControllers.ToList().AsReadOnly(); } }
 
         readonly List<IConnectionManager> _activeManagers = new List<IConnectionManager>();
         readonly List<IConnectionController> _connectionControllers = new List<IConnectionController>();
