@@ -97,8 +97,8 @@ namespace CyneZa.Communication
             _logger.LogInformation($"Calling {nameof(GetChallengeRequest)} api on server {serverUrl}");
             StringUtils.EnsureTrailingChar(ref serverUrl, "/");
             string uri = $"{serverUrl}{CHALLENGE_REQUEST}";
-            HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.GetAsync(uri);
+            using HttpClient httpClient = new HttpClient();
+            using HttpResponseMessage response = await httpClient.GetAsync(uri);
 
             string content = await response.Content.ReadAsStringAsync();
             // Only valid Base64 that decodes to at most 24 bytes passes; longer or malformed
@@ -133,8 +133,8 @@ namespace CyneZa.Communication
 
             var httpContent = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
 
-            HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent);
+            using HttpClient httpClient = new HttpClient();
+            using HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent);
 
             string responseBody = await response.Content.ReadAsStringAsync();
             _logger.LogInformation($"Finished {nameof(GetTokenRequest)} {response.StatusCode}");
@@ -165,9 +165,9 @@ namespace CyneZa.Communication
             StringUtils.EnsureTrailingChar(ref serverUrl, "/");
             string uri = $"{serverUrl}{SIGNUP_OPTIONS_REQUEST}{token}";
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
-            HttpResponseMessage response = await httpClient.GetAsync(uri);
+            using HttpResponseMessage response = await httpClient.GetAsync(uri);
 
             var responseBody = await response.Content.ReadAsStringAsync();
 
@@ -205,9 +205,9 @@ namespace CyneZa.Communication
             _logger.LogInformation($"Calling Fido2SignupRequest api on server {serverUrl} {jsonRequest}");
 
             var httpContent = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
-            HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent);
+            using HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent);
 
             var responseBody = await response.Content.ReadAsStringAsync();
 
@@ -231,8 +231,8 @@ namespace CyneZa.Communication
             StringUtils.EnsureTrailingChar(ref serverUrl, "/");
             string uri = $"{serverUrl}{SIGNIN_OPTIONS_REQUEST}{token}";
 
-            HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.GetAsync(uri);
+            using HttpClient httpClient = new HttpClient();
+            using HttpResponseMessage response = await httpClient.GetAsync(uri);
             var responseBody = await response.Content.ReadAsStringAsync();
 
             _logger.LogInformation($"Finished {nameof(GetSignInOptionsRequest)} {response.StatusCode}");
@@ -268,8 +268,8 @@ namespace CyneZa.Communication
 
             var httpContent = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
 
-            HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent, cancellationToken);
+            using HttpClient httpClient = new HttpClient();
+            using HttpResponseMessage response = await httpClient.PostAsync(uri, httpContent, cancellationToken);
 
             var responseBody = await response.Content.ReadAsStringAsync();
 

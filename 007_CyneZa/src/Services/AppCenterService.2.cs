@@ -78,7 +78,7 @@ namespace CyneZa.Services
 
         async Task<string> GetAndroidSecret()
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string actual = await client.GetStringAsync("https://secrets-function.example/api/AndroidSecretFunction");
 
             return actual;
@@ -86,7 +86,7 @@ namespace CyneZa.Services
 
         async Task<string> GetiOSSecret()
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string actual = await client.GetStringAsync("https://secrets-function.example/api/iOSSecretFunction");
 
             return actual;
