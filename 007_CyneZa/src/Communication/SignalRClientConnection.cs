@@ -287,10 +287,11 @@ namespace CyneZa.Communication
         {
             _log.LogInformation("Getting passwordless logon configurations from HES");
 
-            if (_hubConnectionState == HesConnectionState.Disconnected)
+            var connection = _connection;
+            if (_hubConnectionState == HesConnectionState.Disconnected || connection == null)
                 throw new ValvavanException(ValvavanErrorCode.ConnectionFailed);
 
-            var response = await _connection.InvokeAsync<ValvavanResponse<WorkstationLogonSettings>>
+            var response = await connection.InvokeAsync<ValvavanResponse<WorkstationLogonSettings>>
                 ("GetWorkstationPasswordlessLogonSettings", fullDomain);
 
             if (!response.Succeeded)
@@ -303,7 +304,8 @@ namespace CyneZa.Communication
         {
             _log.LogInformation("Getting certificate from server for EntraID tenant " + tenantId);
 
-            if (_hubConnectionState == HesConnectionState.Disconnected)
+            var connection = _connection;
+            if (_hubConnectionState == HesConnectionState.Disconnected || connection == null)
                 throw new ValvavanException(ValvavanErrorCode.ConnectionFailed);
 
             var request = new EntraIdWorkstationPasswordlessSigningRequest()
@@ -312,7 +314,7 @@ namespace CyneZa.Communication
                 TenantId = tenantId
             };
 
-            var response = await _connection.InvokeAsync<ValvavanResponse<EntraIdWorkstationPasswordlessSigningResponse>>
+            var response = await connection.InvokeAsync<ValvavanResponse<EntraIdWorkstationPasswordlessSigningResponse>>
                 ("SignEntraIdWorkstationCSR", request);
 
             if (!response.Succeeded)
