@@ -31,7 +31,7 @@ public class AppDelegate : MauiUIApplicationDelegate
     public override bool OpenUrl(UIApplication application, NSUrl url, NSDictionary options)
     {
         if (url != null && (url.AbsoluteString.StartsWith("valvavan://authenticator/?") ||
-            url.AbsoluteString.StartsWith("https://applink.example")))
+            url.AbsoluteString.StartsWith("https://applink.example/")))
         {
             AppLinkingUtil.SetLinking(url.AbsoluteString);
             WeakReferenceMessenger.Default.Send(new IOSUrlScannedMessage(url.AbsoluteString));
@@ -48,7 +48,7 @@ public class AppDelegate : MauiUIApplicationDelegate
         {
             var applink = userActivity.WebPageUrl;
             if (applink != null && (applink.AbsoluteString.StartsWith("valvavan://authenticator/?") ||
-                applink.AbsoluteString.StartsWith("https://applink.example")))
+                applink.AbsoluteString.StartsWith("https://applink.example/")))
             {
                 AppLinkingUtil.SetLinking(applink.AbsoluteString);
                 WeakReferenceMessenger.Default.Send(new IOSUrlScannedMessage(applink.AbsoluteString));

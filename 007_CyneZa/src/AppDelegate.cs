@@ -40,7 +40,7 @@ public class AppDelegate : MauiUIApplicationDelegate
             // Only these prefixes go to the link handler; true tells iOS the link was handled and
             // skips the base.
             if (url.AbsoluteString.StartsWith("valvavan://authenticator/?") ||
-                url.AbsoluteString.StartsWith("https://applink.valvavan.com"))
+                url.AbsoluteString.StartsWith("https://applink.valvavan.com/"))
             {
                 AppLinkingUtil.SetLinking(url.AbsoluteString);
                 return true;
@@ -58,7 +58,7 @@ public class AppDelegate : MauiUIApplicationDelegate
             if (url is not null)
             {
                 if (url.AbsoluteString.StartsWith("valvavan://authenticator/?") ||
-                    url.AbsoluteString.StartsWith("https://applink.valvavan.com"))
+                    url.AbsoluteString.StartsWith("https://applink.valvavan.com/"))
                 {
                     AppLinkingUtil.SetLinking(url.AbsoluteString);
                     return true;

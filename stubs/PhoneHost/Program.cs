@@ -38,7 +38,7 @@ var appDelegate = new AppDelegate
     FinishedLaunching = services => services.GetService<IKeepaliveHost>(),
     OpenUrl = url =>
     {
-        if (!url.StartsWith("valvavan://authenticator/?") && !url.StartsWith("https://applink.valvavan.com"))
+        if (!url.StartsWith("valvavan://authenticator/?") && !url.StartsWith("https://applink.valvavan.com/"))
             return false;
         Internal("CyneZa.Utils.AppLinkingUtil").GetMethod("SetLinking")!.Invoke(null, [url]);
         return true;
