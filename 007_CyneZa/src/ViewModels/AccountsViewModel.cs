@@ -145,16 +145,24 @@ namespace CyneZa.ViewModels
         {
             // The scanner opens only with camera permission. Without it, a popup offers to open
             // the system settings instead.
-            if (await Methods.AskForRequiredPermissionAsync())
+            try
             {
-                await _navigationService.NavigateToPage<OtpScannerPage>();
+                if (await Methods.AskForRequiredPermissionAsync())
+                {
+                    await _navigationService.NavigateToPage<OtpScannerPage>();
+                }
+                else
+                {
+                    await _popUpsManager.ShowConfirmationPopup(LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Title"],
+                                                               LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Description"],
+                                                               LocalizedResources.Instance["Button.Settings"],
+                                                               OnOpenSettings);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await _popUpsManager.ShowConfirmationPopup(LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Title"],
-                                                           LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Description"],
-                                                           LocalizedResources.Instance["Button.Settings"],
-                                                           OnOpenSettings);
+                _log.LogError(ex, "Error while opening OTP scanner");
+                _diagnosticService.TrackError(ex);
             }
         }
 
