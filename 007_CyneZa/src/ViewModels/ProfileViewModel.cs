@@ -200,32 +200,40 @@ namespace CyneZa.ViewModels
             // happens when the toggle equals the snapshot or biometrics are unavailable.
             MainThread.BeginInvokeOnMainThread(async () =>
             {
-                // If value has been changed by user
-                if (_savedIsBiometricEnabled != IsBiometricEnabled
-                    && await _authenticationService.IsAvailableBiometric())
+                try
                 {
-                    if (await _authenticationService.AuthenticateBiometric())
+                    // If value has been changed by user
+                    if (_savedIsBiometricEnabled != IsBiometricEnabled
+                        && await _authenticationService.IsAvailableBiometric())
                     {
-                        if (IsBiometricEnabled)
+                        if (await _authenticationService.AuthenticateBiometric())
                         {
-                            _authenticationService.EnableBiometric();
+                            if (IsBiometricEnabled)
+                            {
+                                _authenticationService.EnableBiometric();
+                            }
+                            else
+                            {
+                                // Turning biometrics off also wipes the stored PIN.
+                                _authenticationService.DisableBiometric();
+                                _authenticationService.WipePin();
+                            }
+
+                            // The snapshot moves only after a successful authentication, so the next
+                            // toggle is compared with the persisted state.
+                            _savedIsBiometricEnabled = IsBiometricEnabled;
                         }
                         else
                         {
-                            // Turning biometrics off also wipes the stored PIN.
-                            _authenticationService.DisableBiometric();
-                            _authenticationService.WipePin();
+                            // Restore old value
+                            IsBiometricEnabled = _savedIsBiometricEnabled;
                         }
-
-                        // The snapshot moves only after a successful authentication, so the next
-                        // toggle is compared with the persisted state.
-                        _savedIsBiometricEnabled = IsBiometricEnabled;
                     }
-                    else
-                    {
-                        // Restore old value
-                        IsBiometricEnabled = _savedIsBiometricEnabled;
-                    }
+                }
+                catch (Exception ex)
+                {
+                    _log.LogError(ex, "Error changing biometric setting");
+                    IsBiometricEnabled = _savedIsBiometricEnabled;
                 }
             });
         }
