@@ -81,11 +81,12 @@ namespace CyneZa.ViewModels.ScannerViewModels
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
                 // Release the IsAnalyzing lock so the scanner does not get stuck
                 ResumeScanning();
-                throw;
+                _log.LogError(e, "Exception while handling scanned code");
+                _diagnosticService.TrackError(e);
             }
         }
 
