@@ -138,7 +138,16 @@ namespace CyneZa.ViewModels
 
             // After leaving the page the source is null, and the prompt gets a token that cannot
             // be cancelled.
-            var unlock = await _encryptionService.UnlockWithBiometricAsync(_biometricCts?.Token ?? default);
+            MasterKey.UnlockOutcome unlock;
+            try
+            {
+                unlock = await _encryptionService.UnlockWithBiometricAsync(_biometricCts?.Token ?? default);
+            }
+            catch
+            {
+                await _encryptionService.DisableBiometricAsync();
+                throw;
+            }
             if (unlock == MasterKey.UnlockOutcome.Unlocked)
             {
                 // The flag is set only after an unlock with the new wrap has succeeded.
