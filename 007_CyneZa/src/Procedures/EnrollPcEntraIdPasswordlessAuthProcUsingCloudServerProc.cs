@@ -71,6 +71,7 @@ namespace CyneZa.Procedures
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived; ;
                 _timer.Elapsed -= Timer_Elapsed;
+                _timer.Stop();
             }
         }
 
