@@ -103,6 +103,11 @@ namespace CyneZa.Procedures
 
         private async void OnSaveVscAuthCredentials(SaveVscAuthCredentialsSharedMessage msg)
         {
+            if (msg.SenderId != _enrollParams.WorkstationId)
+            {
+                return;
+            }
+
             try
             {
                 _timer.Stop();

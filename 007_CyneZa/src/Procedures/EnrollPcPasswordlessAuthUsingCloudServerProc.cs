@@ -85,6 +85,11 @@ namespace CyneZa.Procedures
 
         private async void OnSaveVscAuthCredentials(SaveVscAuthCredentialsSharedMessage msg)
         {
+            if (msg.SenderId != _enrollParams.WorkstationConnectionId)
+            {
+                return;
+            }
+
             try
             {
                 _timer.Stop();
