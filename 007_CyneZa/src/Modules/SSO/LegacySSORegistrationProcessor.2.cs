@@ -64,6 +64,7 @@ internal class LegacySSORegistrationProcessor
 
     private string _rsaKeysStoreKeyId;
     private bool _isVeryFirstRegistrationOperation;
+    private bool _keyPairCreatedByThisRun;
 
     public LegacySSORegistrationProcessor(
         INavigationService navigationService,
@@ -121,6 +122,7 @@ internal class LegacySSORegistrationProcessor
         var result = await ErrorsHandler.HandleHesServerOperationErrors(
             async () =>
             {
+                _keyPairCreatedByThisRun = false;
                 if (_isVeryFirstRegistrationOperation)
                 {
                     bool success = await _encryptionInitializationHelper.TryInitializeEncryptionWithTemporaryPinAsync();
@@ -159,8 +161,12 @@ internal class LegacySSORegistrationProcessor
                 // Generate OTP
                 var otp = new Totp(Base32Encoding.ToBytes(registrationParams.OtpSecret)).ComputeTotp();
 
-                // Generate RSA key pair and get base64 public key 
-                _RSAKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
+                // Generate RSA key pair for a new account and get base64 public key 
+                if (sSOAccountModel == null)
+                {
+                    _RSAKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
+                    _keyPairCreatedByThisRun = true;
+                }
 
                 string model = _phoneInfoService.GetDeviceModel();
                 string os = _phoneInfoService.GetOsWithVersion();
@@ -259,7 +265,7 @@ internal class LegacySSORegistrationProcessor
     {
         _log.LogError(ex, "Exception when trying to register legacy SSO account");
 
-        if (!string.IsNullOrEmpty(_rsaKeysStoreKeyId))
+        if (_keyPairCreatedByThisRun && !string.IsNullOrEmpty(_rsaKeysStoreKeyId))
             _RSAKeysHelper.DeleteKeys(_rsaKeysStoreKeyId);
 
         bool isTemporaryPinMode = Preferences.Get(Defines.IS_TEMPORARY_PIN_MODE, false);
