@@ -148,11 +148,12 @@ class SSOV3ToV4MigrationProcessor
                 // Notify that the account was migrated
                 string serviceCompany = new System.Uri(url).Host;
                 await _notificationService.CreateAsync("Notification.SsoAccountMigratedToV4", newCredential.DisplayName, serviceCompany);
+
+                _log.LogInformation($"Successfully finished SSO v3→v4 migration");
+
+                _diagnosticService.TrackEvent("SuccessfulSSOSignIn");
             }
 
-            _log.LogInformation($"Successfully finished SSO v3→v4 migration");
-
-            _diagnosticService.TrackEvent("SuccessfulSSOSignIn");
             return authResult;
 
         }, OnError);
