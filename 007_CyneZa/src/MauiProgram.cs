@@ -440,7 +440,7 @@ namespace CyneZa
             // going through the factory would open a different database from code taking the
             // context directly.
             services.AddDbContext<ApplicationContext>(options =>
-                options.UseSqlite($"Data Source={dbPath}"));
+                options.UseSqlite($"Data Source={dbPath}"), ServiceLifetime.Scoped, ServiceLifetime.Singleton);
             services.AddDbContextFactory<ApplicationContext>(options =>
                 options.UseSqlite($"Data Source={dbPath}"));
         }
