@@ -116,7 +116,8 @@ namespace CyneZa.Utils
 
         public void CreateKeyPair(string keyId)
         {
-            CreatePrivateKey(keyId);
+            if (!CreatePrivateKey(keyId))
+                throw new CryptographicNativeException("Failed to create RSA key pair");
         }
 
         public bool DeleteKeys(string keyId)
