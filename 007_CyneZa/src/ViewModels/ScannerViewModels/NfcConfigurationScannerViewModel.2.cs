@@ -103,6 +103,10 @@ public class NfcConfigurationScannerViewModel : ViewModelBase
                         throw new LocalizationException("NfcConfigurationScannerPage.WrongQR");
                     }
                 }
+                else
+                {
+                    throw new LocalizationException("NfcConfigurationScannerPage.WrongQR");
+                }
             }
         }
         catch (LocalizationException ex)
