@@ -115,7 +115,7 @@ namespace CyneZa.Security
         }
         private static async Task<byte[]> CreateMasterPassword(byte[] pin)
         {
-            var aes = Aes.Create();
+            using var aes = Aes.Create();
 
             aes.GenerateIV();
             aes.GenerateKey();
