@@ -241,7 +241,7 @@ namespace CyneZa.Services
             {
                 var credIds = attachedEntry.PasswordBasedWsCredentialsIds;
                 if (await dbContext.PasswordBasedWsCredentials
-                    .AnyAsync(c => credIds.Contains(c.Id) && c.Login == newLogin && c.Id != account.Id))
+                    .AnyAsync(c => credIds.Contains(c.Id) && c.Login == newLogin && c.ServerUrl == account.ServerUrl && c.Id != account.Id))
                 {
                     throw new AccountAlreadyExistsException();
                 }
