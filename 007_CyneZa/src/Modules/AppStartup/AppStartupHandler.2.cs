@@ -103,8 +103,8 @@ public class AppStartupHandler : IAppStartupHandler
 
                 if (!handledApplied)
                 {
+                    await _wipeDataService.WipeAllData();
                     await _navigationService.SetRootPage<OnboardingPage>();
-                    _ = Task.Run(_wipeDataService.WipeAllData);
                 }
             }
             
