@@ -13,7 +13,12 @@ abstract class QrScannerParser
 
         if (scannedData.Contains(param))
         {
-            var valueStart = scannedData.IndexOf(param, StringComparison.OrdinalIgnoreCase) + param.Length;
+            var keyIndex = scannedData.IndexOf(param, StringComparison.OrdinalIgnoreCase);
+            while (keyIndex > 0 && (char.IsLetterOrDigit(scannedData[keyIndex - 1]) || scannedData[keyIndex - 1] is '-' or '_'))
+                keyIndex = scannedData.IndexOf(param, keyIndex + 1, StringComparison.OrdinalIgnoreCase);
+            if (keyIndex < 0)
+                return string.Empty;
+            var valueStart = keyIndex + param.Length;
             var valueEnd = scannedData.IndexOf('&', valueStart);
 
             if (valueStart == scannedData.Length)
@@ -21,7 +26,7 @@ abstract class QrScannerParser
                 return string.Empty;
             }
 
-            if (valueEnd <= valueStart)
+            if (valueEnd < valueStart)
             {
                 valueEnd = scannedData.Length;
             }
