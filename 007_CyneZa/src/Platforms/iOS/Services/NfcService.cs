@@ -293,7 +293,7 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
     /// Method description:
     /// 1. Write the 4-byte PWD to the 0xE5 address.
     /// 2. Write a PACK filled with 0x00 to the 0xE6 address.
-    /// 3. Read the 0xE4 page and write it back with bits 1 to 4 of its first byte cleared.
+    /// 3. Read the 0xE4 page and write it back with PROT and AUTHLIM of its first byte cleared.
     /// 4. Read the 0xE3 page and write it back with AUTH0 set to 0xE5, making the PWD effective.
     /// </remarks>
     public Task<bool> SetPasswordAsync(byte[] password, CancellationToken cancellationToken = default)
@@ -322,11 +322,8 @@ public class NfcService : NSObject, Interfaces.Services.INativeNfcService, INFCT
                 var (configPage, _) = await tag.SendMiFareCommandAsync(readCmd);
 
                 byte modifyConfig = configPage[0];
-                // Clear bits 1 to 4 of the first byte, keeping the others.
-                modifyConfig &= 0b11111101;
-                // The two masks combine to 0b11100001. For example, a first byte of 0xFF becomes
-                // 0xE1.
-                modifyConfig &= 0b11100011;
+                // Clear PROT (bit 7) and AUTHLIM (bits 0-2), keeping the others.
+                modifyConfig &= 0b01111000;
 
                 var writeConfigCmd = NSData.FromArray([0xA2, 0xE4, modifyConfig, configPage[1], configPage[2], configPage[3]]);
                 var (_, writeConfigError) = await tag.SendMiFareCommandAsync(writeConfigCmd);
