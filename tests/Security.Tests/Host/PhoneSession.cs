@@ -108,6 +108,7 @@ namespace Security.Tests.Host
         /// <summary>From the first screen of a new phone, goes through the onboarding to the registration scanner.</summary>
         public async Task ToScannerAsync()
         {
+            await WaitForAsync("== OnboardingPage");
             for (var slide = 2; slide <= 4; slide++)
                 await RunAsync("tap Next");
             await RunAsync("tap Start");
@@ -130,6 +131,8 @@ namespace Security.Tests.Host
         {
             if (!byLink)
                 await ToScannerAsync();
+            else
+                await WaitForAsync("== OnboardingPage");
             await Server!.CommandAsync(operatorCommand);
             await RunAsync((byLink ? "link " : "scan ") + Server.Qr);
             await WaitForAsync("Register this phone");

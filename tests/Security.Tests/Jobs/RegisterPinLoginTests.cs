@@ -232,7 +232,8 @@ namespace Security.Tests.Jobs
 
             await phone.WaitForAsync("== OnboardingPage");
             AssertWiped(phone);
-            Assert.Contains("== OnboardingPage", await phone.RestartAsync());
+            await phone.RestartAsync();
+            await phone.WaitForAsync("== OnboardingPage");
         }
 
         private static void AssertWiped(PhoneSession phone)

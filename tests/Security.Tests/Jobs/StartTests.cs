@@ -10,7 +10,7 @@ namespace Security.Tests.Jobs
         public async Task Fresh_phone_shows_onboarding_then_the_registration_scanner_and_starts_there_again()
         {
             using var phone = await PhoneSession.StartAsync();
-            Assert.Contains("== OnboardingPage", phone.Screen);
+            await phone.WaitForAsync("== OnboardingPage");
 
             for (var slide = 2; slide <= 4; slide++)
                 Assert.Contains($"(slide {slide} of 4)", await phone.RunAsync("tap Next"));
@@ -22,7 +22,8 @@ namespace Security.Tests.Jobs
             Assert.DoesNotContain(logs, log => File.ReadAllText(log).Contains("no such table"));
 
             // Nothing is registered yet: started again, the app starts with onboarding.
-            Assert.Contains("== OnboardingPage", await phone.RestartAsync());
+            await phone.RestartAsync();
+            await phone.WaitForAsync("== OnboardingPage");
         }
     }
 }
