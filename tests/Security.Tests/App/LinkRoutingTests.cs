@@ -29,13 +29,14 @@ namespace Security.Tests.App
         private readonly Fake<IGenericOperationsFactory> _operations = Fake<IGenericOperationsFactory>.Create();
         private readonly Fake<IToastsManager> _toasts = Fake<IToastsManager>.Create();
         private readonly Fake<IWorkstationAccountsService> _workstations = Fake<IWorkstationAccountsService>.Create();
+        private readonly Fake<ISSOAccountsService> _accounts = Fake<ISSOAccountsService>.Create();
         private readonly FlowsDirector _director;
 
         public LinkRoutingTests()
         {
             AppSettings.Store = _settings;
             _director = new FlowsDirector(_workstations.Object, Fake<IVscWsCredentialsService>.Create().Object,
-                Fake<IValvavanSSOAccountService>.Create().Object, Fake<ISSOAccountsService>.Create().Object, _toasts.Object,
+                Fake<IValvavanSSOAccountService>.Create().Object, _accounts.Object, _toasts.Object,
                 Fake<IPopUpsManager>.Create().Object, Fake<IPasswordBasedWsCredentialsService>.Create().Object,
                 Fake<IWebApiClient>.Create().Object, Fake<IAuthenticatorFido2CredentialsService>.Create().Object,
                 _navigation.Object, _operations.Object, null, NullLogger<FlowsDirector>.Instance);
@@ -72,6 +73,19 @@ namespace Security.Tests.App
             await _director.StartWorkflowFromLink("cyneza://open?action=other");
             Assert.Equal(("SetRootPage", typeof(AppShell)), (_navigation.Calls.Single().Name, _navigation.Calls.Single().Types.Single()));
             Assert.Equal(6, _toasts.Calls.Count);
+        }
+
+        [Fact]
+        public async Task EnrolLinkReadsEachKeyWholeAndAnEmptyDomainAsEmpty()
+        {
+            _settings[Defines.IS_REGISTERED] = true;
+            _accounts.Returns[nameof(ISSOAccountsService.GetAllAccountsAsync)] =
+                new List<CyneZa.Modules.SSO.Models.SSOAccountModel> { new() { ServerName = "cloud.example" } };
+
+            await _director.StartWorkflowFromLink("cyneza://open?action=pla&wid=w1&username=bob&name=PC%201&domain=&token=t1&url=https%3A%2F%2Fcloud.example");
+
+            var enrol = _operations.Calls.Single();
+            Assert.Equal(new object[] { "w1", "PC 1", "t1", "bob", "" }, enrol.Args[1..6]);
         }
 
         [Fact]

@@ -134,6 +134,9 @@ namespace Security.Tests.Jobs
             await Phone.RunAsync("tap " + Regex.Match(accounts, @"Label: carol\s+(\d+)\. Button").Groups[1].Value);
             await Phone.WaitForAsync("NFC configuration");
             await Phone.RunAsync("tap NFC configuration");
+            // Another code is refused with a message, and the scanner goes on to the next.
+            Assert.Contains("ErrorToast", await Phone.RunAsync("scan hello"));
+            await Phone.RunAsync("wait 4");
             await _fixture.Server.CommandAsync("enrol la bob");
             await Phone.RunAsync("scan " + _fixture.Server.Qr);
 

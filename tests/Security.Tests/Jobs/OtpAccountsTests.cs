@@ -146,6 +146,10 @@ namespace Security.Tests.Jobs
                         Assert.Contains("-- popup CopiedToast --", copied);
             var held = copied.Split('\n').First(l => l.Contains("clipboard now holds: ")).Split(": ")[1].Trim();
             Assert.True(held == code || held == OtpCodeTests.Code(Seed20, OtpHashMode.Sha1, DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 15, 6));
+
+            // Copied again before the first toast has gone: no toast is left once both have had their time.
+            await Phone.RunAsync($"tap {After(Phone.Screen, "gina", "Item: ").Number}");
+            Assert.DoesNotContain("CopiedToast", await Phone.RunAsync("wait 2"));
         }
 
         [Fact]

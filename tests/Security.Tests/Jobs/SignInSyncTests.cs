@@ -115,6 +115,16 @@ namespace Security.Tests.Jobs
             await phone.RunAsync("link " + Server.Qr);
             await Server.WaitForAsync("signed in as dan (vault");
 
+            // A new registration of the same account that the server refuses leaves the account its key.
+            await Server.CommandAsync("legacy dan");
+            await phone.RunAsync("link " + Regex.Replace(Server.Qr!, "secret=[A-Z2-7]+", "secret=JBSWY3DPEHPK3PXP"));
+            await ConfirmAsync(phone, "Register this phone");
+            await phone.WaitForAsync("Wrong verification code");
+            await phone.RunAsync("tap Accept");
+            await Server.CommandAsync("legacy-signin dan");
+            await phone.RunAsync("link " + Server.Qr);
+            await Server.WaitForAsync("signed in as dan (vault");
+
             // The phone holds only the legacy account of this server: the cloud sign-in moves it first.
             await Server.CommandAsync("signin dan");
             await phone.RunAsync("link " + Server.Qr);
