@@ -92,7 +92,7 @@ namespace CyneZa.Communication
 
         public async Task<bool> Start(string address = null)
         {
-            if (_stopped || Interlocked.CompareExchange(ref _startLock, 1, 0) == 0)
+            if (Interlocked.CompareExchange(ref _startLock, 1, 0) == 0)
             {
                 try
                 {
@@ -271,10 +271,11 @@ namespace CyneZa.Communication
         {
             _log.LogInformation("Sending message: " + recipientId);
 
-            if (_hubConnectionState == HesConnectionState.Disconnected)
+            var connection = _connection;
+            if (_hubConnectionState == HesConnectionState.Disconnected || connection == null)
                 throw new ValvavanException(ValvavanErrorCode.ConnectionFailed);
 
-            ValvavanResponse response = await _connection.InvokeAsync<ValvavanResponse>("SendMessage", recipientId, dto).ConfigureAwait(false);
+            ValvavanResponse response = await connection.InvokeAsync<ValvavanResponse>("SendMessage", recipientId, dto).ConfigureAwait(false);
 
             if (!response.Succeeded)
                 throw new ServerActionException(response.ErrorCode, response.ErrorMessage);
@@ -286,10 +287,11 @@ namespace CyneZa.Communication
         {
             _log.LogInformation("Getting passwordless logon configurations from HES");
 
-            if (_hubConnectionState == HesConnectionState.Disconnected)
+            var connection = _connection;
+            if (_hubConnectionState == HesConnectionState.Disconnected || connection == null)
                 throw new ValvavanException(ValvavanErrorCode.ConnectionFailed);
 
-            var response = await _connection.InvokeAsync<ValvavanResponse<WorkstationLogonSettings>>
+            var response = await connection.InvokeAsync<ValvavanResponse<WorkstationLogonSettings>>
                 ("GetWorkstationPasswordlessLogonSettings", fullDomain);
 
             if (!response.Succeeded)
@@ -302,7 +304,8 @@ namespace CyneZa.Communication
         {
             _log.LogInformation("Getting certificate from server for EntraID tenant " + tenantId);
 
-            if (_hubConnectionState == HesConnectionState.Disconnected)
+            var connection = _connection;
+            if (_hubConnectionState == HesConnectionState.Disconnected || connection == null)
                 throw new ValvavanException(ValvavanErrorCode.ConnectionFailed);
 
             var request = new EntraIdWorkstationPasswordlessSigningRequest()
@@ -311,7 +314,7 @@ namespace CyneZa.Communication
                 TenantId = tenantId
             };
 
-            var response = await _connection.InvokeAsync<ValvavanResponse<EntraIdWorkstationPasswordlessSigningResponse>>
+            var response = await connection.InvokeAsync<ValvavanResponse<EntraIdWorkstationPasswordlessSigningResponse>>
                 ("SignEntraIdWorkstationCSR", request);
 
             if (!response.Succeeded)
@@ -353,6 +356,7 @@ namespace CyneZa.Communication
                 var retryRequestMessage = await CloneHttpRequestMessageAsync(request);
                 retryRequestMessage.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
 
+                response.Dispose();
                 response = await base.SendAsync(retryRequestMessage, cancellationToken);
             }
 

@@ -71,6 +71,7 @@ namespace CyneZa.Procedures
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived; ;
                 _timer.Elapsed -= Timer_Elapsed;
+                _timer.Stop();
             }
         }
 
@@ -132,6 +133,11 @@ namespace CyneZa.Procedures
 
         private async void OnSaveVscAuthCredentials(SaveVscAuthCredentialsSharedMessage msg)
         {
+            if (msg.SenderId != _enrollParams.WorkstationConnectionId)
+            {
+                return;
+            }
+
             try
             {
                 _timer.Stop();

@@ -79,6 +79,7 @@ namespace CyneZa.Procedures
             finally
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived; ;
+                _timer.Stop();
                 _timer.Elapsed -= Timer_Elapsed;
             }
         }
@@ -141,6 +142,11 @@ namespace CyneZa.Procedures
 
         private async void OnSaveVscAuthCredentials(SaveVscAuthCredentialsSharedMessage msg)
         {
+            if (msg.SenderId != _enrollParams.WorkstationId)
+            {
+                return;
+            }
+
             try
             {
                 _timer.Stop();

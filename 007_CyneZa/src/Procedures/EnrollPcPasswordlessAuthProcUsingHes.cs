@@ -70,6 +70,7 @@ namespace CyneZa.Procedures
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived; ;
                 _timer.Elapsed -= Timer_Elapsed;
+                _timer.Stop();
             }
         }
 
@@ -102,6 +103,11 @@ namespace CyneZa.Procedures
 
         private async void OnSaveVscAuthCredentials(SaveVscAuthCredentialsSharedMessage msg)
         {
+            if (msg.SenderId != _enrollParams.WorkstationId)
+            {
+                return;
+            }
+
             try
             {
                 _timer.Stop();

@@ -52,6 +52,7 @@ namespace CyneZa.Procedures
             {
                 _serverMessenger.MessageReceived -= ServerMessenger_MessageReceived;
                 _timer.Elapsed -= Timer_Elapsed;
+                _timer.Dispose();
             }
         }
 
@@ -84,6 +85,11 @@ namespace CyneZa.Procedures
 
         private async void OnSaveVscAuthCredentials(SaveVscAuthCredentialsSharedMessage msg)
         {
+            if (msg.SenderId != _enrollParams.WorkstationConnectionId)
+            {
+                return;
+            }
+
             try
             {
                 _timer.Stop();

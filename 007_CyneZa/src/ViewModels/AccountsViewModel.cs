@@ -145,16 +145,24 @@ namespace CyneZa.ViewModels
         {
             // The scanner opens only with camera permission. Without it, a popup offers to open
             // the system settings instead.
-            if (await Methods.AskForRequiredPermissionAsync())
+            try
             {
-                await _navigationService.NavigateToPage<OtpScannerPage>();
+                if (await Methods.AskForRequiredPermissionAsync())
+                {
+                    await _navigationService.NavigateToPage<OtpScannerPage>();
+                }
+                else
+                {
+                    await _popUpsManager.ShowConfirmationPopup(LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Title"],
+                                                               LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Description"],
+                                                               LocalizedResources.Instance["Button.Settings"],
+                                                               OnOpenSettings);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await _popUpsManager.ShowConfirmationPopup(LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Title"],
-                                                           LocalizedResources.Instance["ConfirmationPopup.CameraAccess.Description"],
-                                                           LocalizedResources.Instance["Button.Settings"],
-                                                           OnOpenSettings);
+                _log.LogError(ex, "Error while opening OTP scanner");
+                _diagnosticService.TrackError(ex);
             }
         }
 
@@ -240,7 +248,7 @@ namespace CyneZa.ViewModels
                         otpViewModel.Update(otpEntry);
                     }
                 }
-                foreach (var otpViewModel in OtpViewModels)
+                foreach (var otpViewModel in OtpViewModels.ToList())
                 {
                     if (!otpEntries.Any(o => o.Id == otpViewModel.Id))
                     {
@@ -263,6 +271,7 @@ namespace CyneZa.ViewModels
         {
             // A fresh collection means every view model is rebuilt on navigation, whereas
             // OnReturnedTo keeps the existing ones and only reconciles them.
+            OtpViewModels.ToList().ForEach(viewModel => viewModel.Dispose());
             OtpViewModels = new ObservableCollection<OtpViewModel>();
 
             // A null result is treated as no entries, which removes every listed account.
