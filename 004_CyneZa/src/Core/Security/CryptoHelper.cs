@@ -27,13 +27,13 @@ namespace CyneZa.Core.Security
 
         #region Byte Array
 
-        public static byte[] EncryptAsync(byte[] data)
+        public static byte[] Encrypt(byte[] data)
         {
             try
             {
-                byte[] _password = ConvertSecureStringToBytes(_masterPassword);
+                byte[] password = ConvertSecureStringToBytes(_masterPassword);
 
-                return SdkCryptoHelper.Encrypt(data, _password, CryptoKeyType.Client);
+                return SdkCryptoHelper.Encrypt(data, password, CryptoKeyType.Client);
             }
             catch (TimeoutException)
             {
@@ -41,9 +41,9 @@ namespace CyneZa.Core.Security
             }
         }
 
-        public static string EncryptAsync(string plainText)
+        public static string Encrypt(string plainText)
         {
-            return Convert.ToBase64String(EncryptAsync(Encoding.UTF8.GetBytes(plainText)));
+            return Convert.ToBase64String(Encrypt(Encoding.UTF8.GetBytes(plainText)));
         }
 
         public static void EncryptToFile(byte[] data, string fileNamePath)
@@ -59,7 +59,7 @@ namespace CyneZa.Core.Security
             }
         }
 
-        public static byte[] DecryptAsync(byte[] encryptedData)
+        public static byte[] Decrypt(byte[] encryptedData)
         {
             try
             {
@@ -72,9 +72,9 @@ namespace CyneZa.Core.Security
             }
         }
 
-        public static string DecryptAsync(string encryptedText)
+        public static string Decrypt(string encryptedText)
         {
-            var decryptedBytes = DecryptAsync(Convert.FromBase64String(encryptedText));
+            var decryptedBytes = Decrypt(Convert.FromBase64String(encryptedText));
 
             return Encoding.UTF8.GetString(decryptedBytes);
         }

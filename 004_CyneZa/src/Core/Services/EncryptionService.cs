@@ -50,7 +50,7 @@ namespace CyneZa.Core.Services
 
         private void CreateTestData()
         {
-            var testData = CryptoHelper.EncryptAsync(_phoneInfoService.GetId());
+            var testData = CryptoHelper.Encrypt(_phoneInfoService.GetId());
             SharedPreferences.Set(Defines.TEST_DATA_KEY, testData);
         }
 
@@ -63,7 +63,7 @@ namespace CyneZa.Core.Services
                 throw new Exception("Encryption initialization was unsuccessful");
             }
 
-            var decryptedTestData = CryptoHelper.DecryptAsync(testData);
+            var decryptedTestData = CryptoHelper.Decrypt(testData);
 
             if (_phoneInfoService.GetId() != decryptedTestData)
             {
