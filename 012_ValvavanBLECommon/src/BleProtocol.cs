@@ -60,8 +60,7 @@ namespace Valvavan.BLE.Common
             byte[] packet = new byte[totalPacketSize];
 
             // Header
-            bool sendResponse = isResponseExpected;
-            byte flags = sendResponse ? FLAG_RESPONSE_EXPECTED : FLAG_COMMAND;
+            byte flags = isResponseExpected ? FLAG_RESPONSE_EXPECTED : FLAG_COMMAND;
             packet[0] = flags;
             // Only 16 bits are written, so a payload over 65535 bytes wraps in the header while
             // the whole array is still copied.

@@ -252,7 +252,7 @@ sealed class Screen
 
     void WalkItems(ItemsView itemsView, bool numbered)
     {
-        var items = (itemsView.ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? [];
+        var items = itemsView.ItemsSource?.Cast<object>().ToList() ?? [];
         if (itemsView is CarouselView carousel)
         {
             // Only the slide in view is on the screen.
@@ -316,7 +316,7 @@ sealed class Screen
 
     void WalkList(ListView list, bool numbered)
     {
-        var items = (list.ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? [];
+        var items = list.ItemsSource?.Cast<object>().ToList() ?? [];
         foreach (var item in items)
         {
             var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;

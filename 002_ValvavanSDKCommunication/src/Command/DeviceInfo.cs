@@ -91,7 +91,7 @@ namespace Valvavan.SDK.Communication.Command
 
             if (Result.Length >= 54)
             {
-                MaxMessageSize = (ushort)GetValueAsUInt16(Result, 52, true);
+                MaxMessageSize = GetValueAsUInt16(Result, 52, true);
             }
 
             if (Result.Length >= 56)

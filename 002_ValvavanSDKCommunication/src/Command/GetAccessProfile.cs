@@ -30,7 +30,7 @@ namespace Valvavan.SDK.Communication.Command
             AccessParams.PinMinLength = Result[4];
             AccessParams.PinMaxTries = Result[5];
 
-            DeviceTime = (uint)GetValueAsUInt32(Result, 8, true);
+            DeviceTime = GetValueAsUInt32(Result, 8, true);
 
             AccessParams.MasterKeyExpirationPeriod = (int)GetValueAsUInt32(Result, 12, true);
             AccessParams.PinExpirationPeriod = (int)GetValueAsUInt32(Result, 16, true);

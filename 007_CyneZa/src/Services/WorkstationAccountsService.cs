@@ -379,7 +379,7 @@ public class WorkstationAccountsService : IWorkstationAccountsService
                         OfflineId = fileVsc.OfflineId,
                         LastLogonTime = fileVsc.LastLogonDateTime != DateTime.MinValue
                             ? fileVsc.LastLogonDateTime
-                            : (DateTime?)null,
+                            : null,
                         FullDomain = string.IsNullOrWhiteSpace(fileVsc.FullDomain) ? null : fileVsc.FullDomain,
                         Domain = string.IsNullOrWhiteSpace(fileVsc.Domain) ? null : fileVsc.Domain,
                         IsCloudServer = fileVsc.IsCloudServer,

@@ -188,7 +188,7 @@ public class SSOAccountInfoViewModel : ViewModelBase
                             await _navigationService.NavigateToPage<NfcConfigurationScannerPage>(parameters);
                             return new OperationResult(true, LocalizedResources.Instance["ConfigureNfc.Result.Success"], 3000);
                         },
-                        (Action<Exception>)OnError,
+                        OnError,
                         onServerActionException: ex => OnServerActionExceptionAsync(ex, accountId));
 
                     // Only failures are toasted here; the success result is not shown.

@@ -145,9 +145,8 @@ class SSORegistrationProcessor
 
             _log.LogInformation("Started SSO registration on server " + url);
 
-            var signUpOptionsRequestData = await _apiRequests.GetSignUpOptionsRequest(url, requestId);
+            var createOptions = await _apiRequests.GetSignUpOptionsRequest(url, requestId);
 
-            var createOptions = signUpOptionsRequestData;
             _log.LogInformation("Creating createOptions: " + createOptions.Rp.Id + ", " + createOptions.User.DisplayName);
 
             var attestationResponse = _fido2AuthenticationHelper.GetAttestationResponse(createOptions, url);

@@ -111,8 +111,7 @@ class SSOV3ToV4MigrationProcessor
                 Signature = Convert.ToBase64String(signatureBytes)
             };
 
-            var encResponse = await _webApiClient.Hes3MigrationExchangeAsync(url, tokenCredentials);
-            var recognizedResponse = encResponse;
+            var recognizedResponse = await _webApiClient.Hes3MigrationExchangeAsync(url, tokenCredentials);
 
             if (string.IsNullOrEmpty(recognizedResponse))
                 throw new LocalizationException("Exception.Server");
@@ -194,8 +193,7 @@ class SSOV3ToV4MigrationProcessor
                 Signature = Convert.ToBase64String(signatureBytes)
             };
 
-            var encResponse = await _webApiClient.Hes3MigrationExchangeAsync(url, tokenCredentials);
-            var recognizedResponse = encResponse;
+            var recognizedResponse = await _webApiClient.Hes3MigrationExchangeAsync(url, tokenCredentials);
 
             if (string.IsNullOrEmpty(recognizedResponse))
                 throw new LocalizationException("Exception.Server");

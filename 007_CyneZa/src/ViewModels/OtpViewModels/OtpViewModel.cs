@@ -132,7 +132,7 @@ public class OtpViewModel : ViewModelBase, IDisposable
         // boundaries when the period divides 3600. Example: 12:34:56 UTC gives 2096; with Period
         // 30, 2096 % 30 = 26, so EndTime is 4.
         int currentTimestampSeconds = currentTimestamp.Minute * 60 + currentTimestamp.Second;
-        currentTimestampSeconds = (int)(currentTimestampSeconds + (currentTimestamp.Millisecond / 1000));
+        currentTimestampSeconds = currentTimestampSeconds + (currentTimestamp.Millisecond / 1000);
 
         EndTime = _otpEntry.Period - currentTimestampSeconds % _otpEntry.Period;
 
