@@ -12,7 +12,7 @@ namespace Valvavan.SDK.Communication.Command
 
             ushort len = (ushort)(oldPass.Length + newPass.Length + 2);
       
-            Data = CreateData(4 + len);
+            Data = CreateData(MESSAGE_HEADER_LEN + len);
             PutValue((ushort)0xA016, true);
             PutValue(len, true);
 

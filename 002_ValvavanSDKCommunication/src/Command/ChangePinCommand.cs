@@ -18,7 +18,7 @@ namespace Valvavan.SDK.Communication.Command
 
             ushort len = (ushort)(pinWithLength.Length + oldPinWithLength.Length);
 
-            Data = CreateData(4 + len);
+            Data = CreateData(MESSAGE_HEADER_LEN + len);
             PutValue((ushort)0xA023, true);
             PutValue(len, true);
             PutValue(pinWithLength);

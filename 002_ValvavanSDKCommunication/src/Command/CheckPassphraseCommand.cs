@@ -11,7 +11,7 @@ namespace Valvavan.SDK.Communication.Command
             byte[] ctimeBytes = BitConverter.GetBytes((int)ConvertUtils.ConvertToUnixTime(ctime));
             
             ushort len = (ushort)(key.Length + ctimeBytes.Length);
-            Data = CreateData(4 + len);
+            Data = CreateData(MESSAGE_HEADER_LEN + len);
             PutValue((ushort)0xA007, true);
             PutValue(len, true);
 

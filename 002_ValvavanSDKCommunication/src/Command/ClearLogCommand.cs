@@ -7,7 +7,7 @@ namespace Valvavan.SDK.Communication.Command
     {
         public ClearLogCommand()
         {
-            Data = CreateData(4);
+            Data = CreateData(MESSAGE_HEADER_LEN);
             PutValue((ushort)0xA0FC, true);
         }
     }

@@ -12,7 +12,7 @@ namespace Valvavan.SDK.Communication.Command
         public ConfirmCommand(ushort timeoutSec)
         {
             const int ARG_LEN = 2;
-            Data = CreateData(4 + ARG_LEN);
+            Data = CreateData(MESSAGE_HEADER_LEN + ARG_LEN);
             PutValue((ushort)0xA00C, true);
             PutValue((ushort)ARG_LEN, true);
             PutValue(timeoutSec);

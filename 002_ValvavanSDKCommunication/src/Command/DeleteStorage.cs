@@ -41,7 +41,7 @@ namespace Valvavan.SDK.Communication.Command
 
             ushort arg_len = (ushort)(keys.Length * 2);
 
-            Data = CreateData(4 + arg_len);
+            Data = CreateData(MESSAGE_HEADER_LEN + arg_len);
             PutValue((byte)0xA6);
             PutValue(tableNo);
             PutValue(arg_len, true);

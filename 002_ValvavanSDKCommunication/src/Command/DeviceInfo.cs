@@ -118,7 +118,7 @@ namespace Valvavan.SDK.Communication.Command
     {
         public DeviceInfoCommand()
         {
-            Data = CreateData(4);
+            Data = CreateData(MESSAGE_HEADER_LEN);
             PutValue((ushort)0xA004, true);
         }
     }

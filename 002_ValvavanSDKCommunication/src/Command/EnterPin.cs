@@ -21,7 +21,7 @@ namespace Valvavan.SDK.Communication.Command
 
             ushort argLen = (ushort)pinVal.Length;
 
-            Data = CreateData(4 + argLen);
+            Data = CreateData(MESSAGE_HEADER_LEN + argLen);
             PutValue((ushort)0xA00B, true);
             PutValue(argLen, true);
             PutValue(pin);

@@ -6,7 +6,7 @@ namespace Valvavan.SDK.Communication.Command
         {
             const int ARG_LEN = 4;
 
-            Data = CreateData(4 + ARG_LEN);
+            Data = CreateData(MESSAGE_HEADER_LEN + ARG_LEN);
             PutValue((byte)0xA7);
             PutValue(tableNo);
             PutValue((ushort)ARG_LEN, true);

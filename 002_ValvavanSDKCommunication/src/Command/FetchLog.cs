@@ -14,7 +14,7 @@ namespace Valvavan.SDK.Communication.Command
 
         public FetchLogCommand()
         {
-            Data = CreateData(4);
+            Data = CreateData(MESSAGE_HEADER_LEN);
             PutValue((ushort)0xA0FB, true);
         }
     }

@@ -42,7 +42,7 @@ namespace Valvavan.SDK.Communication.Command
     {
         public GetAccessProfileCommand()
         {
-            Data = CreateData(4);
+            Data = CreateData(MESSAGE_HEADER_LEN);
             PutValue((ushort)0xA018, true);
         }
     }

@@ -20,7 +20,7 @@ namespace Valvavan.SDK.Communication.Command
         public GetOtpCommand(int table, int key)
         {
 	        const int ARG_LEN = 4;
-            Data = CreateData(4 + ARG_LEN);
+            Data = CreateData(MESSAGE_HEADER_LEN + ARG_LEN);
             PutValue((ushort)0xA014, true);
             PutValue((ushort)ARG_LEN, true);
 			PutValue((ushort)table, true);

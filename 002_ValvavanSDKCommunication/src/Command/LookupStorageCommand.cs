@@ -6,7 +6,7 @@ namespace Valvavan.SDK.Communication.Command
         {
             int argLen = 4 + 4 + data.Length;
 
-            Data = CreateData(4 + argLen);
+            Data = CreateData(MESSAGE_HEADER_LEN + argLen);
             PutValue((byte)0xA8);
             PutValue(tableNo);
             PutValue((ushort)argLen, true);

@@ -78,7 +78,7 @@ namespace Valvavan.SDK.Communication.Command
         public ReadStorageCommand(byte tableNo, params ushort[] keys)
         {
             int argLen = 2 * keys.Length;
-            Data = CreateData(4 + argLen);
+            Data = CreateData(MESSAGE_HEADER_LEN + argLen);
             PutValue((byte)0xA4);
             PutValue(tableNo);
             PutValue((ushort)argLen, true);

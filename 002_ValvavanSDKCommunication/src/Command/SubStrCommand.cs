@@ -9,7 +9,7 @@ namespace Valvavan.SDK.Communication.Command
             var utf8Substr = Encoding.UTF8.GetBytes(substr);
             int argLen = 4 + 4 + utf8Substr.Length;
 
-            Data = CreateData(4 + argLen);
+            Data = CreateData(MESSAGE_HEADER_LEN + argLen);
             PutValue((byte)0xA9);
             PutValue(tableNo);
             PutValue((ushort)argLen, true);

@@ -9,7 +9,7 @@ namespace Valvavan.SDK.Communication.Command
             var substrbytes = Encoding.UTF8.GetBytes(substr);
             int argLen = 4 + 4 + substrbytes.Length;
 
-            Data = CreateData(4 + argLen);
+            Data = CreateData(MESSAGE_HEADER_LEN + argLen);
             PutValue((byte)0xA8);
             PutValue(tableNo);
             PutValue((ushort)argLen, true);

@@ -40,7 +40,7 @@ namespace Valvavan.SDK.Communication.Command
         {
             int argLen = storageRecords.Sum(sr => sr.Data.Length + 4);
 
-            Data = CreateData(4 + argLen);
+            Data = CreateData(MESSAGE_HEADER_LEN + argLen);
             PutValue((byte)0xA5);
             PutValue(tableNo);
             PutValue((ushort)argLen, true);

@@ -82,7 +82,7 @@ public sealed class PinWrapRecord
 
         // These bounds cap the work a stored record can demand on unlock, whatever the file says.
         // Steps must be 1 to 2000.
-        if (iter < 1 || iter > MaxIterations || stps < 1 || stps > 2000)
+        if (iter < 1 || iter > MaxIterations || stps < 1 || stps > ChainCalibration.MaxSteps)
             return null;
 
         string alias;

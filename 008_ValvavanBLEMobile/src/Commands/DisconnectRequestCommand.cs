@@ -12,7 +12,7 @@ namespace Valvavan.BLE.Mobile.Commands
     {
         public string? Reason { get; }
 
-        public DisconnectRequestCommand(string? reason = null) : base(0x67, false)
+        public DisconnectRequestCommand(string? reason = null) : base((byte)BleCoreCommands.DisconnectRequest, false)
         {
             IsResponseExpected = false;
             Reason = reason;

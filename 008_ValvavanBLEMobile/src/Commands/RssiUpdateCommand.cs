@@ -15,7 +15,7 @@ namespace Valvavan.BLE.Mobile.Commands
         /// <summary>
         /// 0x64 is command code 100.
         /// </summary>
-        public RssiUpdateCommand(int rssi) : base(0x64, false)
+        public RssiUpdateCommand(int rssi) : base((byte)BleCoreCommands.RssiUpdate, false)
         {
             IsResponseExpected = false;
             Rssi = rssi;

@@ -3,6 +3,7 @@ using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Linq;
+using Valvavan.BLE.Common;
 
 namespace Valvavan.BLE.Mobile.Helpers
 {
@@ -43,7 +44,7 @@ namespace Valvavan.BLE.Mobile.Helpers
                         ushort uuid = (ushort)((data[i] << 8) | data[i + 1]);
                         logger?.LogDebug("  Checking UUID: 0x{Uuid:X4}", uuid);
 
-                        if (uuid == 0xFFC8 || uuid == 0x1234)
+                        if (uuid == BleDefines.ServiceId || uuid == BleDefines.OldServiceId)
                         {
                             return true;
                         }

@@ -751,6 +751,6 @@ public sealed class WorkstationConnectionProc
     /// </summary>
     private static ScanFilterOptions CreateValvavanServiceScanFilter() => new ScanFilterOptions
     {
-        ServiceUuids = new[] { ServiceUuid, GenerateServiceUuid((ushort)0x1234) }
+        ServiceUuids = new[] { ServiceUuid, GenerateServiceUuid(OldServiceId) }
     };
 }

@@ -4,7 +4,7 @@ namespace CyneZa.Modules.Ble.Commands
 {
     public class PcLockCommand : BleOutgoingCommand
     {
-        public PcLockCommand() : base(4, true)
+        public PcLockCommand() : base((byte)BleCommands.PcLock, true)
         {
             // The lock request carries no data, but a reply is still awaited.
             IsResponseExpected = true;

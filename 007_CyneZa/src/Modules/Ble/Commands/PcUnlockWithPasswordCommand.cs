@@ -11,7 +11,7 @@ namespace CyneZa.Modules.Ble.Commands
         public string RoutingId { get; }
 
         public PcUnlockWithPasswordCommand(string name, string login, string password, string routingId = null)
-            : base(1, true)
+            : base((byte)BleCommands.PcUnlockWithPassword, true)
         {
             IsResponseExpected = true;
 

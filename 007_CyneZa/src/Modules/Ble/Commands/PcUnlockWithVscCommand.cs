@@ -12,7 +12,7 @@ namespace CyneZa.Modules.Ble.Commands
         public string RoutingId { get; }
 
         public PcUnlockWithVscCommand(string name, string domain, string pin, string phoneId, string routingId = null)
-            : base(2, true)
+            : base((byte)BleCommands.PcUnlockWithVsc, true)
         {
             IsResponseExpected = true;
             Name = name;

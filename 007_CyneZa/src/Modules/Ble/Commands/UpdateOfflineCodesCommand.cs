@@ -24,7 +24,7 @@ public class UpdateOfflineCodesCommand : BleOutgoingCommand
         string pin,
         string username,
         string domain)
-        : base((byte)3, true)
+        : base((byte)BleCommands.UpdateOfflineCodes, true)
     {
         IsResponseExpected = true;
         UpdateRequestId = updateRequestId;
