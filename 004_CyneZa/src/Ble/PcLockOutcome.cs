@@ -20,7 +20,7 @@ public static class PcLockOutcome
         return ex switch
         {
             BleLinkClosedException => true,
-            TimeoutException others => !isLinkHeld || desktopReportsLockScreen,
+            TimeoutException => !isLinkHeld || desktopReportsLockScreen,
             _ => false,
         };
     }

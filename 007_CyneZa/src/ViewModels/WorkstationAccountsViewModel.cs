@@ -150,11 +150,11 @@ namespace CyneZa.ViewModels
                 _log.LogInformation("Opening details for workstation: " + param.WorkstationModel.DesktopName + ", User: " + param.Credential.DisplayLogin);
 
                 // Navigate based on type
-                if (param.Credential is VscWsCredentialsModel vscVause)
+                if (param.Credential is VscWsCredentialsModel)
                 {
                     await _navigationService.NavigateToPage<VscCredentialsInfoPage>(param);
                 }
-                else if (param.Credential is PasswordBasedWsCredentialsModel passwordCred)
+                else if (param.Credential is PasswordBasedWsCredentialsModel)
                 {
                     await _navigationService.NavigateToPage<EditWorkstationAccountPage>(param);
                 }
