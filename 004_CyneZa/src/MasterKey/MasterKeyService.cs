@@ -20,7 +20,7 @@ public sealed class MasterKeyService
         _counter = counter;
     }
 
-    /// <summary>Tries the PIN against the stored wrap; every caller-driven attempt counts (master key architecture 8.2).</summary>
+    /// <summary>Tries the PIN against the stored wrap; every caller-driven attempt counts.</summary>
     public UnlockResult UnlockWithPin(ReadOnlySpan<byte> pin)
     {
         _gate.Wait();
@@ -56,7 +56,7 @@ public sealed class MasterKeyService
             }
             else if (result.Outcome != UnlockOutcome.WrongPin)
             {
-                // Not verified-wrong means the attempt never ran; the attacker gets no add either (8.2 rule 2).
+                // Not verified-wrong means the attempt never ran; the attacker gets no add either.
                 TryRestoreCounter(count);
             }
 
@@ -101,7 +101,7 @@ public sealed class MasterKeyService
 
     /// <summary>
     /// Unlocks a registration hold. No unlock attempt is made, so neither biometric approval nor the PIN
-    /// counter governs this path (master key architecture: registration hold).
+    /// counter governs this path.
     /// </summary>
     public UnlockResult UnwrapRegistrationHold()
     {
@@ -169,7 +169,7 @@ public sealed class MasterKeyService
 
     /// <summary>
     /// Wraps <paramref name="masterKey"/> under a new PIN and writes the entry. Optionally releases a
-    /// registration hold in the same write, so registration completes once and for all (8.1).
+    /// registration hold in the same write, so registration completes once and for all.
     /// </summary>
     public HardwareOutcome SetPin(ReadOnlySpan<byte> masterKey, ReadOnlySpan<byte> pin,
         bool releaseRegistrationHold)
@@ -200,7 +200,7 @@ public sealed class MasterKeyService
                 return Discard(pinKey.Alias, wrapped.Outcome);
 
             // Verify the wrap round-trips before the entry points at it; a key that cannot wrap is not worth
-            // a PIN (master key architecture: PIN setup, step 3).
+            // a PIN.
             var verify = PinWrap.Unwrap(_hardware, wrapped.Value, pin);
             // The recovered key is compared in fixed time and wiped whatever the result.
             bool verified = verify.Outcome == UnlockOutcome.Unlocked

@@ -36,7 +36,7 @@ namespace Security.Tests.Jobs
         }
     }
 
-    /// <summary>Jobs of issue 9: web sign-in, sign-in accounts, server sync, notifications, version check.</summary>
+    /// <summary>Web sign-in, sign-in accounts, server sync, notifications, version check.</summary>
     [Collection(PhoneCollection.Name)]
     public class SignInSyncTests(SignInSyncServer shared) : IClassFixture<SignInSyncServer>
     {

@@ -19,17 +19,14 @@ namespace CyneZa.Models.Workstations
         // In case of Microsoft Account it will be UPN (user principal name).
         public abstract string DisplayLogin { get; }
 
-        // HOLO-47246
         // Used for executing unlock operation.
         public bool IsPasswordBased => this is PasswordBasedWsCredentialsModel;
 
-        // HOLO-47913
         // Used in account selection to tag domain of AzureAD credentials for shared username values
         public bool IsSharedCredentials =>
             (this as PasswordBasedWsCredentialsModel) is { } pbCredential &&
             (pbCredential.Type == AccountType.Domain || pbCredential.Type == AccountType.AzureAD);
 
-        // HOLO-47913
         // Used in account selection list when no list elements have an icon
         public string AccountTypeIcon =>
             (this as PasswordBasedWsCredentialsModel) is { } pbCredential
