@@ -15,13 +15,13 @@ namespace CyneZa.Drawable
 
             float left = viewWidth * 0.1f;
             float right = viewWidth * 0.9f;
-            float scannerSizeScreenRatio = right - left;
+            float squareSide = right - left;
             float scannerTopY = viewHeight * 0.2f;
 
             PathF path = new PathF();
 
             RectF r1 = new RectF(0, 0, viewWidth, viewHeight);
-            RectF r2 = new RectF(left, scannerTopY, scannerSizeScreenRatio, scannerSizeScreenRatio);
+            RectF r2 = new RectF(left, scannerTopY, squareSide, squareSide);
 
             path.AppendRoundedRectangle(r2, 12, false);
             path.AppendRectangle(r1);

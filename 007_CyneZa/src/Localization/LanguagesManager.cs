@@ -32,11 +32,11 @@ namespace CyneZa.Localization
             try
             {
                 LanguageModel newLanguage = null;
-                string sltdCult = AppSettings.Get(Defines.SELECTED_CULTURE_KEY, string.Empty);
+                string storedCultureName = AppSettings.Get(Defines.SELECTED_CULTURE_KEY, string.Empty);
                 
-                if (!string.IsNullOrEmpty(sltdCult))
+                if (!string.IsNullOrEmpty(storedCultureName))
                 {
-                    var selectedCulture = new CultureInfo(sltdCult);
+                    var selectedCulture = new CultureInfo(storedCultureName);
                     newLanguage = AvailableLanguges.FirstOrDefault(l => l.Culture.Equals(selectedCulture));
                 }
                 else

@@ -16,18 +16,18 @@ public partial class VscCredentialsInfoPage : ContentPage
 
     private void Button_Pressed(object sender, EventArgs e)
     {
-        if (sender is Button _viewModel)
+        if (sender is Button button)
         {
             // Translucent black shows while pressed; Button_Released clears it.
-            _viewModel.Background = new SolidColorBrush(Color.FromArgb("#33000000"));
+            button.Background = new SolidColorBrush(Color.FromArgb("#33000000"));
         }
     }
 
     private void Button_Released(object sender, EventArgs e)
     {
-        if (sender is Button _viewModel)
+        if (sender is Button button)
         {
-            _viewModel.Background = new SolidColorBrush(Colors.Transparent);
+            button.Background = new SolidColorBrush(Colors.Transparent);
         }
     }
 

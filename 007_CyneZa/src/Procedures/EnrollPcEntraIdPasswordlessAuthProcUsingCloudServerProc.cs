@@ -91,9 +91,9 @@ namespace CyneZa.Procedures
                 {
                     OnProvisioningInProgress(msgProvisioningInProgress);
                 }
-                else if (msg is CmdMsg.CreateCertificateForEntraIdSharedMessage msgCmdiCreateCertificateForEntraId)
+                else if (msg is CmdMsg.CreateCertificateForEntraIdSharedMessage createCertMsg)
                 {
-                    OnCreateCertificateForEntraId(msgCmdiCreateCertificateForEntraId);
+                    OnCreateCertificateForEntraId(createCertMsg);
                 }
             }
         }

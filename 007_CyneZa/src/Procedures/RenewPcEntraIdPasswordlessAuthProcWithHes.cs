@@ -90,8 +90,8 @@ namespace CyneZa.Procedures
                     OnRenewVscAuthReply(renewReply);
                 else if (msg is RenewInProgressSharedMessage inProgress)
                     OnProvisioningInProgress(inProgress);
-                else if (msg is CreateCertificateForEntraIdSharedMessage reqForCertingSigning)
-                    OnCreateCertificateForEntraId(reqForCertingSigning);
+                else if (msg is CreateCertificateForEntraIdSharedMessage createCertMsg)
+                    OnCreateCertificateForEntraId(createCertMsg);
             }
         }
 

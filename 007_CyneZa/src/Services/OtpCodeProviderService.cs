@@ -7,9 +7,9 @@ namespace CyneZa.Services
   {
     public string GetOtpCode(string secret, int period, OtpHashMode hashAlgorithm, byte digits)
     {
-      var otpParams = new Totp(Base32Encoding.ToBytes(secret), period, hashAlgorithm, digits);
+      var totp = new Totp(Base32Encoding.ToBytes(secret), period, hashAlgorithm, digits);
 
-      string otpCode = otpParams.ComputeTotp();
+      string otpCode = totp.ComputeTotp();
 
       return otpCode;
     }

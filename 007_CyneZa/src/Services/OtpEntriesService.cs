@@ -73,8 +73,8 @@ namespace CyneZa.Services
       try
       {
         var dbEntries = await dbContext.OtpEntries.AsNoTracking().ToListAsync();
-        var listBox = dbEntries.Select(dbEntry => new OtpEntryModel(dbEntry));
-        return listBox;
+        var models = dbEntries.Select(dbEntry => new OtpEntryModel(dbEntry));
+        return models;
       }
       finally
       {

@@ -129,10 +129,10 @@ namespace CyneZa.Services
         /// </summary>
         private SignalRClientConnection GetSignalRClientConnection()
         {
-            var fidoAssertService = _serviceProvider.GetRequiredService<IAuthTokenProvider>();
+            var authTokenProvider = _serviceProvider.GetRequiredService<IAuthTokenProvider>();
             var tokenLogger = _serviceProvider.GetRequiredService<ILogger<SignalRClientConnection>>();
 
-            var signalRConnection = new SignalRClientConnection(fidoAssertService, _diagnosticService, tokenLogger);
+            var signalRConnection = new SignalRClientConnection(authTokenProvider, _diagnosticService, tokenLogger);
             return signalRConnection;
         }
     }

@@ -297,7 +297,7 @@ namespace CyneZa.Services
                 _logger.LogInformation("=== PRE-WIPE DATA STATE ANALYSIS ===");
 
                 // Count database entries
-                var workstationsCount = await dbContext.WorkstationAccounts.ToListAsync();
+                var workstationAccounts = await dbContext.WorkstationAccounts.ToListAsync();
                 var passwordBasedWsCredentials = await dbContext.PasswordBasedWsCredentials.ToListAsync();
                 var vscWsCredentials = await dbContext.VscWsCredentials.ToListAsync();
                 var otpEntries = await dbContext.OtpEntries.ToListAsync();
@@ -308,7 +308,7 @@ namespace CyneZa.Services
                 var userProfiles = await dbContext.UserProfiles.ToListAsync();
 
                 _logger.LogInformation("Data counts:");
-                _logger.LogInformation("- Workstations: {Count}", workstationsCount.Count);
+                _logger.LogInformation("- Workstations: {Count}", workstationAccounts.Count);
                 _logger.LogInformation("- Password-Based Credentials: {Count}", passwordBasedWsCredentials.Count);
                 _logger.LogInformation("- VSC Auth Credentials: {Count}", vscWsCredentials.Count);
                 _logger.LogInformation("- OTP Entries: {Count}", otpEntries.Count);

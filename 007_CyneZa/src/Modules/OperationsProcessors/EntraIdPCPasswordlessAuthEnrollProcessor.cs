@@ -83,13 +83,13 @@ namespace CyneZa.Modules.OperationsProcessors
         {
             // The start delegate is not run here. The operation calls it later, and
             // IsNewServerConnectionFlow picks the cloud server or the HES route.
-            var testOperation = new GenericOperationModel(
+            var operation = new GenericOperationModel(
                 enrollParams.DesktopName,
                 enrollParams.IsRenew ? LocalizedResources.Instance["Label.PCPasswordlessEnroll.Updating.Content"] : LocalizedResources.Instance["Label.PCPasswordlessEnroll.Enabling.Content"],
                 () => enrollParams.IsNewServerConnectionFlow ? StartUsingCloudServer(enrollParams) : StartUsingHes(enrollParams),
                 onSuccessTask: OnSuccess);
 
-            return testOperation;
+            return operation;
         }
 
         #region Start Using Cloud Server

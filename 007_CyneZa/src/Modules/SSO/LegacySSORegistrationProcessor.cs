@@ -143,8 +143,8 @@ namespace CyneZa.Modules.SSO
                     // On the first registration the master key must be ready before any account
                     // data is written. If it is not, the exception sends the run to OnError with
                     // nothing stored.
-                    var hasBeenDerived = await _encryptionService.PrepareForRegistrationAsync();
-                    if (!hasBeenDerived) 
+                    var isReady = await _encryptionService.PrepareForRegistrationAsync();
+                    if (!isReady) 
                     {
                         _log.LogError("Failed to hold the master key for the registration");
                         throw new Exception("Failed to initialize encryption for registration");

@@ -157,8 +157,8 @@ class SSORegistrationProcessor
                 x.DisplayName == attestationResponse.AuthenticatorFido2Credential.DisplayName &&
                 x.RpId == attestationResponse.AuthenticatorFido2Credential.RpId);
 
-            var SSOAcсount = credentials.FirstOrDefault();
-            var accountId = SSOAcсount?.Id ?? Guid.NewGuid().ToString();
+            var existingCredential = credentials.FirstOrDefault();
+            var accountId = existingCredential?.Id ?? Guid.NewGuid().ToString();
 
             _rsaKeysStoreKeyId = RSAKeysHelper.GetServerEncryptionKeyId(accountId);
 
@@ -171,14 +171,14 @@ class SSORegistrationProcessor
             var authChallenge = await GetAttestationData(requestId);
             // A re-registration reuses the key already stored for that account. Only a new account
             // gets a fresh key pair.
-            if (SSOAcсount == null)
+            if (existingCredential == null)
             {
                 // Save this so we can reverse the generated key later in case of error
                 _createdKeyAccountId = accountId;
 
                 _rsaKeysHelper.CreateKeyPair(_rsaKeysStoreKeyId);
             }
-            var bae64Key = _rsaKeysHelper.GetBase64PublicKey(_rsaKeysStoreKeyId);
+            var base64Key = _rsaKeysHelper.GetBase64PublicKey(_rsaKeysStoreKeyId);
 
             var signUpRequest = new CyneZaSignUpRequest()
             {
@@ -187,7 +187,7 @@ class SSORegistrationProcessor
                 Model = deviceModel,
                 OS = osVersion,
                 AttestationData = authChallenge,
-                EncryptionKey = bae64Key
+                EncryptionKey = base64Key
             };
 
             var success = await _apiRequests.Fido2SignUpRequest(url, requestId, signUpRequest);
@@ -200,18 +200,18 @@ class SSORegistrationProcessor
                     // registered flag is set only after the save.
                     await _credentialGate.ChangeAsync(accountId, async () =>
                     {
-                        if (SSOAcсount != null)
+                        if (existingCredential != null)
                         {
                             // Re-registration
                             _log.LogInformation("Updating SSO account");
                             // The saved account's Id is kept, so the new credential replaces the
                             // old one instead of adding a second account.
-                            attestationResponse.AuthenticatorFido2Credential.Id = SSOAcсount.Id;
+                            attestationResponse.AuthenticatorFido2Credential.Id = existingCredential.Id;
                             // The live connection for the old credential is stopped before it is
                             // overwritten. Its cached token is dropped once the new one is saved.
-                            await _signalRConnectionService.StopSignalRConnection(SSOAcсount.RpId, SSOAcсount.Id);
+                            await _signalRConnectionService.StopSignalRConnection(existingCredential.RpId, existingCredential.Id);
                             await _fido2CredentialsService.Save(attestationResponse.AuthenticatorFido2Credential);
-                            _authTokenRegistry.Forget(SSOAcсount.Id);
+                            _authTokenRegistry.Forget(existingCredential.Id);
                         }
                         else
                         {
@@ -221,7 +221,7 @@ class SSORegistrationProcessor
                         AppSettings.Set(Defines.IS_REGISTERED, true);
                     });
                 }
-                catch (DataSessionEndedException) when (SSOAcсount == null)
+                catch (DataSessionEndedException) when (existingCredential == null)
                 {
                     _log.LogInformation("SSO registration of account {AccountId} stopped by a wipe", accountId);
                     _rsaKeysHelper.DeleteServerEncryptionKey(accountId);

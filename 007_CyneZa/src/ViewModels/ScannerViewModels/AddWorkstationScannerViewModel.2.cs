@@ -26,9 +26,9 @@ namespace CyneZa.ViewModels.ScannerViewModels
         public AddWorkstationScannerViewModel(
             IFlowsDirector flowDirector,
             INavigationService navigationService,
-            ILogger<AddWorkstationScannerViewModel> mvxLog)
+            ILogger<AddWorkstationScannerViewModel> log)
         {
-            _log = mvxLog;
+            _log = log;
             _flowDirector = flowDirector;
             _navigationService = navigationService;
 

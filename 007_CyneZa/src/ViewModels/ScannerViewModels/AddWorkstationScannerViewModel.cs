@@ -25,9 +25,9 @@ namespace CyneZa.ViewModels.ScannerViewModels
         public Command CancelCommand { get; }
 
         public AddWorkstationScannerViewModel(IFlowsDirector flowDirector, INavigationService navigationService,
-            ILogger<AddWorkstationScannerViewModel> mvxLog)
+            ILogger<AddWorkstationScannerViewModel> log)
         {
-            _log = mvxLog;
+            _log = log;
             _flowDirector = flowDirector;
             _navigationService = navigationService;
 
