@@ -17,10 +17,10 @@ using Xunit;
 namespace Security.Tests.Jobs
 {
     /// <summary>
-    /// Issue 11 through the app's own BLE classes (BluetoothService over the app's BleCentralAdapter, and
+    /// The Bluetooth link through the app's own BLE classes (BluetoothService over the app's BleCentralAdapter, and
     /// WorkstationBleOperationsService) against a stand-in workstation in range of the stand-in radio.
     /// </summary>
-    public class Issue11BleTests
+    public class BluetoothLinkTests
     {
         private readonly StandInWorkstation _workstation = new StandInWorkstation
         {
@@ -31,7 +31,7 @@ namespace Security.Tests.Jobs
         private readonly BluetoothService _bluetooth;
         private readonly Fake<IVscWsCredentialsService> _vsc = Fake<IVscWsCredentialsService>.Create();
 
-        public Issue11BleTests()
+        public BluetoothLinkTests()
         {
             var permission = Fake<IPermissionService>.Create();
             permission.Returns[nameof(IPermissionService.RequestBluetoothPermissionAsync)] = true;
@@ -56,7 +56,7 @@ namespace Security.Tests.Jobs
             new WorkstationAccountModel { WorkstationId = _workstation.Id.ToString(), DesktopName = _workstation.Name });
 
         [Fact]
-        public async Task Job1_Card_unlock_over_bluetooth_then_offline_codes_are_updated()
+        public async Task Card_unlock_over_bluetooth_then_offline_codes_are_updated()
         {
             var result = await Operations().UnlockWorkstationAsync(Card());
 
@@ -67,7 +67,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job1_Card_with_a_wrong_pin_is_refused_and_the_workstation_stays_locked()
+        public async Task Card_with_a_wrong_pin_is_refused_and_the_workstation_stays_locked()
         {
             var operations = Operations();
             _vsc.Returns[nameof(IVscWsCredentialsService.GetPinAsync)] = "000000";
@@ -79,7 +79,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job3_Lock_without_a_link_fails()
+        public async Task Lock_without_a_link_fails()
         {
             var result = await Operations().LockWorkstationAsync(_workstation.Id);
 
@@ -87,7 +87,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job2_Desktop_status_from_the_workstation_updates_CanLogon()
+        public async Task Desktop_status_from_the_workstation_updates_CanLogon()
         {
             await _bluetooth.InitializeAsync();
             await _bluetooth.ConnectToWorkstationAsync(_workstation.Id);
@@ -102,7 +102,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job2_Disconnect_request_from_the_workstation_ends_the_link()
+        public async Task Disconnect_request_from_the_workstation_ends_the_link()
         {
             await _bluetooth.InitializeAsync();
             await _bluetooth.ConnectToWorkstationAsync(_workstation.Id);

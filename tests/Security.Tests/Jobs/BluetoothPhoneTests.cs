@@ -10,7 +10,7 @@ namespace Security.Tests.Jobs
     /// password credential bob of the server's workstation (a "la" enrolment), with that workstation in
     /// Bluetooth range (ble-workstation.json in the data folder: the stand-in workstation knows bob's password).
     /// </summary>
-    public sealed class Issue11Phone : IAsyncLifetime
+    public sealed class BluetoothPhone : IAsyncLifetime
     {
         public ServerSession Server { get; private set; } = null!;
         public PhoneSession Phone { get; private set; } = null!;
@@ -79,16 +79,16 @@ namespace Security.Tests.Jobs
     }
 
     [Collection(PhoneCollection.Name)]
-    public class Issue11PhoneTests : IClassFixture<Issue11Phone>
+    public class BluetoothPhoneTests : IClassFixture<BluetoothPhone>
     {
         private const string Unlocked = @"[workstation WORKSTATION-1] unlocked with the password of .\bob";
-        private readonly Issue11Phone _fixture;
+        private readonly BluetoothPhone _fixture;
         private PhoneSession Phone => _fixture.Phone;
 
-        public Issue11PhoneTests(Issue11Phone fixture) => _fixture = fixture;
+        public BluetoothPhoneTests(BluetoothPhone fixture) => _fixture = fixture;
 
         [Fact]
-        public async Task Job1_Unlock_button_and_ble_u_qr_unlock_the_workstation_over_bluetooth()
+        public async Task Unlock_button_and_ble_u_qr_unlock_the_workstation_over_bluetooth()
         {
             await _fixture.RestartAsync();
 
@@ -99,7 +99,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job2_The_list_shows_the_link_and_Disconnect_ends_it()
+        public async Task The_list_shows_the_link_and_Disconnect_ends_it()
         {
             await _fixture.RestartAsync();
             await Phone.RunAsync("tap Unlock");
@@ -112,7 +112,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job4_Bluetooth_only_unlock_sends_the_server_qr_unlock_over_bluetooth()
+        public async Task Bluetooth_only_unlock_sends_the_server_qr_unlock_over_bluetooth()
         {
             await _fixture.RestartAsync();
 
@@ -120,7 +120,7 @@ namespace Security.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job5_Programmed_nfc_tag_holds_the_link_that_unlocks_the_workstation()
+        public async Task Programmed_nfc_tag_holds_the_link_that_unlocks_the_workstation()
         {
             await _fixture.RestartAsync();
             // The server QR unlock moves carol to a cloud account: its workstation credential may configure NFC.
