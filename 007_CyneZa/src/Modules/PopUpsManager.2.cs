@@ -94,10 +94,7 @@ public class PopUpsManager : IPopUpsManager
                 {
                     // A toast may already be gone, for example after CloseAll, so only the copied
                     // toasts still on the stack are removed, earlier ones included.
-                    foreach (var toast in Mopups.Services.MopupService.Instance.PopupStack.OfType<Popups.ToastsViews.CopiedToast>().ToList())
-                    {
-                        await Mopups.Services.MopupService.Instance.RemovePageAsync(toast, true);
-                    }
+                    await ClosePopups<Popups.ToastsViews.CopiedToast>();
                 }
                 catch (Exception)
                 {
@@ -131,7 +128,7 @@ public class PopUpsManager : IPopUpsManager
             {
                 try
                 {
-                    await Mopups.Services.MopupService.Instance.RemovePageAsync(successToast, true);
+                    await ClosePopups<Popups.ToastsViews.SuccessToast>();
                 }
                 catch (Exception)
                 {
@@ -163,7 +160,7 @@ public class PopUpsManager : IPopUpsManager
             {
                 try
                 {
-                    await Mopups.Services.MopupService.Instance.RemovePageAsync(infoToast, true);
+                    await ClosePopups<Popups.ToastsViews.InfoToast>();
                 }
                 catch (Exception)
                 {
