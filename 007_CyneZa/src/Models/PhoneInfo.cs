@@ -35,10 +35,6 @@ namespace CyneZa.Models
         /// <returns>
         /// A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table. 
         /// </returns>
-        public override int GetHashCode() => unchecked(
-            (((Id?.GetHashCode() ?? 0) * 31
-            + (Model?.GetHashCode() ?? 0)) * 31
-            + (OsVersion?.GetHashCode() ?? 0)) * 31
-            + (CurrentAppVersion?.GetHashCode() ?? 0));
+        public override int GetHashCode() => HashCode.Combine(Id, Model, OsVersion, CurrentAppVersion);
     }
 }

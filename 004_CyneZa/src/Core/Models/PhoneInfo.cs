@@ -20,6 +20,6 @@ namespace CyneZa.Core.Models
                 && objTyped.Id == Id;
         }
 
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => HashCode.Combine(Id, Model, OsVersion, CurrentAppVersion);
     }
 }
