@@ -10,7 +10,7 @@ namespace Valvavan.SDK.Communication.Command
             int argLen = 4 + 4 + substrbytes.Length;
 
             Data = CreateData(MESSAGE_HEADER_LEN + argLen);
-            PutValue((byte)0xA8);
+            PutValue((byte)0xA9);
             PutValue(tableNo);
             PutValue((ushort)argLen, true);
             PutValue(key, true);

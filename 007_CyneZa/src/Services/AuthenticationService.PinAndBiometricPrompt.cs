@@ -46,7 +46,7 @@ public partial class AuthenticationService
 
         if (auth.Authenticated)
         {
-            Preferences.Set("EnteredWrongPinCounter", 0);
+            ResetCounterForIncorrectPinEntries();
             return true;
         }
 

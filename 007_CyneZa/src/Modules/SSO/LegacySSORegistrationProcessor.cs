@@ -308,8 +308,8 @@ namespace CyneZa.Modules.SSO
             if (isTemporaryPinMode)
             {
                 _log.LogInformation("Registration failed in temporary PIN mode. Cleaning up encryption state.");
-                // Clearing the flag means a later run does not treat the app as being in temporary
-                // PIN mode.
+                // While the first PIN is still owed, the next attempt's PrepareForRegistrationAsync
+                // sets the flag again.
                 AppSettings.Remove(Defines.IS_TEMPORARY_PIN_MODE);
             }
 

@@ -291,8 +291,8 @@ class SSORegistrationProcessor
         // If this was the first registration in temporary PIN mode,
         // we need to clean up the encryption state
         var isTemporaryPinMode = AppSettings.Get(Defines.IS_TEMPORARY_PIN_MODE, false);
-        // The temporary PIN flag is removed, so a later success does not send the user to PIN
-        // setup.
+        // The temporary PIN flag is removed. While the first PIN is still owed, the next attempt's
+        // PrepareForRegistrationAsync sets it again, so a later success still leads to PIN setup.
         if (isTemporaryPinMode)
         {
             _log.LogInformation("Registration failed in temporary PIN mode. Cleaning up encryption state.");
