@@ -162,6 +162,8 @@ namespace Security.Tests.Jobs
                 await Phone.RunAsync($"scan otpauth://totp/EditCo:{account}?secret={Base32Encoding.ToString(Seed20)}");
                 await Phone.WaitForAsync("Label: " + account);
             }
+            // The "added" toasts close 3 s after the last scan; waiting them out keeps the screen's numbers still.
+            await Phone.RunAsync("wait 4");
 
             var edit = await Phone.RunAsync($"tap {After(Phone.Screen, "hank", "Button: (button)").Number}");
             // The page opens with the entry's own names in its fields.
